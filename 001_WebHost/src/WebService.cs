@@ -1,0 +1,156 @@
+using System;
+using System.IO;
+using System.Data;
+using System.Windows.Forms;
+using System.ServiceProcess;
+using Microsoft.VisualStudio.WebHost;
+using System.ComponentModel;
+
+
+namespace WebHost
+{
+    public class WebServer : ServiceBase
+    {
+        private IContainer components = null;
+
+        private int Port=80;
+        private string VirtualPath = "/";
+        private string Path = "";
+
+        private Microsoft.VisualStudio.WebHost.Server server;
+
+        private string ConfigPath = Application.StartupPath + @"\app.config";
+
+        DataSet appConfig = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.ServiceName = "CaptureService";
+        }
+
+        public WebServer(string[] args)
+        {
+            InitializeComponent();
+            // The typed schema must exist before ReadXml so that Port loads as Int32; otherwise
+            // the int cast in Run would meet a string.
+            appConfig = AppConfig();
+            // Settings are read only here, so edits take effect after a restart. IgnoreSchema
+            // keeps only elements matching the WebServer table and its columns. A missing file
+            // throws here, outside the retry loop.
+            appConfig.ReadXml(ConfigPath,XmlReadMode.IgnoreSchema);
+        }
+
+        //初始化
+        private DataSet AppConfig()
+        {
+             
+            DataSet ds = new DataSet();
+
+            DataTable dt = new DataTable("WebServer");
+
+            dt.Columns.Add("Port", System.Type.GetType("System.Int32"));
+
+            dt.Columns.Add("VirtualPath", System.Type.GetType("System.String"));
+
+            dt.Columns.Add("Path", System.Type.GetType("System.String"));
+
+            dt.Columns.Add("ServiceName", System.Type.GetType("System.String"));
+
+
+           
+
+            ds.Tables.Add(dt);
+
+            return ds;
+        }
+
+        protected override void OnStart(string[] args)
+        {
+            WriteLog("开始服务。");
+            Run();
+        }
+
+        /// <summary>
+        /// OnStart returns only once the site starts. Each failed attempt waits ten seconds and
+        /// calls Run again, one frame deeper.
+        /// </summary>
+        private void Run()
+        {
+            try
+            {
+               
+                DataTable tb=appConfig.Tables["WebServer"];
+
+                if (tb != null && tb.Rows.Count>0)
+                {
+
+                    // Only the first row counts. An empty Port cell makes this cast throw on every
+                    // retry.
+                    Port = (int)tb.Rows[0]["Port"];
+                
+                    VirtualPath = tb.Rows[0]["VirtualPath"].ToString();
+                    Path = tb.Rows[0]["Path"].ToString();
+                }
+
+
+                server = new Server(Port, VirtualPath, Path);
+
+                server.Start();
+
+
+            }
+            catch (Exception ex)
+            {
+                WriteLog(ex.ToString());
+
+                System.Threading.Thread.Sleep(10000);
+                Run();
+            }
+        }
+
+        protected override void OnStop()
+        {
+            WriteLog("结束服务。");
+            server.Stop();
+        }
+
+        /// <summary>
+        /// 写日志
+        /// </summary>
+        private void WriteLog(string msg)
+        {
+            // Write errors are swallowed so logging never stops the service. Entries go to one
+            // file per day.
+            try
+            {
+                if (!Directory.Exists(Application.StartupPath + @"\webhostlog\"))
+                {
+                    Directory.CreateDirectory(Application.StartupPath + @"\webhostlog\");
+                }
+                StreamWriter FileWriter = new StreamWriter(Application.StartupPath + @"\webhostlog\" + System.DateTime.Now.ToString("yyyy-MM-dd") + ".Log", true);
+                FileWriter.Write(System.DateTime.Now.ToString() + "\r\n" + msg + "\r\n\r\n");
+                FileWriter.Close();
+            }
+            catch { }
+        }
+    }
+
+    static class Program
+    {
+        static void Main(string[] args)
+        {
+            ServiceBase[] ServicesToRun;
+            ServicesToRun = new ServiceBase[] { new WebServer(args) };
+            ServiceBase.Run(ServicesToRun);
+        }
+    }
+}
