@@ -7,6 +7,7 @@ namespace UpdateQuadaNex
     using System.IO;
     using System.Net;
     using System.Windows.Forms;
+    using Logic = CyvaTor.UpdateSettings;
 
     public class Default : Form
     {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Management;
 using System.Windows.Forms;
+using Logic = CyvaTor.UpdateSettings;
 
 namespace UpdateQuadaNex
 {

@@ -5,6 +5,7 @@ using System.Data;
 using System.Net;
 using System.IO;
 using System.Threading;
+using Logic = CyvaTor.UpdateSettings;
 using SWZ;
 using UpdateQuadaNex.Update;
 

@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Net;
 using System.Text;
+using swq = CyvaTor.UpdateSettings;
 
 namespace NetworkHelper
 {
