@@ -14,6 +14,24 @@ namespace Microsoft.VisualStudio.WebHost
 {
     public class Server
     {
+        /// <summary>Serves a folder on one or more ports until the process is ended: WebDev.WebHost.exe PORT [PORT ...] FOLDER [VIRTUALPATH]</summary>
+        public static void Main(string[] args)
+        {
+            int ports = 0;
+            int port;
+            while (int.TryParse(args[ports], out port))
+            {
+                ports++;
+            }
+            string virtualPath = args.Length > ports + 1 ? args[ports + 1] : "/";
+            for (int i = 0; i < ports; i++)
+            {
+                new Server(int.Parse(args[i]), virtualPath, args[ports]).Start();
+            }
+            Console.WriteLine("Serving " + args[ports] + " at " + virtualPath + " on port " + string.Join(", ", args, 0, ports));
+            Thread.Sleep(Timeout.Infinite);
+        }
+
         private readonly int port;
         private readonly string virtualPath;
         private readonly string physicalPath;
