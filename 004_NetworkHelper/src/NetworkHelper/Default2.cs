@@ -11,6 +11,7 @@ using System.Threading;
 using System.Web;
 using System.Windows.Forms;
 using NetworkHelper;
+using Update = SignIn.Update;
 
 namespace NetworkHelper
 {
