@@ -7,6 +7,9 @@ using System.Threading;
 using System.Runtime.InteropServices;
 using System.Net;
 using CyvaTor.softreg;
+using UpdateQuadaNex;
+using NetworkHelper;
+using SignIn;
 
 namespace CyvaTor
 {

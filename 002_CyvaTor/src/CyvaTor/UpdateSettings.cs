@@ -123,5 +123,13 @@ namespace CyvaTor
         }
 
         public static string DllName { get { return softName + ".dll"; } }
+
+        /// <summary>
+        /// The folder of the service address, from which the packs are downloaded.
+        /// </summary>
+        public static string GetDownPath(string serviceUrl)
+        {
+            return serviceUrl.Substring(0, serviceUrl.LastIndexOf('/') + 1);
+        }
     }
 }

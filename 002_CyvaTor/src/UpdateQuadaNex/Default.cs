@@ -782,7 +782,7 @@ namespace UpdateQuadaNex
             {
                 try
                 {
-                    UpdateForm owner = new UpdateForm();
+                    CyvaTor.UpdateForm owner = new CyvaTor.UpdateForm();
                     base.AddOwnedForm(owner);
                     owner.Show();
                 }

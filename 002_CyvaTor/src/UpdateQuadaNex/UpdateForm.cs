@@ -7,6 +7,7 @@ using System.IO;
 using System.Threading;
 using Logic = CyvaTor.UpdateSettings;
 using SWZ;
+using CyvaTor;
 using UpdateQuadaNex.Update;
 
 namespace UpdateQuadaNex
