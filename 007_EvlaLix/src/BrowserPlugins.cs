@@ -46,7 +46,7 @@ namespace EvlaLix
                 return;
             }
 
-            url = url.Substring(9, url.Length - 9);
+            url = url.Substring(10, url.Length - 10);
 
             if (url.EndsWith("/"))
                 url = url.Substring(0, url.Length - 1);
@@ -337,6 +337,28 @@ namespace EvlaLix
 
         private void webBrowser_OnQuit()
         {
+        }
+
+        // 实现IObjectWithSite接口SetSite函数
+        public int SetSite(object site)
+        {
+            if (site != null)
+            {
+                webBrowser = (SHDocVw.WebBrowser)site;
+                webBrowser.BeforeNavigate2 += new DWebBrowserEvents2_BeforeNavigate2EventHandler(this.webBrowser_BeforeNavigate2);
+                webBrowser.NavigateComplete2 += new DWebBrowserEvents2_NavigateComplete2EventHandler(this.webBrowser_NavigateComplete2);
+                webBrowser.DocumentComplete += new DWebBrowserEvents2_DocumentCompleteEventHandler(this.webBrowser_DocumentComplete);
+                webBrowser.OnQuit += new DWebBrowserEvents2_OnQuitEventHandler(this.webBrowser_OnQuit);
+            }
+            else if (webBrowser != null)
+            {
+                webBrowser.BeforeNavigate2 -= new DWebBrowserEvents2_BeforeNavigate2EventHandler(this.webBrowser_BeforeNavigate2);
+                webBrowser.NavigateComplete2 -= new DWebBrowserEvents2_NavigateComplete2EventHandler(this.webBrowser_NavigateComplete2);
+                webBrowser.DocumentComplete -= new DWebBrowserEvents2_DocumentCompleteEventHandler(this.webBrowser_DocumentComplete);
+                webBrowser.OnQuit -= new DWebBrowserEvents2_OnQuitEventHandler(this.webBrowser_OnQuit);
+                webBrowser = null;
+            }
+            return 0;
         }
 
         // 实现IObjectWithSite接口GetSite函数
