@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Data;
 using System.Threading;
 using Microsoft.Win32;
+using Shortcut = IxtaRex.Shortcut;
 
 namespace Install
 {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Data;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using TelveTor;
 
 namespace Install
 {

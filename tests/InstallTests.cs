@@ -1,0 +1,212 @@
+extern alias Install;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Install::Install;
+using Microsoft.Win32;
+using Xunit;
+using ShortcutType = Install::IxtaRex.ShortcutType;
+using Shortcuts = Install::IxtaRex.Shortcut;
+
+namespace QuameTia.Tests
+{
+    /// <summary>Install.exe: the earlier-version check, the drive list and the install. They write the Mono registry: run under the shared lock.</summary>
+    public class InstallTests
+    {
+        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+        private const string EarlierVersion = "Software\\EvlaLix5.0";
+        private const string Uninstall = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\QuameTia_IEBHO5.0";
+        private static readonly string[] PostPlatform = {
+            "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\User Agent\\Post Platform",
+            "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\5.0\\User Agent\\Post Platform" };
+
+        /// <summary>The installer's window, without its FormClosed handler, which ends the whole process.</summary>
+        private static Default NewForm()
+        {
+            Default form = new Default();
+            form.FormClosed -= (FormClosedEventHandler)Delegate.CreateDelegate(typeof(FormClosedEventHandler), form, typeof(Default).GetMethod("Default_FormClosed", Private));
+            return form;
+        }
+
+        private static object Call(Default form, string method)
+        {
+            return typeof(Default).GetMethod(method, Private).Invoke(form, null);
+        }
+
+        /// <summary>Runs action and answers each message box it opens, in turn (OK past the given answers); returns their texts.</summary>
+        private static List<string> Answering(Action action, params DialogResult[] answers)
+        {
+            List<string> texts = new List<string>();
+            HashSet<Form> seen = new HashSet<Form>();
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (box.GetType().Name != "MessageBoxForm" || !box.Visible || !seen.Add(box)) continue;
+                    texts.Add((string)box.GetType().GetField("msgbox_text", Private).GetValue(box));
+                    box.DialogResult = texts.Count <= answers.Length ? answers[texts.Count - 1] : DialogResult.OK;
+                }
+            };
+            timer.Start();
+            try { action(); }
+            finally { timer.Dispose(); }
+            return texts;
+        }
+
+        private static string Hex(byte[] bytes)
+        {
+            return BitConverter.ToString(bytes);
+        }
+
+        [Fact]
+        public void StartListsTheDrivesThatAreNoCdDrives()
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(EarlierVersion, false);
+            using (Default form = NewForm())
+            {
+                form.Show();
+                Application.DoEvents();
+
+                ComboBox drives = (ComboBox)typeof(Default).GetField("cbxDrivers", Private).GetValue(form);
+                string[] expected = DriveInfo.GetDrives().Where(d => d.DriveType != DriveType.CDRom)
+                    .Select(d => d.Name.Substring(0, d.Name.IndexOf(":") + 1)).ToArray();
+                Assert.True(form.Visible);
+                Assert.NotEmpty(expected);
+                Assert.Equal(expected, drives.Items.Cast<string>().ToArray());
+                Assert.Equal(0, drives.SelectedIndex);
+            }
+        }
+
+        [Fact]
+        public void AnEarlierVersionIsFoundByItsKeyInCurrentUser()
+        {
+            using (Default form = NewForm())
+            {
+                try
+                {
+                    Registry.CurrentUser.CreateSubKey(EarlierVersion).Close();
+                    Assert.Equal(true, Call(form, "SearchVersion"));
+                    Registry.CurrentUser.DeleteSubKeyTree(EarlierVersion);
+                    Assert.Equal(false, Call(form, "SearchVersion"));
+                }
+                finally
+                {
+                    Registry.CurrentUser.DeleteSubKeyTree(EarlierVersion, false);
+                }
+            }
+        }
+
+        [Fact]
+        public void InstallCopiesSourceFilesMakesTheShortcutsAndWritesTheRegistry()
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(EarlierVersion, false);
+            string source = Path.Combine(Application.StartupPath, "SourceFiles");
+            Directory.CreateDirectory(Path.Combine(source, "InstallTest", "Images"));
+            File.WriteAllText(Path.Combine(source, "InstallTest.txt"), "控件");
+            File.WriteAllText(Path.Combine(source, "InstallTest", "Images", "a.ico"), "ico");
+            string[] links = { Shortcuts.GetPath(ShortcutType.ProgramsText), Shortcuts.GetPath(ShortcutType.ProgramsNetwork), Shortcuts.GetPath(ShortcutType.ProgramsUnInstall) };
+            foreach (string link in links)
+                File.Delete(link);
+            string target = null;
+            try
+            {
+                List<string> texts;
+                using (Default form = NewForm())
+                {
+                    form.Show();
+                    Application.DoEvents();
+                    texts = Answering(() => Call(form, "Start"));
+                }
+                target = Run.TargetPath;
+
+                Assert.EndsWith("\\Program Files\\QuameTia\\QuameTia_IEBHO5.0\\", target);
+                Assert.Equal("控件", File.ReadAllText(target + "InstallTest.txt"));
+                Assert.Equal("ico", File.ReadAllText(target + "InstallTest\\Images\\a.ico"));
+                Assert.Contains(target + "InstallTest\\Images", Run.InstallDirs);
+
+                // RegAsm is missing here: each registration reports its error, then the install goes on.
+                Assert.Equal(IntPtr.Size == 8 ? 3 : 2, texts.Count);
+                Assert.Equal("安装成功。", texts.Last());
+
+                Assert.Equal(links, Run.ProgramsShortcuts);
+                string[] targets = { "Master.exe", "NetHelper.exe", "UnInstall.exe" };
+                for (int i = 0; i < links.Length; i++)
+                {
+                    byte[] lnk = File.ReadAllBytes(links[i]);
+                    Assert.Equal(0x4C, BitConverter.ToInt32(lnk, 0));
+                    Assert.Contains(Hex(Encoding.Unicode.GetBytes(target + targets[i])), Hex(lnk));
+                }
+
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\QuameTia_IEBHO5.0"))
+                    Assert.Equal(target, key.GetValue("InstallerPath"));
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Uninstall))
+                    Assert.Equal(target + "UnInstall.exe", key.GetValue("UninstallString"));
+                foreach (string path in PostPlatform)
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(path))
+                        Assert.Contains("LANTEBEX 5.0", key.GetValueNames());
+            }
+            finally
+            {
+                Directory.Delete(source, true);
+                if (target != null && Directory.Exists(target + "InstallTest"))
+                {
+                    File.Delete(target + "InstallTest.txt");
+                    Directory.Delete(target + "InstallTest", true);
+                }
+                Registry.CurrentUser.DeleteSubKeyTree("Software\\QuameTia_IEBHO5.0", false);
+                Registry.LocalMachine.DeleteSubKeyTree(Uninstall, false);
+                foreach (string path in PostPlatform)
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(path, true))
+                        if (key != null) key.DeleteValue("LANTEBEX 5.0", false);
+            }
+        }
+
+        [Fact]
+        public void SourceFilesAreListedFolderBeforeContentsRelativeToTheRoot()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "install-src-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "a", "b"));
+            File.WriteAllText(Path.Combine(root, "y.txt"), "");
+            File.WriteAllText(Path.Combine(root, "a", "b", "x.txt"), "");
+            try
+            {
+                List<string> dirs = new List<string>(), files = new List<string>();
+                InstallerTools.GetFileSys(root + "\\", null, dirs, files);
+                Assert.Equal(new[] { "a", "a\\b" }, dirs);
+                Assert.Equal(new[] { "a\\b\\x.txt", "y.txt" }, files.OrderBy(f => f, StringComparer.Ordinal));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void AFileThatCannotBeDeletedAsksAgainOnRetryAndGivesUpOnCancel()
+        {
+            // A folder where the file should be: File.Delete cannot remove it.
+            string blocked = Path.Combine(Path.GetTempPath(), "install-held-" + Guid.NewGuid().ToString("N") + ".dll");
+            Directory.CreateDirectory(blocked);
+            try
+            {
+                using (Default form = NewForm())
+                {
+                    bool deleted = true;
+                    List<string> texts = Answering(() => deleted = form.DeleteFile(blocked), DialogResult.Retry, DialogResult.Cancel);
+                    Assert.False(deleted);
+                    Assert.Equal(2, texts.Count);
+                    Assert.All(texts, t => Assert.Equal("无法删除文件" + Path.GetFileName(blocked) + "，请关闭所有浏览器窗口。", t));
+                }
+            }
+            finally
+            {
+                Directory.Delete(blocked);
+            }
+        }
+    }
+}
