@@ -105,16 +105,17 @@ namespace QuameTia.Tests
         public void InstallCopiesSourceFilesMakesTheShortcutsAndWritesTheRegistry()
         {
             Registry.CurrentUser.DeleteSubKeyTree(EarlierVersion, false);
+            // SourceFiles beside the running program: under the test host, Application.StartupPath is the host's folder.
             string source = Path.Combine(Application.StartupPath, "SourceFiles");
-            Directory.CreateDirectory(Path.Combine(source, "InstallTest", "Images"));
-            File.WriteAllText(Path.Combine(source, "InstallTest.txt"), "控件");
-            File.WriteAllText(Path.Combine(source, "InstallTest", "Images", "a.ico"), "ico");
-            string[] links = { Shortcuts.GetPath(ShortcutType.ProgramsText), Shortcuts.GetPath(ShortcutType.ProgramsNetwork), Shortcuts.GetPath(ShortcutType.ProgramsUnInstall) };
-            foreach (string link in links)
-                File.Delete(link);
             string target = null;
             try
             {
+                Directory.CreateDirectory(Path.Combine(source, "InstallTest", "Images"));
+                File.WriteAllText(Path.Combine(source, "InstallTest.txt"), "控件");
+                File.WriteAllText(Path.Combine(source, "InstallTest", "Images", "a.ico"), "ico");
+                string[] links = { Shortcuts.GetPath(ShortcutType.ProgramsText), Shortcuts.GetPath(ShortcutType.ProgramsNetwork), Shortcuts.GetPath(ShortcutType.ProgramsUnInstall) };
+                foreach (string link in links)
+                    File.Delete(link);
                 List<string> texts;
                 using (Default form = NewForm())
                 {
@@ -152,7 +153,7 @@ namespace QuameTia.Tests
             }
             finally
             {
-                Directory.Delete(source, true);
+                if (Directory.Exists(source)) Directory.Delete(source, true);
                 if (target != null && Directory.Exists(target + "InstallTest"))
                 {
                     File.Delete(target + "InstallTest.txt");

@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using System.Windows.Forms;
+using System.IO;
 
 namespace Install
 {
@@ -25,7 +25,7 @@ namespace Install
                         dt.Columns.Add(name, typeof(string));
                     dt.Columns.Add("DesktopShortcutType", typeof(int));
                     ds.Tables.Add(dt);
-                    ds.ReadXml(Application.StartupPath + "\\Install.config", XmlReadMode.IgnoreSchema);
+                    ds.ReadXml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Install.config"), XmlReadMode.IgnoreSchema);
                     _Shortcut = dt.Rows[0];
                 }
                 return _Shortcut;
