@@ -64,7 +64,7 @@ namespace QuameTia.Tests
         }
 
         [Fact]
-        public void StartListsTheDrivesThatAreNoCdDrives()
+        public void StartListsTheDrivesThatAreNotCdDrives()
         {
             Registry.CurrentUser.DeleteSubKeyTree(EarlierVersion, false);
             using (Default form = NewForm())
@@ -115,7 +115,7 @@ namespace QuameTia.Tests
                 File.WriteAllText(Path.Combine(source, "InstallTest", "Images", "a.ico"), "ico");
                 string[] links = { Shortcuts.GetPath(ShortcutType.ProgramsText), Shortcuts.GetPath(ShortcutType.ProgramsNetwork), Shortcuts.GetPath(ShortcutType.ProgramsUnInstall) };
                 foreach (string link in links)
-                    File.Delete(link);
+                    if (File.Exists(link)) File.Delete(link);
                 List<string> texts;
                 using (Default form = NewForm())
                 {
