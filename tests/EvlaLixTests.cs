@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Web;
+using System.Windows.Forms;
+using System.Xml;
+using EvlaLix;
+using Microsoft.VisualStudio.WebHost;
+using Xunit;
+
+namespace QuameTia.Tests
+{
+    public class EvlaLixTests
+    {
+        /// <summary>The browser's part, as stubs/IE/IEBrowser plays it: raises BeforeNavigate2 and reports a cancel.</summary>
+#pragma warning disable CS0067
+        private class Browser : SHDocVw.WebBrowser
+        {
+            public object Document { get; set; }
+            public event SHDocVw.DWebBrowserEvents2_BeforeNavigate2EventHandler BeforeNavigate2;
+            public event SHDocVw.DWebBrowserEvents2_NavigateComplete2EventHandler NavigateComplete2;
+            public event SHDocVw.DWebBrowserEvents2_DocumentCompleteEventHandler DocumentComplete;
+            public event SHDocVw.DWebBrowserEvents2_OnQuitEventHandler OnQuit;
+
+            public bool Navigate(string url)
+            {
+                object u = url, flags = 0, frame = "", post = null, headers = "";
+                bool cancel = false;
+                if (BeforeNavigate2 != null) BeforeNavigate2(this, ref u, ref flags, ref frame, ref post, ref headers, ref cancel);
+                return !cancel;
+            }
+        }
+
+        // 25 rows paged by the maxlines the page's cookie gives; without the cookie an <error/> reply.
+        private const string ReportPage = @"<%@ Page Language=""C#"" ContentType=""text/xml"" %><% if (Request.Cookies[""lines""] == null) { Response.Write(""<error/>请先登录""); return; } %><html>
+<head><style>.grid{border:0.2;border-color:black}</style>
+<pagesetting><landscape>false</landscape><paperkind>A4</paperkind><pageleft>10</pageleft><pageright>10</pageright><pagetop>10</pagetop><pagebottom>10</pagebottom><pageno>{0}/{1}</pageno></pagesetting></head>
+<body><text x=""0"" y=""0"">Report</text><line x=""0"" y=""8"" x2=""90"" y2=""8""/>
+<table x=""0"" y=""10"" class=""grid"" maxlines=""<%= Request.Cookies[""lines""].Value %>""><tbody><% for (int i = 1; i <= 25; i++) { %><tr height=""7""><td width=""30""><%= i %></td><td width=""60"">row</td></tr><% } %></tbody></table></body></html>";
+
+        private static string PdfFolder
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF"); }
+        }
+
+        /// <summary>Serves ReportPage, navigates the helper object to a print link from a page with the given cookie.</summary>
+        private static bool PrintFrom(string cookie, string link, mshtml.IHTMLElement printWeb, List<Form> dialogs)
+        {
+            string site = Path.Combine(Path.GetTempPath(), "evlalix-site-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(site);
+            File.WriteAllText(Path.Combine(site, "report.aspx"), ReportPage, Encoding.UTF8);
+            int port = WebHostTests.FreePort();
+            Server server = new Server(port, "/", site);
+            server.Start();
+            try
+            {
+                mshtml.HTMLDocument page = new mshtml.HTMLDocument();
+                page.cookie = cookie;
+                page.location.host = "localhost";
+                page.frames.Add(new mshtml.HTMLWindow2(new mshtml.HTMLDocument(printWeb)));
+                Browser browser = new Browser { Document = page };
+                new BrowserPlugins().SetSite(browser);
+                return Navigate(browser, link.Replace("BASE", HttpUtility.UrlEncode("http://localhost:" + port + "/")), dialogs);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        /// <summary>Navigates, closing (and listing) every window that opens meanwhile, message boxes included.</summary>
+        private static bool Navigate(Browser browser, string link, List<Form> dialogs)
+        {
+            using (System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 300 })
+            {
+                closer.Tick += delegate
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        dialogs.Add(f);
+                        f.Close();
+                    }
+                };
+                closer.Start();
+                return browser.Navigate(link);
+            }
+        }
+
+        [Fact]
+        public void APrintLinkFetchesTheReportWithThePageCookieAndPrintsItsPagesToThePrinter()
+        {
+            Directory.CreateDirectory(PdfFolder);
+            string[] before = Directory.GetFiles(PdfFolder, "*.pdf");
+            mshtml.IHTMLElement printWeb = new mshtml.IHTMLElement("PrintWeb");
+            List<Form> dialogs = new List<Form>();
+
+            bool navigated = PrintFrom("lines=10; user=test", "cytania://type=1&xmlurl=report.aspx&baseaddress=BASE&printmode=1&geturl=done.htm&lowestversion=5.02", printWeb, dialogs);
+
+            Assert.False(navigated);
+            Assert.Empty(dialogs);
+            Assert.Matches(@"^http://localhost:\d+/done\.htm$", (string)printWeb.getAttribute("src"));
+            string pdf = null;
+            for (DateTime until = DateTime.Now.AddSeconds(60); pdf == null && DateTime.Now < until; Thread.Sleep(500))
+            {
+                pdf = Directory.GetFiles(PdfFolder, "*.pdf").Except(before).FirstOrDefault(f => new FileInfo(f).Length > 0 && File.ReadAllText(f, Encoding.GetEncoding(28591)).Contains("%%EOF"));
+            }
+            Assert.NotNull(pdf);
+            // 25 rows at 10 a page: three pages.
+            Assert.Equal(3, Regex.Matches(File.ReadAllText(pdf, Encoding.GetEncoding(28591)), @"/Type\s*/Page(?!s)").Count);
+        }
+
+        [Fact]
+        public void AnErrorReplyOpensXSLErrorWithItsTextAndPrintsNothing()
+        {
+            mshtml.IHTMLElement printWeb = new mshtml.IHTMLElement("PrintWeb");
+            List<Form> dialogs = new List<Form>();
+
+            PrintFrom("", "cytania://type=1&xmlurl=report.aspx&baseaddress=BASE&printmode=1&geturl=done.htm", printWeb, dialogs);
+
+            Form shown = Assert.Single(dialogs);
+            Assert.IsType<XSLError>(shown);
+            Assert.Contains(shown.Controls.Cast<Control>(), c => c.Text == "请先登录");
+            Assert.Null(printWeb.getAttribute("src"));
+        }
+
+        [Fact]
+        public void ALinkWhoseFirstParameterIsTypeReachesItsJob()
+        {
+            Browser browser = new Browser { Document = new mshtml.HTMLDocument() };
+            BrowserPlugins plugin = new BrowserPlugins();
+            plugin.SetSite(browser);
+            List<Form> dialogs = new List<Form>();
+
+            Assert.False(Navigate(browser, "cytania://type=2&picwidth=200&picheight=100", dialogs));
+
+            Assert.Empty(dialogs);
+            Player player = Assert.Single(Application.OpenForms.OfType<Player>());
+            player.Close();
+            Assert.Equal(200, player.ClientSize.Width);
+            plugin.SetSite(null);
+            Assert.True(browser.Navigate("cytania://type=2"));
+        }
+
+        private static XmlNode Body(string body)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<html><body>" + body + "</body></html>");
+            return doc.SelectSingleNode("/html/body");
+        }
+
+        [Fact]
+        public void APagedTableDrawsMaxlinesRowsAPageAndPrintCountsItsPages()
+        {
+            string rows = string.Concat(Enumerable.Repeat("<tr height=\"5\"><td width=\"20\">x</td></tr>", 7));
+            string xml = "<html><head><pagesetting><landscape>false</landscape></pagesetting></head><body><table maxlines=\"5\"><tbody>" + rows + "</tbody></table></body></html>";
+            Print print = new Print();
+            print.LoadXml = xml;
+            print.LoadDoc();
+            typeof(Print).GetMethod("printDocument1_BeginPrint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(print, new object[] { null, null });
+            Assert.Equal(2, typeof(Print).GetField("pages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(print));
+
+            XmlNode body = ((XmlDocument)typeof(Print).GetField("doc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(print)).SelectSingleNode("/html/body");
+            Element report = new Element(body);
+            using (Bitmap bmp = new Bitmap(100, 100))
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                Assert.True(Parser.CreateElement(body.FirstChild, report).Draw(g));
+                Assert.Equal(5, Table.countForPage);
+                Assert.False(Parser.CreateElement(body.FirstChild, report).Draw(g));
+                Assert.Equal(0, Table.countForPage);
+            }
+        }
+
+        [Fact]
+        public void TextTakesItsClassInAnyCaseAndDropsTheInheritedPadding()
+        {
+            StyleClass sc = new StyleClass();
+            sc.Items.Add("Big", "font-size:20;color:#ff0000");
+            StyleClass.Styles = sc;
+            try
+            {
+                XmlNode body = Body("<text x=\"5\" y=\"3\" class=\"BIG\">t</text>");
+                Element report = new Element(body);
+                report.Style.Add("padding-left:20;padding-top:10;");
+
+                Text text = (Text)Parser.CreateElement(body.FirstChild, report);
+
+                Assert.Equal(new PointF(25, 13), text.PaddingRegion.Location);
+                Assert.Equal(20f, text.Font.Size);
+                Assert.Equal(Color.Red.ToArgb(), text.Style.color.ToArgb());
+            }
+            finally
+            {
+                StyleClass.Styles = null;
+            }
+        }
+
+        private static bool Dark(Bitmap bmp, int x, int y)
+        {
+            for (int i = -1; i <= 1; i++)
+                for (int j = -1; j <= 1; j++)
+                    if (bmp.GetPixel(x + i, y + j).GetBrightness() < 0.5) return true;
+            return false;
+        }
+
+        [Fact]
+        public void BorderWidthGivesTheTableItsFrameAndRowLinesButNoColumnLines()
+        {
+            XmlNode body = Body("<table style=\"border-width:1\"><tbody><tr height=\"20\"><td width=\"40\"/><td width=\"40\"/></tr><tr height=\"20\"><td width=\"40\"/><td width=\"40\"/></tr></tbody></table>");
+            Element report = new Element(body);
+            report.Style.Add("padding-left:10;padding-top:10;");
+            using (Bitmap bmp = new Bitmap(120, 80))
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                g.Clear(Color.White);
+                Parser.CreateElement(body.FirstChild, report).Draw(g);
+
+                Assert.True(Dark(bmp, 30, 10), "top");
+                Assert.True(Dark(bmp, 10, 40), "left");
+                Assert.True(Dark(bmp, 90, 40), "right");
+                Assert.True(Dark(bmp, 30, 50), "bottom");
+                Assert.True(Dark(bmp, 30, 30), "between the rows");
+                Assert.False(Dark(bmp, 50, 20), "between the cells");
+            }
+        }
+    }
+}
