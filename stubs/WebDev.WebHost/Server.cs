@@ -123,7 +123,7 @@ namespace Microsoft.VisualStudio.WebHost
             }
             try
             {
-                HttpRuntime.ProcessRequest(new Request(context, virtualPath, inside));
+                HttpRuntime.ProcessRequest(new Request(context, inside));
             }
             catch (Exception)
             {
@@ -142,16 +142,22 @@ namespace Microsoft.VisualStudio.WebHost
         private readonly string filePath;
         private readonly string pathInfo = "";
 
-        public Request(HttpListenerContext context, string virtualPath, string page)
+        public Request(HttpListenerContext context, string page)
             : base(page, context.Request.Url.Query.TrimStart('?'), TextWriter.Null)
         {
             this.context = context;
-            // "/a/b.asmx/Method": the file path ends at the first segment with an extension, the rest is path info.
+            // "/a/b.asmx/Method": the file path ends at the first existing file, the rest is path info.
             string path = context.Request.Url.AbsolutePath;
-            int dot = path.IndexOf('.');
-            int slash = dot < 0 ? -1 : path.IndexOf('/', dot);
-            filePath = slash < 0 ? path : path.Substring(0, slash);
-            pathInfo = slash < 0 ? "" : path.Substring(slash);
+            filePath = path;
+            for (int slash = path.IndexOf('/', 1); slash > 0; slash = path.IndexOf('/', slash + 1))
+            {
+                if (File.Exists(MapPath(path.Substring(0, slash))))
+                {
+                    filePath = path.Substring(0, slash);
+                    pathInfo = path.Substring(slash);
+                    break;
+                }
+            }
             MemoryStream input = new MemoryStream();
             context.Request.InputStream.CopyTo(input);
             body = input.ToArray();
