@@ -75,16 +75,20 @@ namespace EvlaLix
                     foreach (char c in text)
                     {
                         if (c == '\r') continue;
-                        if (c != '\n' && (piece == "" || x + Measure(g, piece + c, font) <= right))
+                        if (c != '\n' && ((piece == "" && x <= region.X) || x + Measure(g, piece + c, font) <= right))
                         {
                             piece += c;
                             continue;
                         }
-                        g.DrawString(piece, font, brush, x, y, Flow);
+                        // A line ends after its last space when it has one, else before this character.
+                        int cut = c == '\n' ? piece.Length : piece.LastIndexOf(' ') + 1;
+                        if (cut == 0) cut = piece.Length;
+                        g.DrawString(piece.Substring(0, cut), font, brush, x, y, Flow);
                         y += lineHeight;
                         x = region.X;
                         lineHeight = font.GetHeight(g);
-                        piece = c == '\n' ? "" : c.ToString();
+                        piece = piece.Substring(cut);
+                        if (c != '\n' && (c != ' ' || piece != "")) piece += c;
                     }
                     g.DrawString(piece, font, brush, x, y, Flow);
                     x += Measure(g, piece, font);
