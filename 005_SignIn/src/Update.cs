@@ -92,6 +92,7 @@ namespace SignIn
                 Stream stream = new MemoryStream(Encoding.UTF8.GetBytes(Xml));
                 DataTable dt = new DataTable();
                 dt.ReadXml(stream);
+                Invoke((MethodInvoker)delegate {
                 foreach (DataRow dr in dt.Rows)
                 {
                     if (!IsInsideFolder(dirPath + "update\\", (String)dr[0]) || !IsInsideFolder(dirPath, Filter((String)dr[0])))
@@ -122,6 +123,7 @@ namespace SignIn
                 {
                     lbxFileList.Items.Add("您的版本已最新！");
                 }
+                });
             }
             catch (Exception ex)
             {
@@ -260,7 +262,7 @@ namespace SignIn
         /// <returns></returns>
         private static bool IsInsideFolder(string baseDir, string relativePath)
         {
-            string root = Path.GetFullPath(baseDir).TrimEnd('\\') + "\\";
+            string root = Path.GetFullPath(baseDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             string full = Path.GetFullPath(Path.Combine(root, relativePath));
             return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
