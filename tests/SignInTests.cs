@@ -139,8 +139,12 @@ namespace QuameTia.Tests
             string site = Path.Combine(Path.GetTempPath(), "signin-site-" + Guid.NewGuid().ToString("N"));
             string sign = Path.Combine(site, "SignIn2.0");
             Directory.CreateDirectory(Path.Combine(sign, "files"));
-            string stub = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "UpdateServer", "SignIn2.0", "list.aspx");
-            File.Copy(stub, Path.Combine(sign, "list.aspx"));
+            string root = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "stubs", "UpdateServer")))
+            {
+                root = Path.GetDirectoryName(root.TrimEnd('/'));
+            }
+            File.Copy(Path.Combine(root, "stubs", "UpdateServer", "SignIn2.0", "list.aspx"), Path.Combine(sign, "list.aspx"));
             for (int i = 0; i < pathAndText.Length; i += 2)
             {
                 string file = Path.Combine(sign, "files", pathAndText[i]);
