@@ -204,6 +204,10 @@ namespace QuameTia.Tests
                 server.Stop();
                 Directory.Delete(local, true);
                 Directory.Delete(Path.Combine(Application.StartupPath, "update", dir), true);
+                if (Directory.GetFileSystemEntries(Path.Combine(Application.StartupPath, "update")).Length == 0)
+                {
+                    Directory.Delete(Path.Combine(Application.StartupPath, "update"));
+                }
             }
         }
 

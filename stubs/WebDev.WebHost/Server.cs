@@ -113,7 +113,7 @@ namespace Microsoft.VisualStudio.WebHost
 
         private void Serve(HttpListenerContext context)
         {
-            string path = context.Request.Url.AbsolutePath;
+            string path = context.Request.Url.LocalPath;
             string inside = virtualPath == "/" ? path : path.StartsWith(virtualPath + "/", StringComparison.OrdinalIgnoreCase) ? path.Substring(virtualPath.Length) : null;
             if (inside == null)
             {
@@ -147,7 +147,7 @@ namespace Microsoft.VisualStudio.WebHost
         {
             this.context = context;
             // "/a/b.asmx/Method": the file path ends at the first existing file, the rest is path info.
-            string path = context.Request.Url.AbsolutePath;
+            string path = context.Request.Url.LocalPath;
             filePath = path;
             for (int slash = path.IndexOf('/', 1); slash > 0; slash = path.IndexOf('/', slash + 1))
             {
@@ -163,7 +163,7 @@ namespace Microsoft.VisualStudio.WebHost
             body = input.ToArray();
         }
 
-        public override string GetUriPath() { return context.Request.Url.AbsolutePath; }
+        public override string GetUriPath() { return context.Request.Url.LocalPath; }
         public override string GetFilePath() { return filePath; }
         public override string GetPathInfo() { return pathInfo; }
         public override string GetFilePathTranslated() { return MapPath(filePath); }
