@@ -33,10 +33,7 @@ namespace QuameTia.Tests
 
         public CyvaTorTests()
         {
-            foreach (string dir in new[] { "bin", "Update", "Scripts" })
-            {
-                if (Directory.Exists(Path.Combine(App, dir))) Directory.Delete(Path.Combine(App, dir), true);
-            }
+            Clean();
             Directory.CreateDirectory(Path.Combine(App, "bin"));
             MakeDll(Path.Combine(App, "bin", "QuadaNex.dll"), "3.1.0.5");
             File.WriteAllText(Path.Combine(App, "web.config"), "<configuration><appSettings><add key=\"SoftName\" value=\"QuadaNex\" />"
@@ -52,6 +49,18 @@ namespace QuameTia.Tests
             foreach (Form form in forms) form.Dispose();
             Site(false);
             Registry.CurrentUser.DeleteSubKeyTree(UserKey, false);
+            Clean();
+        }
+
+        /// <summary>The application folder is the test host's own: leave nothing of it behind.</summary>
+        private static void Clean()
+        {
+            foreach (string dir in new[] { "bin", "Update", "Scripts" })
+            {
+                if (Directory.Exists(Path.Combine(App, dir))) Directory.Delete(Path.Combine(App, dir), true);
+            }
+            File.Delete(Path.Combine(App, "web.config"));
+            File.Delete(Path.Combine(App, "services.ini"));
         }
 
         private static void MakeDll(string path, string version)
