@@ -110,6 +110,9 @@ namespace QuameTia.Tests
         private static List<string> CloseBoxes(Func<bool> done)
         {
             List<Form> seen = new List<Form>();
+            // A box some earlier window left open is not one of this action's.
+            Form[] before = new Form[Application.OpenForms.Count];
+            ((System.Collections.ICollection)Application.OpenForms).CopyTo(before, 0);
             Stopwatch watch = Stopwatch.StartNew();
             while (!done() && watch.Elapsed < TimeSpan.FromSeconds(60))
             {
@@ -117,7 +120,7 @@ namespace QuameTia.Tests
                 ((System.Collections.ICollection)Application.OpenForms).CopyTo(open, 0);
                 foreach (Form box in open)
                 {
-                    if (box != null && box.GetType().Name == "MessageBoxForm" && box.IsHandleCreated && !seen.Contains(box))
+                    if (box != null && box.GetType().Name == "MessageBoxForm" && box.IsHandleCreated && !seen.Contains(box) && Array.IndexOf(before, box) < 0)
                     {
                         seen.Add(box);
                         box.BeginInvoke(new MethodInvoker(box.Close));

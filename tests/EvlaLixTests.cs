@@ -77,11 +77,13 @@ namespace QuameTia.Tests
         /// <summary>Navigates, closing (and listing) every window that opens meanwhile, message boxes included.</summary>
         private static bool Navigate(Browser browser, string link, List<Form> dialogs)
         {
+            // A window some earlier test left open is not one of this link's.
+            List<Form> before = Application.OpenForms.Cast<Form>().ToList();
             using (System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 300 })
             {
                 closer.Tick += delegate
                 {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Except(before).ToList())
                     {
                         dialogs.Add(f);
                         f.Close();

@@ -41,7 +41,8 @@ namespace QuameTia.Tests
         private static List<string> Answering(Action action, params DialogResult[] answers)
         {
             List<string> texts = new List<string>();
-            HashSet<Form> seen = new HashSet<Form>();
+            // A box some earlier window left open is not one of this action's.
+            HashSet<Form> seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += delegate
             {

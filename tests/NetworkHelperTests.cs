@@ -117,19 +117,22 @@ namespace QuameTia.Tests
         private static Func<string> OnNextMessageBox(Action<Form> modal = null)
         {
             string text = null;
+            // A box some earlier window left open is not one of this action's.
+            List<Form> before = Application.OpenForms.Cast<Form>().ToList();
             Timer timer = new Timer { Interval = 200 };
             timer.Tick += delegate
             {
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                foreach (Form form in Application.OpenForms.Cast<Form>().Except(before).ToList())
                 {
-                    if (form.GetType().Name == "MessageBoxForm")
+                    // Only a box that is up: one closed before its modal loop runs would stay open.
+                    if (form.GetType().Name == "MessageBoxForm" && form.Visible)
                     {
                         timer.Stop();
                         text = (string)form.GetType().GetField("msgbox_text", Private).GetValue(form);
-                        form.Close();
+                        form.BeginInvoke(new Action(form.Close));
                         return;
                     }
-                    if (modal != null && form.Modal && form.GetType().Namespace == "NetworkHelper")
+                    if (modal != null && form.Modal && form.Visible && form.GetType().Namespace == "NetworkHelper")
                     {
                         Action<Form> run = modal;
                         modal = null;
