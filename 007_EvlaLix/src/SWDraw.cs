@@ -14,6 +14,11 @@ namespace SWDraw
     /// <summary>One pen per side of a cell, each a copy of the given pen.</summary>
     public class Pens
     {
+        private Pen topPen;
+        private Pen rightPen;
+        private Pen bottomPen;
+        private Pen leftPen;
+
         public Pens(Pen pen)
         {
             TopPen = (Pen)pen.Clone();
@@ -21,11 +26,26 @@ namespace SWDraw
             BottomPen = (Pen)pen.Clone();
             LeftPen = (Pen)pen.Clone();
         }
-
-        public Pen TopPen { get; set; }
-        public Pen RightPen { get; set; }
-        public Pen BottomPen { get; set; }
-        public Pen LeftPen { get; set; }
+        public Pen TopPen
+        {
+            get { return topPen; }
+            set { topPen = value; }
+        }
+        public Pen RightPen
+        {
+            get { return rightPen; }
+            set { rightPen = value; }
+        }
+        public Pen BottomPen
+        {
+            get { return bottomPen; }
+            set { bottomPen = value; }
+        }
+        public Pen LeftPen
+        {
+            get { return leftPen; }
+            set { leftPen = value; }
+        }
     }
 
     public class Table
