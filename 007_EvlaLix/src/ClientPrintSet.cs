@@ -27,10 +27,10 @@ namespace EvlaLix
             dt.ReadXml(file);
             foreach (DataRow row in dt.Rows)
             {
-                if (!(row["DocType"] is int) || (int)row["DocType"] != docType)
+                if (row["DocType"] == DBNull.Value || (int)row["DocType"] != docType)
                     continue;
-                printerName = row["PrinterName"] as string ?? "";
-                printModeID = row["PrintModeID"] is int ? (int)row["PrintModeID"] : 0;
+                printerName = row["PrinterName"] == DBNull.Value ? "" : (string)row["PrinterName"];
+                printModeID = row["PrintModeID"] == DBNull.Value ? 0 : (int)row["PrintModeID"];
             }
         }
 

@@ -77,7 +77,7 @@ namespace EvlaLix
         /// <summary>CSS order: one value for all sides, two for top/bottom and right/left, and so on.</summary>
         private void Sides(string value, StyleType top, StyleType right, StyleType bottom, StyleType left)
         {
-            string[] v = (value ?? "").Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] v = (value != null ? value : "").Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (v.Length == 0) v = new string[] { null };
             SetValue(top, v[0]);
             SetValue(right, v.Length > 1 ? v[1] : v[0]);
@@ -112,9 +112,16 @@ namespace EvlaLix
             try { return ColorTranslator.FromHtml(v); } catch (Exception) { return missing; }
         }
 
+        /// <summary>The value in lower case, or "" when there is none.</summary>
+        private string Lower(StyleType type)
+        {
+            string v = GetValue(type);
+            return v != null ? v.ToLower() : "";
+        }
+
         private DashStyle DashOf(StyleType type)
         {
-            switch ((GetValue(type) ?? "").ToLower())
+            switch (Lower(type))
             {
                 case "dashed": case "dash": return DashStyle.Dash;
                 case "dotted": case "dot": return DashStyle.Dot;
@@ -126,7 +133,7 @@ namespace EvlaLix
 
         private StringAlignment AlignOf(StyleType type)
         {
-            switch ((GetValue(type) ?? "").ToLower())
+            switch (Lower(type))
             {
                 case "center": case "middle": return StringAlignment.Center;
                 case "right": case "bottom": return StringAlignment.Far;
@@ -174,12 +181,12 @@ namespace EvlaLix
             get
             {
                 FontStyle fs = FontStyle.Regular;
-                string w = (GetValue(StyleType.font_weight) ?? "").ToLower();
+                string w = Lower(StyleType.font_weight);
                 int n;
                 if (w == "bold" || w == "bolder" || (int.TryParse(w, out n) && n >= 600)) fs |= FontStyle.Bold;
-                string s = (GetValue(StyleType.font_style) ?? "").ToLower();
+                string s = Lower(StyleType.font_style);
                 if (s == "italic" || s == "oblique") fs |= FontStyle.Italic;
-                string d = (GetValue(StyleType.text_decoration) ?? "").ToLower();
+                string d = Lower(StyleType.text_decoration);
                 if (d.Contains("underline")) fs |= FontStyle.Underline;
                 if (d.Contains("line-through")) fs |= FontStyle.Strikeout;
                 return fs;
