@@ -32,7 +32,12 @@ namespace UpdateQuadaNex
                         continue;
                     }
                     Adapter adapter = new Adapter();
-                    adapter.MacAddress = string.Join(":", System.Array.ConvertAll(mac, b => b.ToString("X2")));
+                    string[] hex = new string[mac.Length];
+                    for (int i = 0; i < mac.Length; i++)
+                    {
+                        hex[i] = mac[i].ToString("X2");
+                    }
+                    adapter.MacAddress = string.Join(":", hex);
                     adapter.Name = ni.Description;
                     adapter.Physical = ni.NetworkInterfaceType == NetworkInterfaceType.Ethernet || ni.NetworkInterfaceType == NetworkInterfaceType.GigabitEthernet || ni.NetworkInterfaceType == NetworkInterfaceType.Wireless80211;
                     adapter.PNPDeviceID = ni.Id;
