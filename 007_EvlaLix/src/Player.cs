@@ -10,8 +10,9 @@ namespace EvlaLix
     /// </summary>
     public class Player : Form
     {
-        private PictureBox picture = new PictureBox();
-        private Timer timer = new Timer();
+        private PictureBox picture;
+        private Button btnOpen;
+        private Timer timer;
         private string[] files = new string[0];
         private int index = 0;
 
@@ -22,22 +23,40 @@ namespace EvlaLix
 
         public Player(SHDocVw.WebBrowser webBrowser, int picwidth, int picheight)
         {
+            InitializeComponent();
             mshtml.HTMLDocument doc = webBrowser == null ? null : webBrowser.Document as mshtml.HTMLDocument;
-            Text = "播放" + (doc == null ? "" : " - " + doc.location.host);
-            picture.Size = new Size(picwidth, picheight);
-            picture.SizeMode = PictureBoxSizeMode.Zoom;
-            picture.BackColor = Color.Black;
-            Button open = new Button();
-            open.Text = "打开";
-            open.Dock = DockStyle.Bottom;
-            open.Click += new EventHandler(open_Click);
-            Controls.Add(picture);
-            Controls.Add(open);
-            ClientSize = new Size(picwidth, picheight + open.Height);
-            FormBorderStyle = FormBorderStyle.FixedSingle;
-            timer.Interval = 2000;
-            timer.Tick += new EventHandler(timer_Tick);
-            FormClosed += delegate { timer.Stop(); };
+            this.Text = "播放" + (doc == null ? "" : " - " + doc.location.host);
+            this.picture.Size = new Size(picwidth, picheight);
+            this.ClientSize = new Size(picwidth, picheight + this.btnOpen.Height);
+        }
+
+        private void InitializeComponent()
+        {
+            this.picture = new PictureBox();
+            this.btnOpen = new Button();
+            this.timer = new Timer();
+            this.SuspendLayout();
+            this.picture.SizeMode = PictureBoxSizeMode.Zoom;
+            this.picture.BackColor = Color.Black;
+            this.picture.Name = "picture";
+            this.btnOpen.Text = "打开";
+            this.btnOpen.Dock = DockStyle.Bottom;
+            this.btnOpen.Name = "btnOpen";
+            this.btnOpen.Click += new EventHandler(this.open_Click);
+            this.timer.Interval = 2000;
+            this.timer.Tick += new EventHandler(this.timer_Tick);
+            this.Controls.Add(this.picture);
+            this.Controls.Add(this.btnOpen);
+            this.FormBorderStyle = FormBorderStyle.FixedSingle;
+            this.Name = "Player";
+            this.FormClosed += new FormClosedEventHandler(this.Player_FormClosed);
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+
+        private void Player_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            timer.Stop();
         }
 
         private void open_Click(object sender, EventArgs e)
