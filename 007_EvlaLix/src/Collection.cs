@@ -14,50 +14,92 @@ namespace EvlaLix
     public class Collection : Form
     {
         private DataTable config = BrowserPlugins.GetConfig();
-        private TextBox userName = new TextBox();
-        private TextBox password = new TextBox();
-        private TextBox areaCode = new TextBox();
-        private NumericUpDown mode = new NumericUpDown();
+        private TableLayoutPanel panel;
+        private Label lblUserName;
+        private TextBox userName;
+        private Label lblPassword;
+        private TextBox password;
+        private Label lblAreaCode;
+        private TextBox areaCode;
+        private Label lblMode;
+        private NumericUpDown mode;
+        private Button btnSave;
 
         public Collection(SHDocVw.WebBrowser webBrowser)
         {
+            InitializeComponent();
             mshtml.HTMLDocument doc = webBrowser == null ? null : webBrowser.Document as mshtml.HTMLDocument;
-            Text = "采集" + (doc == null ? "" : " - " + doc.location.host);
-            password.PasswordChar = '*';
+            this.Text = "采集" + (doc == null ? "" : " - " + doc.location.host);
             DataRow row = config.Rows.Count > 0 ? config.Rows[0] : null;
             if (row != null)
             {
-                userName.Text = row["UserName"] as string;
-                password.Text = row["Password"] as string;
-                areaCode.Text = row["AreaCode"] as string;
-                mode.Value = row["Mode"] is int ? (int)row["Mode"] : 0;
+                this.userName.Text = row["UserName"] as string;
+                this.password.Text = row["Password"] as string;
+                this.areaCode.Text = row["AreaCode"] as string;
+                this.mode.Value = row["Mode"] == DBNull.Value ? 0 : (int)row["Mode"];
             }
-            TableLayoutPanel panel = new TableLayoutPanel();
-            panel.ColumnCount = 2;
-            panel.Dock = DockStyle.Fill;
-            AddRow(panel, "用户名", userName);
-            AddRow(panel, "密码", password);
-            AddRow(panel, "地区代码", areaCode);
-            AddRow(panel, "模式", mode);
-            Button save = new Button();
-            save.Text = "保存";
-            save.Dock = DockStyle.Bottom;
-            save.Click += new EventHandler(save_Click);
-            Controls.Add(panel);
-            Controls.Add(save);
-            AcceptButton = save;
-            ClientSize = new Size(300, 160);
-            StartPosition = FormStartPosition.CenterScreen;
         }
 
-        private static void AddRow(TableLayoutPanel panel, string label, Control box)
+        private void InitializeComponent()
         {
-            Label l = new Label();
-            l.Text = label;
-            l.AutoSize = true;
-            box.Dock = DockStyle.Fill;
-            panel.Controls.Add(l);
-            panel.Controls.Add(box);
+            this.panel = new TableLayoutPanel();
+            this.lblUserName = new Label();
+            this.userName = new TextBox();
+            this.lblPassword = new Label();
+            this.password = new TextBox();
+            this.lblAreaCode = new Label();
+            this.areaCode = new TextBox();
+            this.lblMode = new Label();
+            this.mode = new NumericUpDown();
+            this.btnSave = new Button();
+            this.panel.SuspendLayout();
+            this.SuspendLayout();
+            this.panel.ColumnCount = 2;
+            this.panel.Dock = DockStyle.Fill;
+            this.panel.Name = "panel";
+            this.panel.Controls.Add(this.lblUserName);
+            this.panel.Controls.Add(this.userName);
+            this.panel.Controls.Add(this.lblPassword);
+            this.panel.Controls.Add(this.password);
+            this.panel.Controls.Add(this.lblAreaCode);
+            this.panel.Controls.Add(this.areaCode);
+            this.panel.Controls.Add(this.lblMode);
+            this.panel.Controls.Add(this.mode);
+            this.lblUserName.Text = "用户名";
+            this.lblUserName.AutoSize = true;
+            this.lblUserName.Name = "lblUserName";
+            this.userName.Dock = DockStyle.Fill;
+            this.userName.Name = "userName";
+            this.lblPassword.Text = "密码";
+            this.lblPassword.AutoSize = true;
+            this.lblPassword.Name = "lblPassword";
+            this.password.PasswordChar = '*';
+            this.password.Dock = DockStyle.Fill;
+            this.password.Name = "password";
+            this.lblAreaCode.Text = "地区代码";
+            this.lblAreaCode.AutoSize = true;
+            this.lblAreaCode.Name = "lblAreaCode";
+            this.areaCode.Dock = DockStyle.Fill;
+            this.areaCode.Name = "areaCode";
+            this.lblMode.Text = "模式";
+            this.lblMode.AutoSize = true;
+            this.lblMode.Name = "lblMode";
+            this.mode.Dock = DockStyle.Fill;
+            this.mode.Name = "mode";
+            this.btnSave.Text = "保存";
+            this.btnSave.Dock = DockStyle.Bottom;
+            this.btnSave.Name = "btnSave";
+            this.btnSave.Click += new EventHandler(this.save_Click);
+            this.Controls.Add(this.panel);
+            this.Controls.Add(this.btnSave);
+            this.AcceptButton = this.btnSave;
+            this.ClientSize = new Size(300, 160);
+            this.StartPosition = FormStartPosition.CenterScreen;
+            this.Name = "Collection";
+            this.panel.ResumeLayout(false);
+            this.panel.PerformLayout();
+            this.ResumeLayout(false);
+            this.PerformLayout();
         }
 
         private void save_Click(object sender, EventArgs e)
