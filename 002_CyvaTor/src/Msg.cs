@@ -7,16 +7,31 @@ using System.Windows.Forms;
 public class Msg : Form
 {
     public bool IsClose = false;
+    private Label labMsg;
 
     public Msg()
     {
+        InitializeComponent();
+    }
+
+    private void InitializeComponent()
+    {
+        this.labMsg = new Label();
+        this.SuspendLayout();
+        this.labMsg.Text = "正在检测，请稍候……";
+        this.labMsg.Dock = DockStyle.Fill;
+        this.labMsg.TextAlign = ContentAlignment.MiddleCenter;
+        this.labMsg.Name = "labMsg";
         this.Text = "请稍候";
         this.FormBorderStyle = FormBorderStyle.FixedDialog;
         this.ControlBox = false;
         this.ShowInTaskbar = false;
         this.StartPosition = FormStartPosition.CenterScreen;
         this.ClientSize = new Size(260, 70);
-        this.Controls.Add(new Label { Text = "正在检测，请稍候……", Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
+        this.Controls.Add(this.labMsg);
+        this.Name = "Msg";
+        this.ResumeLayout(false);
+        this.PerformLayout();
     }
 
     protected override void OnFormClosing(FormClosingEventArgs e)
