@@ -171,6 +171,12 @@ namespace QuameTia.Tests
             minutes.Text = "１２００１分钟";
             Assert.Equal("12000", minutes.Text);
             using (RegistryKey user = Registry.CurrentUser.OpenSubKey(UserKey)) Assert.Equal(12000, user.GetValue("UpdateMinute"));
+
+            // An emptied box holds no number: back to 1.
+            minutes.Text = "";
+            Assert.Equal("1", minutes.Text);
+            Assert.Equal(60000, form.timer1.Interval);
+            using (RegistryKey user = Registry.CurrentUser.OpenSubKey(UserKey)) Assert.Equal(1, user.GetValue("UpdateMinute"));
         }
 
         [Fact]

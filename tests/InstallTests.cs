@@ -118,11 +118,15 @@ namespace QuameTia.Tests
                 foreach (string link in links)
                     if (File.Exists(link)) File.Delete(link);
                 List<string> texts;
+                using (OpenWindows boxes = new OpenWindows())
                 using (Default form = NewForm())
                 {
                     form.Show();
                     Application.DoEvents();
-                    texts = Answering(() => Call(form, "Start"));
+                    // 一键安装: the install runs on its own thread; the window closes after 安装成功。
+                    Helpers.Call(form, "btnSetup_Click", null, EventArgs.Empty);
+                    Assert.True(Helpers.WaitFor(() => form.IsDisposed, 60));
+                    texts = boxes.Texts;
                 }
                 target = Run.TargetPath;
 

@@ -598,7 +598,7 @@ namespace UpdateQuadaNex
 
         private void tbxMin_TextChanged(object sender, EventArgs e)
         {
-            if (this.GetInt(this.tbxMin.Text) == 0)
+            if (this.GetInt(this.tbxMin.Text) <= 0)
             {
                 // Setting Text here raises this handler again with the corrected value, so the
                 // clamp settles to 1..12000.

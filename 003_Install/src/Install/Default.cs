@@ -14,9 +14,9 @@ namespace Install
     {
         public Default()
         {
-            // Start runs on a worker thread and sets progressBar1 and hides and closes the form
-            // directly. Turning off the cross-thread check lets those calls run without an
-            // InvalidOperationException.
+            // Start runs on a worker thread and sets progressBar1 directly. Turning off the
+            // cross-thread check lets those calls run without an InvalidOperationException; hiding
+            // and closing the form go back to the window's thread (Finish).
             Control.CheckForIllegalCrossThreadCalls = false;
             InitializeComponent();
         }
@@ -86,6 +86,11 @@ namespace Install
 
             InstallerTools.WriteRegistryKey();
 
+            this.Invoke(new MethodInvoker(this.Finish));
+        }
+
+        void Finish()
+        {
             this.Hide();
             MessageBox.Show("安装成功。");
             this.Close();
