@@ -6,35 +6,26 @@ using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.WebHost;
 using Microsoft.Win32;
 using NetHelper::NetworkHelper;
+using Update = NetHelper::SignIn.Update;
 using Xunit;
 
 namespace QuameTia.Tests
 {
     public class NetworkHelperTests
     {
-        private static readonly BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
         /// <summary>The update server on port 3366 (URLs of the code): a copy of the stand-in's NetHelper pages with a newest version of the test's own.</summary>
         private static Server ServeStandIn(string newest)
         {
-            string stubs = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(stubs, "stubs", "UpdateServer")))
-            {
-                stubs = Path.GetDirectoryName(stubs);
-            }
-            stubs = Path.Combine(stubs, "stubs", "UpdateServer");
             string site = Path.Combine(Path.GetTempPath(), "nethelper-site-" + Guid.NewGuid().ToString("N"));
             foreach (string page in new[] { "NetHelper1.0/Verify.aspx", "webapi/myip.aspx" })
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(site, page)));
-                File.Copy(Path.Combine(stubs, page), Path.Combine(site, page));
+                File.Copy(Helpers.Stubs("UpdateServer", page), Path.Combine(site, page));
             }
             File.WriteAllText(Path.Combine(site, "NetHelper1.0", "newest.txt"), newest);
             Server server = new Server(3366, "/", site);
@@ -57,55 +48,41 @@ namespace QuameTia.Tests
             return name;
         }
 
-        /// <summary>The browser pane's page: Mono's WebBrowser has no engine, so the test gives the scan a document that keeps what it writes.</summary>
-        private class Page : RealProxy
+        /// <summary>NetHelper's window, its diagnosis pane on the browser-engine stand-in (stubs/mono-webkit).</summary>
+        private static Default Open()
         {
-            public List<string> Html = new List<string>();
-            private object body;
-
-            public Page(Type type) : base(type) { }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                IMethodCallMessage call = (IMethodCallMessage)msg;
-                MethodInfo method = (MethodInfo)call.MethodBase;
-                object result = null;
-                if (method.Name == "get_Body")
-                {
-                    result = body ?? (body = new Page(method.ReturnType) { Html = Html }.GetTransparentProxy());
-                }
-                else if (method.Name == "set_InnerHTML")
-                {
-                    Html.Add((string)call.Args[0]);
-                }
-                else if (method.ReturnType.IsValueType && method.ReturnType != typeof(void))
-                {
-                    result = Activator.CreateInstance(method.ReturnType);
-                }
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
-
-            public HtmlDocument Document()
-            {
-                return (HtmlDocument)Activator.CreateInstance(typeof(HtmlDocument), Private, null, new[] { null, null, GetTransparentProxy() }, null);
-            }
+            Environment.SetEnvironmentVariable("MONO_BROWSER_ENGINE", "webkit");
+            Default form = new Default();
+            form.Show();
+            return form;
         }
 
-        private static string Scan(int port)
+        /// <summary>The page the scan leaves once its thread is done.</summary>
+        private static string Page(Default form)
         {
-            string name = Install(port);
-            Page page = new Page(typeof(HtmlDocument).GetField("document", Private).FieldType);
+            Helpers.Get<Thread>(form, "t").Join();
+            return Helpers.Get<WebBrowser>(form, "webBrowser1").Document.Body.InnerHtml;
+        }
+
+        /// <summary>Starts NetHelper with the site installed on the port; the start's scan and 重新扫描's give their pages.</summary>
+        private static string[] Scan(int port)
+        {
             Server server = ServeStandIn("1.000");
+            string name = Install(port);
             try
             {
-                new Default.TestPortClass { webBrowser = page.Document() }.Down();
+                using (Default form = Open())
+                {
+                    string start = Page(form);
+                    ((Button)form.Controls["btnMyIP"]).PerformClick();
+                    return new[] { start, Page(form) };
+                }
             }
             finally
             {
                 server.Stop();
                 Registry.CurrentUser.DeleteSubKeyTree(@"Software\" + name);
             }
-            return page.Html.Last();
         }
 
         private static List<string> LanAddresses()
@@ -113,49 +90,25 @@ namespace QuameTia.Tests
             return Networks.GetNetworks().Where(n => !n.DHCPEnabled).SelectMany(n => n.Ip).ToList();
         }
 
-        /// <summary>Closes the next message box shown on this thread and returns its text; first hands a modal window of NetHelper to <paramref name="modal"/> (outside the tick: Mono fires no tick while one runs).</summary>
-        private static Func<string> OnNextMessageBox(Action<Form> modal = null)
-        {
-            string text = null;
-            // A box some earlier window left open is not one of this action's.
-            List<Form> before = Application.OpenForms.Cast<Form>().ToList();
-            Timer timer = new Timer { Interval = 200 };
-            timer.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Except(before).ToList())
-                {
-                    // Only a box that is up: one closed before its modal loop runs would stay open.
-                    if (form.GetType().Name == "MessageBoxForm" && form.Visible)
-                    {
-                        timer.Stop();
-                        text = (string)form.GetType().GetField("msgbox_text", Private).GetValue(form);
-                        form.BeginInvoke(new Action(form.Close));
-                        return;
-                    }
-                    if (modal != null && form.Modal && form.Visible && form.GetType().Namespace == "NetworkHelper")
-                    {
-                        Action<Form> run = modal;
-                        modal = null;
-                        form.BeginInvoke(new Action(() => run(form)));
-                    }
-                }
-            };
-            timer.Start();
-            return () => text;
-        }
-
         [Fact]
-        public void StartAsksTheUpdateServerWhetherThisVersionMustBeUpdated()
+        public void WithAnUpdateDueTheStartShowsTheForcedUpdateWindow()
         {
             Server server = ServeStandIn("99.000");
-            int older = VerifySoft.Verify();
-            server.Stop();
-            server = ServeStandIn("1.000");
-            int current = VerifySoft.Verify();
-            server.Stop();
-
-            Assert.Equal(1, older);
-            Assert.Equal(0, current);
+            Form shown = null;
+            try
+            {
+                using (new OpenWindows(form => { if (form is Update) { shown = form; form.Close(); } }))
+                using (Default main = Open())
+                {
+                    Assert.True(main.IsDisposed);
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+            Assert.IsType<Update>(shown);
+            Assert.True(((Update)shown).Exit);
         }
 
         [Fact]
@@ -164,9 +117,11 @@ namespace QuameTia.Tests
             TcpListener site = new TcpListener(IPAddress.Any, 0);
             site.Start();
             int port = ((IPEndPoint)site.LocalEndpoint).Port;
-            string html = Scan(port);
+            string[] pages = Scan(port);
             site.Stop();
 
+            Assert.Equal(pages[0], pages[1]);
+            string html = pages[0];
             Assert.Contains("<b>您的当前互联网IP为：127.0.0.1</b>", html);
             Assert.Contains("本机访问地址：<a href=\"http://127.0.0.1:" + port + "\" target=\"_blank\">http://127.0.0.1:" + port + "</a> <span style='color:green'>正常</span>", html);
             Assert.NotEmpty(LanAddresses());
@@ -184,7 +139,7 @@ namespace QuameTia.Tests
             TcpListener site = new TcpListener(IPAddress.Loopback, 0);
             site.Start();
             int port = ((IPEndPoint)site.LocalEndpoint).Port;
-            string html = Scan(port);
+            string html = Scan(port)[0];
             site.Stop();
 
             string ip = Networks.GetNetworks().SelectMany(n => n.Ip).Last();
@@ -200,9 +155,12 @@ namespace QuameTia.Tests
             ListBox list = (ListBox)tool.Controls["lbxNetwork"];
             List<string> names = list.Items.Cast<string>().ToList();
             list.SelectedIndex = -1;
-            Func<string> message = OnNextMessageBox();
-            ((Button)tool.Controls["btnSet"]).PerformClick();
-            tool.Close();
+            using (OpenWindows boxes = new OpenWindows())
+            {
+                ((Button)tool.Controls["btnSet"]).PerformClick();
+                tool.Close();
+                Assert.Equal(new[] { "请选择网络连接！" }, boxes.Texts);
+            }
 
             foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
             {
@@ -211,31 +169,45 @@ namespace QuameTia.Tests
                     Assert.Contains(ni.Name, names);
                 }
             }
-            Assert.Equal("请选择网络连接！", message());
+        }
+
+        /// <summary>设置静态IP on the chosen connection with the address typed in; gives the address shown first and the message.</summary>
+        private static string[] SetStaticIp(Network lan, string ip)
+        {
+            IpTransferTool tool = new IpTransferTool();
+            tool.Show();
+            ((ListBox)tool.Controls["lbxNetwork"]).SelectedItem = lan.Name;
+            string shownIp = null;
+            using (OpenWindows windows = new OpenWindows(form =>
+            {
+                shownIp = form.Controls["txtIp"].Text;
+                form.Controls["txtIp"].Text = ip;
+                ((Button)form.Controls["btnOK"]).PerformClick();
+                form.Close();
+            }))
+            {
+                ((Button)tool.Controls["btnSet"]).PerformClick();
+                tool.Close();
+                return new[] { shownIp, windows.Texts.Single() };
+            }
         }
 
         [Fact]
         public void SetNetworkAppliesTheChosenConnectionsAddressWithNetshAndShowsWhatFails()
         {
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Helpers.Stubs("netsh") + ":" + path);
             Network lan = Networks.GetNetworks().First(n => n.Ip.Length > 0);
-            IpTransferTool tool = new IpTransferTool();
-            tool.Show();
-            ((ListBox)tool.Controls["lbxNetwork"]).SelectedItem = lan.Name;
-            string shownIp = null;
-            Func<string> message = OnNextMessageBox(form =>
+            string good = lan.Ip[0].Substring(0, lan.Ip[0].LastIndexOf('.')) + ".8";
+            try
             {
-                shownIp = form.Controls["txtIp"].Text;
-                form.Controls["txtIp"].Text = lan.Ip[0].Substring(0, lan.Ip[0].LastIndexOf('.')) + ".8";
-                ((Button)form.Controls["btnOK"]).PerformClick();
-                form.Close();
-            });
-            ((Button)tool.Controls["btnSet"]).PerformClick();
-            tool.Close();
-
-            Assert.Equal(lan.Ip[0], shownIp);
-            Assert.StartsWith("设置失败：", message());
-            Assert.Contains("netsh", message());
-            Assert.Contains("interface ip set address name=\"" + lan.Name + "\" source=static addr=" + lan.Ip[0].Substring(0, lan.Ip[0].LastIndexOf('.')) + ".8 mask=" + lan.Submask[0], message());
+                Assert.Equal(new[] { lan.Ip[0], "设置成功！" }, SetStaticIp(lan, good));
+                Assert.Equal(new[] { lan.Ip[0], "设置失败：addr=" + good + "00 is not a valid IPv4 address." }, SetStaticIp(lan, good + "00"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
         }
 
         [Fact]
