@@ -14,13 +14,14 @@ using Microsoft.VisualStudio.WebHost;
 using Microsoft.Win32;
 using RunUpdate::UpdateQuadaNex;
 using Xunit;
+using static QuameTia.Tests.Helpers;
 using UpdateForm = RunUpdate::CyvaTor.UpdateForm;
 
 namespace QuameTia.Tests
 {
     /// <summary>
     /// RunUpdate.exe in an application folder made in the test's own folder (Application.StartupPath),
-    /// against the update server stand-in stubs/UpdateServer served on port 3366 (run under the shared lock).
+    /// against the update server stand-in stubs/UpdateServer served on port 3366.
     /// </summary>
     public class CyvaTorTests : IDisposable
     {
@@ -75,9 +76,7 @@ namespace QuameTia.Tests
         {
             if (up && server == null)
             {
-                string root = AppDomain.CurrentDomain.BaseDirectory;
-                while (!Directory.Exists(Path.Combine(root, "stubs", "UpdateServer"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
-                server = new Server(3366, "/", Path.Combine(root, "stubs", "UpdateServer"));
+                server = new Server(3366, "/", Helpers.Stubs("UpdateServer"));
                 server.Start();
             }
             else if (!up && server != null)
@@ -87,16 +86,6 @@ namespace QuameTia.Tests
             }
         }
 
-        private static T Get<T>(object target, string name)
-        {
-            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-        }
-
-        private static void Call(object target, string name, params object[] args)
-        {
-            target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
-        }
-
         private Default Start()
         {
             Default form = new Default();
@@ -104,31 +93,6 @@ namespace QuameTia.Tests
             form.Show();
             Application.DoEvents();
             return form;
-        }
-
-        /// <summary>Closes each message box the code opens (on any thread) until done, and gives their captions.</summary>
-        private static List<string> CloseBoxes(Func<bool> done)
-        {
-            List<Form> seen = new List<Form>();
-            // A box some earlier window left open is not one of this action's.
-            Form[] before = new Form[Application.OpenForms.Count];
-            ((System.Collections.ICollection)Application.OpenForms).CopyTo(before, 0);
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!done() && watch.Elapsed < TimeSpan.FromSeconds(60))
-            {
-                Form[] open = new Form[Application.OpenForms.Count];
-                ((System.Collections.ICollection)Application.OpenForms).CopyTo(open, 0);
-                foreach (Form box in open)
-                {
-                    if (box != null && box.GetType().Name == "MessageBoxForm" && box.IsHandleCreated && !seen.Contains(box) && Array.IndexOf(before, box) < 0)
-                    {
-                        seen.Add(box);
-                        box.BeginInvoke(new MethodInvoker(box.Close));
-                    }
-                }
-                Thread.Sleep(50);
-            }
-            return seen.ConvertAll(box => box.Text);
         }
 
         private UpdateForm OpenUpdateWindow(Default main)
@@ -229,14 +193,13 @@ namespace QuameTia.Tests
             Default main = Start();
             UpdateForm update = OpenUpdateWindow(main);
 
-            List<string> boxes = null;
-            Thread closer = new Thread(() => boxes = CloseBoxes(() => Get<DataGridView>(update, "dataGridView1").Rows[1].Cells["State"].Value.ToString() == "更新成功"
-                && Get<Thread>(update, "down") != null && !Get<Thread>(update, "down").IsAlive));
-            closer.Start();
-            Call(update, "btnDownload_Click", null, EventArgs.Empty);
-            closer.Join();
-
-            Assert.Equal(new[] { "提示：", "提示：" }, boxes);
+            using (OpenWindows boxes = new OpenWindows())
+            {
+                Call(update, "btnDownload_Click", null, EventArgs.Empty);
+                Assert.True(WaitFor(() => Get<DataGridView>(update, "dataGridView1").Rows[1].Cells["State"].Value.ToString() == "更新成功"
+                    && Get<Thread>(update, "down") != null && !Get<Thread>(update, "down").IsAlive, 60));
+                Assert.Equal(new[] { "提示：", "提示：" }, boxes.Captions);
+            }
             Assert.Equal("// QuadaNex 3.106\n", File.ReadAllText(Path.Combine(App, "Scripts", "sp3106.js")));
             Assert.Equal("// QuadaNex 3.107\n", File.ReadAllText(Path.Combine(App, "Scripts", "sp3107.js")));
             Assert.Equal("3.1.0.7", FileVersionInfo.GetVersionInfo(Path.Combine(App, "bin", "QuadaNex.dll")).FileVersion);
@@ -279,7 +242,7 @@ namespace QuameTia.Tests
         public void WithTheServerDownTheUpdateWindowCannotConnectAndNoHostIsFound()
         {
             Site(false);
-            Default main = Start();
+            Start();
 
             Exception error = Assert.Throws<Exception>(() => forms.Add(new UpdateForm()));
             Assert.Equal("连接官方网站失败，请检查网络连接或稍候再试。", error.Message);

@@ -11,6 +11,7 @@ using System.Web;
 using System.Windows.Forms;
 using System.Xml;
 using EvlaLix;
+using IEBrowser;
 using Microsoft.VisualStudio.WebHost;
 using Xunit;
 
@@ -18,25 +19,6 @@ namespace QuameTia.Tests
 {
     public class EvlaLixTests
     {
-        /// <summary>The browser's part, as stubs/IE/IEBrowser plays it: raises BeforeNavigate2 and reports a cancel.</summary>
-#pragma warning disable CS0067
-        private class Browser : SHDocVw.WebBrowser
-        {
-            public object Document { get; set; }
-            public event SHDocVw.DWebBrowserEvents2_BeforeNavigate2EventHandler BeforeNavigate2;
-            public event SHDocVw.DWebBrowserEvents2_NavigateComplete2EventHandler NavigateComplete2;
-            public event SHDocVw.DWebBrowserEvents2_DocumentCompleteEventHandler DocumentComplete;
-            public event SHDocVw.DWebBrowserEvents2_OnQuitEventHandler OnQuit;
-
-            public bool Navigate(string url)
-            {
-                object u = url, flags = 0, frame = "", post = null, headers = "";
-                bool cancel = false;
-                if (BeforeNavigate2 != null) BeforeNavigate2(this, ref u, ref flags, ref frame, ref post, ref headers, ref cancel);
-                return !cancel;
-            }
-        }
-
         // 25 rows paged by the maxlines the page's cookie gives; without the cookie an <error/> reply.
         private const string ReportPage = @"<%@ Page Language=""C#"" ContentType=""text/xml"" %><% if (Request.Cookies[""lines""] == null) { Response.Write(""<error/>请先登录""); return; } %><html>
 <head><style>.grid{border:0.2;border-color:black}</style>
@@ -50,7 +32,7 @@ namespace QuameTia.Tests
         }
 
         /// <summary>Serves ReportPage, navigates the helper object to a print link from a page with the given cookie.</summary>
-        private static bool PrintFrom(string cookie, string link, mshtml.IHTMLElement printWeb, List<Form> dialogs)
+        private static bool PrintFrom(string cookie, string link, mshtml.IHTMLElement printWeb, List<object> dialogs)
         {
             string site = Path.Combine(Path.GetTempPath(), "evlalix-site-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(site);
@@ -74,23 +56,14 @@ namespace QuameTia.Tests
             }
         }
 
-        /// <summary>Navigates, closing (and listing) every window that opens meanwhile, message boxes included.</summary>
-        private static bool Navigate(Browser browser, string link, List<Form> dialogs)
+        /// <summary>Navigates, closing (and listing) every dialog that opens meanwhile; a message box is listed by its text.</summary>
+        private static bool Navigate(Browser browser, string link, List<object> dialogs)
         {
-            // A window some earlier test left open is not one of this link's.
-            List<Form> before = Application.OpenForms.Cast<Form>().ToList();
-            using (System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 300 })
+            using (OpenWindows windows = new OpenWindows(f => { if (f.Modal) { dialogs.Add(f); f.Close(); } }))
             {
-                closer.Tick += delegate
-                {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Except(before).ToList())
-                    {
-                        dialogs.Add(f);
-                        f.Close();
-                    }
-                };
-                closer.Start();
-                return browser.Navigate(link);
+                bool navigated = browser.Navigate(link);
+                dialogs.AddRange(windows.Texts);
+                return navigated;
             }
         }
 
@@ -100,7 +73,7 @@ namespace QuameTia.Tests
             Directory.CreateDirectory(PdfFolder);
             string[] before = Directory.GetFiles(PdfFolder, "*.pdf");
             mshtml.IHTMLElement printWeb = new mshtml.IHTMLElement("PrintWeb");
-            List<Form> dialogs = new List<Form>();
+            List<object> dialogs = new List<object>();
 
             bool navigated = PrintFrom("lines=10; user=test", "cytania://type=1&xmlurl=report.aspx&baseaddress=BASE&printmode=1&geturl=done.htm&lowestversion=5.02", printWeb, dialogs);
 
@@ -121,12 +94,11 @@ namespace QuameTia.Tests
         public void AnErrorReplyOpensXSLErrorWithItsTextAndPrintsNothing()
         {
             mshtml.IHTMLElement printWeb = new mshtml.IHTMLElement("PrintWeb");
-            List<Form> dialogs = new List<Form>();
+            List<object> dialogs = new List<object>();
 
             PrintFrom("", "cytania://type=1&xmlurl=report.aspx&baseaddress=BASE&printmode=1&geturl=done.htm", printWeb, dialogs);
 
-            Form shown = Assert.Single(dialogs);
-            Assert.IsType<XSLError>(shown);
+            XSLError shown = Assert.IsType<XSLError>(Assert.Single(dialogs));
             Assert.Contains(shown.Controls.Cast<Control>(), c => c.Text == "请先登录");
             Assert.Null(printWeb.getAttribute("src"));
         }
@@ -137,7 +109,7 @@ namespace QuameTia.Tests
             Browser browser = new Browser { Document = new mshtml.HTMLDocument() };
             BrowserPlugins plugin = new BrowserPlugins();
             plugin.SetSite(browser);
-            List<Form> dialogs = new List<Form>();
+            List<object> dialogs = new List<object>();
 
             Assert.False(Navigate(browser, "cytania://type=2&picwidth=200&picheight=100", dialogs));
 

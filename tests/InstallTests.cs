@@ -9,15 +9,15 @@ using System.Windows.Forms;
 using Install::Install;
 using Microsoft.Win32;
 using Xunit;
+using static QuameTia.Tests.Helpers;
 using ShortcutType = Install::IxtaRex.ShortcutType;
 using Shortcuts = Install::IxtaRex.Shortcut;
 
 namespace QuameTia.Tests
 {
-    /// <summary>Install.exe: the earlier-version check, the drive list and the install. They write the Mono registry: run under the shared lock.</summary>
+    /// <summary>Install.exe: the earlier-version check, the drive list and the install. They write the Mono registry.</summary>
     public class InstallTests
     {
-        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
         private const string EarlierVersion = "Software\\EvlaLix5.0";
         private const string Uninstall = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\QuameTia_IEBHO5.0";
         private static readonly string[] PostPlatform = {
@@ -28,35 +28,8 @@ namespace QuameTia.Tests
         private static Default NewForm()
         {
             Default form = new Default();
-            form.FormClosed -= (FormClosedEventHandler)Delegate.CreateDelegate(typeof(FormClosedEventHandler), form, typeof(Default).GetMethod("Default_FormClosed", Private));
+            form.FormClosed -= (FormClosedEventHandler)Delegate.CreateDelegate(typeof(FormClosedEventHandler), form, typeof(Default).GetMethod("Default_FormClosed", Any));
             return form;
-        }
-
-        private static object Call(Default form, string method)
-        {
-            return typeof(Default).GetMethod(method, Private).Invoke(form, null);
-        }
-
-        /// <summary>Runs action and answers each message box it opens, in turn (OK past the given answers); returns their texts.</summary>
-        private static List<string> Answering(Action action, params DialogResult[] answers)
-        {
-            List<string> texts = new List<string>();
-            // A box some earlier window left open is not one of this action's.
-            HashSet<Form> seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
-            Timer timer = new Timer { Interval = 100 };
-            timer.Tick += delegate
-            {
-                foreach (Form box in Application.OpenForms.Cast<Form>().ToList())
-                {
-                    if (box.GetType().Name != "MessageBoxForm" || !box.Visible || !seen.Add(box)) continue;
-                    texts.Add((string)box.GetType().GetField("msgbox_text", Private).GetValue(box));
-                    box.DialogResult = texts.Count <= answers.Length ? answers[texts.Count - 1] : DialogResult.OK;
-                }
-            };
-            timer.Start();
-            try { action(); }
-            finally { timer.Dispose(); }
-            return texts;
         }
 
         private static string Hex(byte[] bytes)
@@ -73,7 +46,7 @@ namespace QuameTia.Tests
                 form.Show();
                 Application.DoEvents();
 
-                ComboBox drives = (ComboBox)typeof(Default).GetField("cbxDrivers", Private).GetValue(form);
+                ComboBox drives = Get<ComboBox>(form, "cbxDrivers");
                 string[] expected = DriveInfo.GetDrives().Where(d => d.DriveType != DriveType.CDRom)
                     .Select(d => d.Name.Substring(0, d.Name.IndexOf(":") + 1)).ToArray();
                 Assert.True(form.Visible);
@@ -124,8 +97,8 @@ namespace QuameTia.Tests
                     form.Show();
                     Application.DoEvents();
                     // 一键安装: the install runs on its own thread; the window closes after 安装成功。
-                    Helpers.Call(form, "btnSetup_Click", null, EventArgs.Empty);
-                    Assert.True(Helpers.WaitFor(() => form.IsDisposed, 60));
+                    Call(form, "btnSetup_Click", null, EventArgs.Empty);
+                    Assert.True(WaitFor(() => form.IsDisposed, 60));
                     texts = boxes.Texts;
                 }
                 target = Run.TargetPath;
@@ -202,11 +175,12 @@ namespace QuameTia.Tests
             {
                 using (Default form = NewForm())
                 {
-                    bool deleted = true;
-                    List<string> texts = Answering(() => deleted = form.DeleteFile(blocked), DialogResult.Retry, DialogResult.Cancel);
-                    Assert.False(deleted);
-                    Assert.Equal(2, texts.Count);
-                    Assert.All(texts, t => Assert.Equal("无法删除文件" + Path.GetFileName(blocked) + "，请关闭所有浏览器窗口。", t));
+                    using (OpenWindows boxes = new OpenWindows(null, DialogResult.Retry, DialogResult.Cancel))
+                    {
+                        Assert.False(form.DeleteFile(blocked));
+                        Assert.Equal(2, boxes.Texts.Count);
+                        Assert.All(boxes.Texts, t => Assert.Equal("无法删除文件" + Path.GetFileName(blocked) + "，请关闭所有浏览器窗口。", t));
+                    }
                 }
             }
             finally

@@ -9,35 +9,12 @@ using System.Threading;
 using System.Windows.Forms;
 using SignIn::SignIn;
 using Xunit;
+using static QuameTia.Tests.Helpers;
 
 namespace QuameTia.Tests
 {
     public class SignInTests
     {
-        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-
-        private static object Call(object target, string name, params object[] args)
-        {
-            return target.GetType().GetMethod(name, Any).Invoke(target, args);
-        }
-
-        private static T Field<T>(object target, string name)
-        {
-            return (T)target.GetType().GetField(name, Any).GetValue(target);
-        }
-
-        /// <summary>Waits, keeping the window's messages going, until the condition holds.</summary>
-        private static bool WaitFor(Func<bool> done, int seconds)
-        {
-            DateTime until = DateTime.Now.AddSeconds(seconds);
-            while (!done() && DateTime.Now < until)
-            {
-                Application.DoEvents();
-                Thread.Sleep(50);
-            }
-            return done();
-        }
-
         [Fact]
         public void StartWithMinusRRunsTheDefaultWindowWithAutoRun()
         {
@@ -110,11 +87,11 @@ namespace QuameTia.Tests
                 Assert.Equal("COM3", Config.PortName);
                 Assert.Equal(19200, Config.BaudRate);
                 Assert.False(Config.ShowPhoto);
-                Assert.Equal("张三", Field<TextBox>(form, "txtUserName").Text);
-                Assert.Equal("19200", Field<TextBox>(form, "txtBaudRate").Text);
-                Assert.True(Field<CheckBox>(form, "chkRePwd").Checked);
-                Assert.True(Field<CheckBox>(form, "chkAutoLogin").Checked);
-                Assert.False(Field<CheckBox>(form, "chkShowPhoto").Checked);
+                Assert.Equal("张三", Get<TextBox>(form, "txtUserName").Text);
+                Assert.Equal("19200", Get<TextBox>(form, "txtBaudRate").Text);
+                Assert.True(Get<CheckBox>(form, "chkRePwd").Checked);
+                Assert.True(Get<CheckBox>(form, "chkAutoLogin").Checked);
+                Assert.False(Get<CheckBox>(form, "chkShowPhoto").Checked);
             }
         }
 
@@ -128,8 +105,8 @@ namespace QuameTia.Tests
             {
                 Call(form, "ShowConfig", new object[] { null });
 
-                Assert.Equal("COM1", Field<TextBox>(form, "txtPortName").Text);
-                Assert.Equal("9600", Field<TextBox>(form, "txtBaudRate").Text);
+                Assert.Equal("COM1", Get<TextBox>(form, "txtPortName").Text);
+                Assert.Equal("9600", Get<TextBox>(form, "txtBaudRate").Text);
             }
         }
 
@@ -139,12 +116,7 @@ namespace QuameTia.Tests
             string site = Path.Combine(Path.GetTempPath(), "signin-site-" + Guid.NewGuid().ToString("N"));
             string sign = Path.Combine(site, "SignIn2.0");
             Directory.CreateDirectory(Path.Combine(sign, "files"));
-            string root = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(root, "stubs", "UpdateServer")))
-            {
-                root = Path.GetDirectoryName(root.TrimEnd('/'));
-            }
-            File.Copy(Path.Combine(root, "stubs", "UpdateServer", "SignIn2.0", "list.aspx"), Path.Combine(sign, "list.aspx"));
+            File.Copy(Stubs("UpdateServer", "SignIn2.0", "list.aspx"), Path.Combine(sign, "list.aspx"));
             for (int i = 0; i < pathAndText.Length; i += 2)
             {
                 string file = Path.Combine(sign, "files", pathAndText[i]);
@@ -159,7 +131,7 @@ namespace QuameTia.Tests
             Update form = new Update();
             typeof(Update).GetField("serviceUrl", Any).SetValue(form, serviceUrl);
             form.Show();
-            ListBox list = Field<ListBox>(form, "lbxFileList");
+            ListBox list = Get<ListBox>(form, "lbxFileList");
             WaitFor(() => list.Items.Cast<string>().Any(item => item != "正在连接服务器……"), 30);
             return form;
         }
@@ -180,7 +152,7 @@ namespace QuameTia.Tests
             {
                 using (Update form = OpenUpdate("http://127.0.0.1:" + port))
                 {
-                    string[] items = Field<ListBox>(form, "lbxFileList").Items.Cast<string>().ToArray();
+                    string[] items = Get<ListBox>(form, "lbxFileList").Items.Cast<string>().ToArray();
                     Assert.Equal("需要更新的文件：", items[0]);
                     Assert.Equal(new[] { dir + "\\added.txt", dir + "\\changed.txt" }, items.Skip(1).OrderBy(s => s).ToArray());
                     Assert.True(form.btnStartUpdate.Enabled);
@@ -196,7 +168,7 @@ namespace QuameTia.Tests
                     Assert.Equal("new", File.ReadAllText(Path.Combine(local, "changed.txt")));
                     Assert.Equal("added", File.ReadAllText(Path.Combine(local, "added.txt")));
                     Assert.False(File.Exists(Path.Combine(Application.StartupPath, "update", dir, "changed.txt")));
-                    Assert.Equal(2, Field<ProgressBar>(form, "totalBar").Value);
+                    Assert.Equal(2, Get<ProgressBar>(form, "totalBar").Value);
                 }
             }
             finally
@@ -226,7 +198,7 @@ namespace QuameTia.Tests
             {
                 using (Update form = OpenUpdate("http://127.0.0.1:" + port))
                 {
-                    Assert.Equal(new object[] { "您的版本已最新！" }, Field<ListBox>(form, "lbxFileList").Items.Cast<object>().ToArray());
+                    Assert.Equal(new object[] { "您的版本已最新！" }, Get<ListBox>(form, "lbxFileList").Items.Cast<object>().ToArray());
                     Assert.False(form.btnStartUpdate.Enabled);
                 }
             }
@@ -242,7 +214,7 @@ namespace QuameTia.Tests
         {
             using (Update form = OpenUpdate("http://127.0.0.1:" + WebHostTests.FreePort()))
             {
-                Assert.StartsWith("出错：", Field<ListBox>(form, "lbxFileList").Items.Cast<string>().Last());
+                Assert.StartsWith("出错：", Get<ListBox>(form, "lbxFileList").Items.Cast<string>().Last());
                 Assert.False(form.btnStartUpdate.Enabled);
             }
         }
