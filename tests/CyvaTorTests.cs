@@ -136,6 +136,11 @@ namespace QuameTia.Tests
             Assert.Equal("12000", minutes.Text);
             using (RegistryKey user = Registry.CurrentUser.OpenSubKey(UserKey)) Assert.Equal(12000, user.GetValue("UpdateMinute"));
 
+            // A number among other text counts as that number.
+            minutes.Text = "5分钟";
+            Assert.Equal(300000, form.timer1.Interval);
+            using (RegistryKey user = Registry.CurrentUser.OpenSubKey(UserKey)) Assert.Equal(5, user.GetValue("UpdateMinute"));
+
             // An emptied box holds no number: back to 1.
             minutes.Text = "";
             Assert.Equal("1", minutes.Text);

@@ -619,7 +619,7 @@ namespace UpdateQuadaNex
             }
             // 12000 minutes * 60000 = 720,000,000 ms, which fits in an int. The default 120 gives
             // 7,200,000 ms.
-            this.timer1.Interval = int.Parse(this.tbxMin.Text) * 60000;
+            this.timer1.Interval = this.GetInt(this.tbxMin.Text) * 60000;
         }
 
         private void timer1_Tick(object sender, EventArgs e)
@@ -657,7 +657,7 @@ namespace UpdateQuadaNex
                 if (this.IsStart)
                 {
                     this.IsStart = false;
-                    this.timer1.Interval = int.Parse(this.tbxMin.Text) * 60000;
+                    this.timer1.Interval = this.GetInt(this.tbxMin.Text) * 60000;
                 }
             }
             catch
