@@ -4,6 +4,7 @@ using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -197,6 +198,16 @@ namespace QuameTia.Tests
             Site(true);
             Default main = Start();
             UpdateForm update = OpenUpdateWindow(main);
+            // A larger earlier file of the same name in Update/ is replaced, not overwritten in part.
+            Directory.CreateDirectory(Path.Combine(App, "Update"));
+            File.WriteAllText(Path.Combine(App, "Update", "QuadaNex_3.106.swz"), new string('x', 10000));
+            // The grid's table changes only on the window's thread, where the grid reads it.
+            Thread window = Thread.CurrentThread;
+            List<object> elsewhere = new List<object>();
+            ((DataTable)Get<DataGridView>(update, "dataGridView1").DataSource).ColumnChanged += (s, e) =>
+            {
+                if (Thread.CurrentThread != window) lock (elsewhere) elsewhere.Add(e.ProposedValue);
+            };
 
             using (OpenWindows boxes = new OpenWindows())
             {
@@ -205,6 +216,8 @@ namespace QuameTia.Tests
                     && Get<Thread>(update, "down") != null && !Get<Thread>(update, "down").IsAlive, 60));
                 Assert.Equal(new[] { "提示：", "提示：" }, boxes.Captions);
             }
+            Assert.Empty(elsewhere);
+            Assert.Equal(File.ReadAllBytes(Helpers.Stubs("UpdateServer", "webapi", "QuadaNex_3.106.swz")), File.ReadAllBytes(Path.Combine(App, "Update", "QuadaNex_3.106.swz")));
             Assert.Equal("// QuadaNex 3.106\n", File.ReadAllText(Path.Combine(App, "Scripts", "sp3106.js")));
             Assert.Equal("// QuadaNex 3.107\n", File.ReadAllText(Path.Combine(App, "Scripts", "sp3107.js")));
             Assert.Equal("3.1.0.7", FileVersionInfo.GetVersionInfo(Path.Combine(App, "bin", "QuadaNex.dll")).FileVersion);

@@ -487,7 +487,7 @@ namespace CyvaTor
             //3.发送请求获取要下载的文件
             if (string.IsNullOrEmpty(Url))
             {
-                dsUpdates.Tables[0].Rows[Index]["State"] = "未提供";
+                SetState(Index, "未提供");
                 return;
             }
             long tempLong;
@@ -497,7 +497,7 @@ namespace CyvaTor
                 tempLong = webRes.ContentLength;
                 if (tempLong <= 0)
                 {
-                    dsUpdates.Tables[0].Rows[Index]["State"] = "文件不可用…";
+                    SetState(Index, "文件不可用…");
                     webRes.Close();
                     return;
                 }
@@ -508,7 +508,7 @@ namespace CyvaTor
             progressBar1.Step = 1;
 
             int total = 0;
-            dsUpdates.Tables[0].Rows[Index]["State"] = "下载中…";
+            SetState(Index, "下载中…");
 
             Stream _stream = client.OpenRead(Url);
             StreamReader sr = new StreamReader(_stream);
@@ -541,7 +541,7 @@ namespace CyvaTor
                 FileStream fs = new FileStream(
                 UpdateFolder + "\\" +
                 System.IO.Path.GetFileName(Url)
-                , FileMode.OpenOrCreate
+                , FileMode.Create
                 , FileAccess.Write);
                 fs.Write(buffer, 0, bytesread);
                 _stream.Close();
@@ -571,7 +571,7 @@ namespace CyvaTor
                     wcReg.Save();
                 }
                 progressBar1.Value = progressBar1.Maximum;
-                dsUpdates.Tables[0].Rows[Index]["State"] = "更新成功";
+                SetState(Index, "更新成功");
                 labCurrentVersion.Text = "当前版本：" + ver;
                 d.SetVersion(Decimal.Parse(ver));
                 try//写入配置版本
@@ -586,12 +586,24 @@ namespace CyvaTor
             else
             {
                 _stream.Close();
-                dsUpdates.Tables[0].Rows[Index]["State"] = "下载失败";
+                SetState(Index, "下载失败");
                 Thread.Sleep(1000);
-                dsUpdates.Tables[0].Rows[Index]["State"] = "准备重试";
+                SetState(Index, "准备重试");
                 Thread.Sleep(2000);
                 DownFile(Url, ver, Session, VersionTypeID, SN, Index);
             }
+        }
+        private delegate void SetStateHandler(int Index, string state);
+
+        /// <summary>
+        /// 表格绑定在此表上：下载线程在窗口的线程上改行的状态。
+        /// </summary>
+        private void SetState(int Index, string state)
+        {
+            if (InvokeRequired)
+                Invoke(new SetStateHandler(SetState), Index, state);
+            else
+                dsUpdates.Tables[0].Rows[Index]["State"] = state;
         }
         private void autoSet(bool Tip)
         {
@@ -719,6 +731,8 @@ namespace CyvaTor
                 {
                     try
                     {
+                        // 挂起的线程不能 Abort（出错且仍挂起），先恢复它。
+                        down.Resume();
                         down.Abort();
                     }
                     catch { }

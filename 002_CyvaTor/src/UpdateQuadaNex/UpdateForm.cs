@@ -465,7 +465,7 @@ namespace UpdateQuadaNex
             WebClient wclient = new WebClient();
             if (string.IsNullOrEmpty(Url))
             {
-                dsUpdates.Tables[0].Rows[Index]["State"] = "未提供";
+                SetState(Index, "未提供");
                 return;
             }
             WebRequest req = WebRequest.Create(Url);
@@ -475,7 +475,7 @@ namespace UpdateQuadaNex
                 fileSize = wr.ContentLength;
                 if (fileSize <= 0)
                 {
-                    dsUpdates.Tables[0].Rows[Index]["State"] = "文件不可用…";
+                    SetState(Index, "文件不可用…");
                     wr.Close();
                     return;
                 }
@@ -484,7 +484,7 @@ namespace UpdateQuadaNex
             progressBar1.Maximum = (int)fileSize;
             progressBar1.Step = 1;
             int downSize = 0;
-            dsUpdates.Tables[0].Rows[Index]["State"] = "下载中…";
+            SetState(Index, "下载中…");
             Stream st = wclient.OpenRead(Url);
             StreamReader sr = new StreamReader(st);
             byte[] bytes = new byte[fileSize];
@@ -506,7 +506,7 @@ namespace UpdateQuadaNex
             } while (iBytesSize > 0);
             if(IsDown)
             {
-                FileStream filestream = new FileStream(updatepath + "\\" + System.IO.Path.GetFileName(Url), FileMode.OpenOrCreate, FileAccess.Write);
+                FileStream filestream = new FileStream(updatepath + "\\" + System.IO.Path.GetFileName(Url), FileMode.Create, FileAccess.Write);
                 filestream.Write(bytes, 0, offset);
                 st.Close();
                 filestream.Close();
@@ -524,18 +524,35 @@ namespace UpdateQuadaNex
                 wc.SetAppSettingsNode(@"SN", string.IsNullOrEmpty(SN) ? @"0000-0000-0000-0000" : SN);
                 wc.Save();
                 progressBar1.Value = progressBar1.Maximum;
-                dsUpdates.Tables[0].Rows[Index]["State"] = "更新成功";
+                SetState(Index, "更新成功");
                 labCurrentVersion.Text = @"当前版本：" + ver;
                 d.SetVersion(decimal.Parse(ver));                
             }
             else
             {
                 st.Close();
-                dsUpdates.Tables[0].Rows[Index]["State"] = "下载失败";
+                SetState(Index, "下载失败");
                 Thread.Sleep(1000);
-                dsUpdates.Tables[0].Rows[Index]["State"] = "准备重试";
+                SetState(Index, "准备重试");
                 Thread.Sleep(2000);
                 DownFile(Url, ver, Session, VersionTypeID, SN, Index);
+            }
+        }
+
+        private delegate void SetStateHandler(int Index, string state);
+
+        /// <summary>
+        /// 表格绑定在此表上：下载线程在窗口的线程上改行的状态。
+        /// </summary>
+        private void SetState(int Index, string state)
+        {
+            if (InvokeRequired)
+            {
+                Invoke(new SetStateHandler(SetState), Index, state);
+            }
+            else
+            {
+                dsUpdates.Tables[0].Rows[Index]["State"] = state;
             }
         }
 
@@ -584,6 +601,8 @@ namespace UpdateQuadaNex
                 {
                     try
                     {
+                        // 挂起的线程不能 Abort（出错且仍挂起），先恢复它。
+                        down.Resume();
                         down.Abort();
                     }
                     catch { }
