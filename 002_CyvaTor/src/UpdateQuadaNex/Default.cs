@@ -95,8 +95,9 @@ namespace UpdateQuadaNex
         {
             RegistryKey localMachine = Registry.LocalMachine;
             // This Run key is under HKLM, so opening it for writing needs rights to that key, or
-            // the call throws.
-            RegistryKey key2 = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            // the call throws. It is opened for writing only when the value is absent and is
+            // written, so a start that changes nothing needs no such rights.
+            RegistryKey key2 = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", !this.GetRun());
             if (key2 == null)
             {
                 key2 = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
@@ -116,7 +117,8 @@ namespace UpdateQuadaNex
         private void DeleteRun()
         {
             RegistryKey localMachine = Registry.LocalMachine;
-            RegistryKey key2 = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            // Opened for writing only when there is a value to delete (see RegRun).
+            RegistryKey key2 = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", this.GetRun());
             if (key2 == null)
             {
                 key2 = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
@@ -229,7 +231,7 @@ namespace UpdateQuadaNex
         {
             bool flag = false;
             RegistryKey localMachine = Registry.LocalMachine;
-            RegistryKey key2 = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            RegistryKey key2 = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             if (key2 == null)
             {
                 key2 = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
@@ -269,8 +271,8 @@ namespace UpdateQuadaNex
         private int FindNumber(string Str)
         {
             // Keeps only the digit characters, plus a leading '-'. For example, "12分钟" gives 12
-            // and "-3x5" gives -35. Null, blank or digitless input gives -1. Convert.ToInt32
-            // throws when the digits exceed the Int32 range.
+            // and "-3x5" gives -35. Null, blank or digitless input, or a lone '-', gives -1.
+            // Digits beyond the Int32 range give int.MaxValue (or -1 after a '-').
             string number = null;
             if ((Str != null) && (Str.Trim() != ""))
             {
@@ -308,7 +310,12 @@ namespace UpdateQuadaNex
             {
                 number = "-1";
             }
-            return Convert.ToInt32(number);
+            int value;
+            if (int.TryParse(number, out value))
+            {
+                return value;
+            }
+            return number.StartsWith("-") ? -1 : int.MaxValue;
         }
 
         private void InitializeComponent()
