@@ -144,7 +144,10 @@ namespace QuameTia.Tests
             Directory.CreateDirectory(local);
             File.WriteAllText(Path.Combine(local, "changed.txt"), "old");
             File.WriteAllText(Path.Combine(local, "same.txt"), "same");
-            string site = Site(dir + "/changed.txt.up", "new", dir + "/added.txt", "added", dir + "/same.txt", "same");
+            string site = Site(dir + "/changed.txt.up", "new", dir + "/added.txt", "added", dir + "/same.txt", "same", dir + "/empty.txt", "");
+            // A longer file of the same name left in update\ by an earlier run.
+            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "update", dir));
+            File.WriteAllText(Path.Combine(Application.StartupPath, "update", dir, "changed.txt"), "left over");
             int port = WebHostTests.FreePort();
             var server = new Microsoft.VisualStudio.WebHost.Server(port, "/", site);
             server.Start();
@@ -154,7 +157,7 @@ namespace QuameTia.Tests
                 {
                     string[] items = Get<ListBox>(form, "lbxFileList").Items.Cast<string>().ToArray();
                     Assert.Equal("需要更新的文件：", items[0]);
-                    Assert.Equal(new[] { dir + "\\added.txt", dir + "\\changed.txt" }, items.Skip(1).OrderBy(s => s).ToArray());
+                    Assert.Equal(new[] { dir + "\\added.txt", dir + "\\changed.txt", dir + "\\empty.txt" }, items.Skip(1).OrderBy(s => s).ToArray());
                     Assert.True(form.btnStartUpdate.Enabled);
 
                     // Start ends in the message 升级成功！ and then Application.Restart: the test stops it at the message.
@@ -167,8 +170,9 @@ namespace QuameTia.Tests
                     Assert.True(told);
                     Assert.Equal("new", File.ReadAllText(Path.Combine(local, "changed.txt")));
                     Assert.Equal("added", File.ReadAllText(Path.Combine(local, "added.txt")));
+                    Assert.Equal("", File.ReadAllText(Path.Combine(local, "empty.txt")));
                     Assert.False(File.Exists(Path.Combine(Application.StartupPath, "update", dir, "changed.txt")));
-                    Assert.Equal(2, Get<ProgressBar>(form, "totalBar").Value);
+                    Assert.Equal(3, Get<ProgressBar>(form, "totalBar").Value);
                 }
             }
             finally

@@ -204,6 +204,8 @@ namespace SignIn
                 if (totalBytes <= 0)
                 {
                     myrp.Close();
+                    //空文件或未给出长度（分块传输）时整个下载
+                    Client.DownloadFile(Url, Filter(savePath));
                     return;
                 }
             }
@@ -242,7 +244,7 @@ namespace SignIn
 
             if (isSuccess)
             {
-                FileStream fsWriter = new FileStream(Filter(savePath), FileMode.OpenOrCreate, FileAccess.Write);
+                FileStream fsWriter = new FileStream(Filter(savePath), FileMode.Create, FileAccess.Write);
                 fsWriter.Write(buffer, 0, startByte);
                 sr.Close();
                 fsWriter.Close();
