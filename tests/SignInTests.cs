@@ -98,7 +98,7 @@ namespace QuameTia.Tests
         [Fact]
         public void WithoutASettingsRowTheWindowShowsConfigAsItIs()
         {
-            // GetConfig returns null when db.mdb cannot be read.
+            // Default_Load shows Config as it is when db.mdb cannot be read.
             Config.PortName = "COM1";
             Config.BaudRate = 9600;
             using (Default form = new Default())

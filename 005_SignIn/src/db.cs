@@ -35,7 +35,7 @@ namespace SignIn
                     }
                     catch (Exception ex)
                     {
-                        return null;
+                        throw ex;
                     }
                 }
             }
