@@ -85,11 +85,12 @@ namespace QuameTia.Tests
                     Thread.Sleep(200);
                 }
                 Assert.Equal(2, CountErrors(ReadLog().Substring(logged)));
-                Assert.True(start.IsAlive);
+                Assert.False(start.IsAlive);
             }
             finally
             {
                 start.Abort();
+                service.End();
             }
         }
 

@@ -19,6 +19,8 @@ namespace WebHost
 
         private Microsoft.VisualStudio.WebHost.Server server;
 
+        private System.Threading.Timer retry;
+
         private string ConfigPath = Application.StartupPath + @"\app.config";
 
         DataSet appConfig = null;
@@ -76,14 +78,14 @@ namespace WebHost
         protected override void OnStart(string[] args)
         {
             WriteLog("开始服务。");
-            Run();
+            Run(null);
         }
 
         /// <summary>
-        /// OnStart returns only once the site starts. Each failed attempt waits ten seconds and
-        /// calls Run again, one frame deeper.
+        /// OnStart makes the first attempt. Each failed attempt is logged and a timer runs Run
+        /// again ten seconds later, so OnStart returns and the stack does not grow.
         /// </summary>
-        private void Run()
+        private void Run(object state)
         {
             try
             {
@@ -112,15 +114,15 @@ namespace WebHost
             {
                 WriteLog(ex.ToString());
 
-                System.Threading.Thread.Sleep(10000);
-                Run();
+                retry = new System.Threading.Timer(Run, null, 10000, System.Threading.Timeout.Infinite);
             }
         }
 
         protected override void OnStop()
         {
             WriteLog("结束服务。");
-            server.Stop();
+            if (retry != null) retry.Dispose();
+            if (server != null) server.Stop();
         }
 
         /// <summary>
