@@ -121,6 +121,31 @@ namespace QuameTia.Tests
             Assert.True(browser.Navigate("cytania://type=2"));
         }
 
+        public class Node : BaseObject
+        {
+            public string Name;
+            public List<Node> Children = new List<Node>();
+            public Dictionary<string, Node> Named = new Dictionary<string, Node>();
+        }
+
+        [Fact]
+        public void CloneGivesTheCopyItsOwnListAndDictionaryOfClonedItems()
+        {
+            Node child = new Node { Name = "a" };
+            Node source = new Node();
+            source.Children.Add(child);
+            source.Named.Add("a", child);
+
+            Node copy = (Node)source.Clone();
+
+            Assert.Same(child, Assert.Single(source.Children));
+            Assert.Same(child, source.Named["a"]);
+            Assert.NotSame(child, Assert.Single(copy.Children));
+            Assert.Equal("a", copy.Children[0].Name);
+            Assert.NotSame(child, copy.Named["a"]);
+            Assert.Equal("a", copy.Named["a"].Name);
+        }
+
         private static XmlNode Body(string body)
         {
             XmlDocument doc = new XmlDocument();

@@ -61,8 +61,14 @@ namespace EvlaLix
 					if(t_IList != null)
 					{
 						// Writes by position, so the copied list must already hold as many items
-						// as the source.
+						// as the source. A list that is not cloneable itself was copied by reference
+						// above, so the copy gets a list of its own holding the source's items.
 						i_list = (IList) fi[i].GetValue(o);
+						if(i_list == i_Enumerable)
+						{
+							i_list = (IList) System.Activator.CreateInstance(i_Enumerable.GetType(), i_Enumerable);
+							fi[i].SetValue(o,i_list);
+						}
 						foreach(object ii in i_Enumerable)
 						{
 							t =  ii == null ? null : ii.GetType().GetInterface("ICloneable",true);
@@ -79,8 +85,16 @@ namespace EvlaLix
 					else if(t_IDictionary != null)
 					{
 						i_idictionary = (IDictionary) fi[i].GetValue(o);
+						// As with lists: a dictionary copied by reference is replaced by one of its own.
+						if(i_idictionary == i_Enumerable)
+						{
+							i_idictionary = (IDictionary) System.Activator.CreateInstance(i_Enumerable.GetType(), i_Enumerable);
+							fi[i].SetValue(o,i_idictionary);
+						}
 						j = 0;
-						foreach(DictionaryEntry de in i_Enumerable)
+						// Entries are read through IDictionary, whose enumerator gives DictionaryEntry
+						// items for generic dictionaries too.
+						foreach(DictionaryEntry de in (IDictionary) i_Enumerable)
 						{
 							t =  de.Value == null ? null : de.Value.GetType().GetInterface("ICloneable",true);
 							if(t!=null)
