@@ -121,6 +121,26 @@ namespace QuameTia.Tests
             Assert.True(browser.Navigate("cytania://type=2"));
         }
 
+        [Fact]
+        public void ExecPrintStopsAtTheMessageWhenNoDocumentLoads()
+        {
+            foreach (string xml in new string[] { "", "<html><body>" })
+            {
+                Print print = new Print();
+                print.LoadXml = xml;
+                using (OpenWindows windows = new OpenWindows())
+                {
+                    print.ExecPrint(1);
+
+                    Assert.StartsWith(xml == "" ? "请指定报表数据源。" : "载入文档时出错", Assert.Single(windows.Texts));
+                }
+                // Nothing after the load ran: the document type is still unread.
+                Assert.Equal(0, print.DocType);
+                // The failed load called Application.Exit, whose quit message would end the next modal loop.
+                Application.DoEvents();
+            }
+        }
+
         public class Node : BaseObject
         {
             public string Name;

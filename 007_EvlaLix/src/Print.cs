@@ -317,6 +317,8 @@ namespace EvlaLix {
         /// 加载打印文档
         /// </summary>
         public void LoadDoc() {
+            // doc stays null when no document loads, so ExecPrint stops.
+            doc = null;
             try {
                 if (string.IsNullOrEmpty(this.loadXml)) {
                     if (string.IsNullOrEmpty(this.loadXmlUrl)) {
@@ -341,6 +343,7 @@ namespace EvlaLix {
             } catch (Exception ex) {
                 MessageBox.Show("载入文档时出错：" + ex.ToString());
                 System.Windows.Forms.Application.Exit();
+                doc = null;
             }
         }
 
@@ -350,6 +353,9 @@ namespace EvlaLix {
         public void ExecPrint(int PrintMode) {
 
             LoadDoc();
+            if (doc == null) {
+                return;
+            }
             /*在客户端文档里读取单据类型 用于获得客户端打印到默认打印机*/
             if (this.docType == 0) {
                 this.docType = GetDocType(doc.SelectSingleNode(".//html/head/pagesetting"));
