@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -138,6 +139,22 @@ namespace QuameTia.Tests
                 Assert.Equal(0, print.DocType);
                 // The failed load called Application.Exit, whose quit message would end the next modal loop.
                 Application.DoEvents();
+            }
+        }
+
+        [Fact]
+        public void PageMarginsComeInMillimetresLikeThePage()
+        {
+            PageSettings settings = new PageSettings();
+            settings.Margins = new System.Drawing.Printing.Margins(100, 50, 100, 50);
+            using (Bitmap bmp = new Bitmap(10, 10))
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                EvlaLix.Margins m = Element.GetPageMargins(new PrintPageEventArgs(g, new Rectangle(100, 100, 677, 1019), new Rectangle(0, 0, 827, 1169), settings));
+
+                Assert.Equal(25.4, m.Left, 3);
+                Assert.Equal(12.7, m.Right, 3);
+                Assert.Equal(827 * 0.254 - 38.1, m.Width, 3);
             }
         }
 

@@ -475,8 +475,8 @@ namespace EvlaLix
                 _physicalRegion.Height = marginsWidth;
                 _physicalRegion.Left = marginsTop;
                 _physicalRegion.Top = marginsLeft;
-                _physicalRegion.Right = pageHeight - marginsWidth - marginsTop;
-                _physicalRegion.Bottom = pageWidth - marginsHeight - marginsLeft;
+                _physicalRegion.Right = pageWidth - marginsHeight - marginsTop;
+                _physicalRegion.Bottom = pageHeight - marginsWidth - marginsLeft;
             }
             else
             {
@@ -508,10 +508,11 @@ namespace EvlaLix
         {
             float pageWidth = ev.PageBounds.Width * 0.254f;
             float pageHeight = ev.PageBounds.Height * 0.254f;
-            float marginsLeft = ev.PageSettings.Margins.Left;
-            float marginsTop = ev.PageSettings.Margins.Top;
-            float marginsRight = ev.PageSettings.Margins.Right;
-            float marginsBottom = ev.PageSettings.Margins.Bottom;
+            // Margins too are in hundredths of an inch.
+            float marginsLeft = ev.PageSettings.Margins.Left * 0.254f;
+            float marginsTop = ev.PageSettings.Margins.Top * 0.254f;
+            float marginsRight = ev.PageSettings.Margins.Right * 0.254f;
+            float marginsBottom = ev.PageSettings.Margins.Bottom * 0.254f;
             Margins m = new Margins();
             m.Width = pageWidth - marginsLeft - marginsRight;
             m.Height = pageHeight - marginsTop - marginsBottom;

@@ -261,10 +261,10 @@ namespace EvlaLix {
                 float st = (int)Element.Getmm(XmlHelper.GetChildNodeText(ps, "pagetop"));
                 float sb = (int)Element.Getmm(XmlHelper.GetChildNodeText(ps, "pagebottom"));
 
-                this.printDocument1.DefaultPageSettings.Margins.Top = (int)st;/*上边距*/
-                this.printDocument1.DefaultPageSettings.Margins.Bottom = (int)sb;/*下边距*/
-                this.printDocument1.DefaultPageSettings.Margins.Left = (int)sl;/*左边距*/
-                this.printDocument1.DefaultPageSettings.Margins.Right = (int)sr;/*右边距*/
+                this.printDocument1.DefaultPageSettings.Margins.Top = Tools.MarginValue(Element.Getin(st));/*上边距*/
+                this.printDocument1.DefaultPageSettings.Margins.Bottom = Tools.MarginValue(Element.Getin(sb));/*下边距*/
+                this.printDocument1.DefaultPageSettings.Margins.Left = Tools.MarginValue(Element.Getin(sl));/*左边距*/
+                this.printDocument1.DefaultPageSettings.Margins.Right = Tools.MarginValue(Element.Getin(sr));/*右边距*/
 
                 PaperSize ps1;
                 if (!string.IsNullOrEmpty(PaperKind)) {
@@ -491,20 +491,20 @@ namespace EvlaLix {
                 a = PhysicalMargins;
                 Margins b = new Margins();
 
-                float left = ev.PageSettings.Margins.Left;
-                float top = ev.PageSettings.Margins.Top;
-                float right = ev.PageSettings.Margins.Right;
-                float bottom = ev.PageSettings.Margins.Bottom;
+                float left = ev.PageSettings.Margins.Left * 0.254f;
+                float top = ev.PageSettings.Margins.Top * 0.254f;
+                float right = ev.PageSettings.Margins.Right * 0.254f;
+                float bottom = ev.PageSettings.Margins.Bottom * 0.254f;
 
                 b.Left = (left - a.Left) < 0 ? 0 : (left - a.Left);
                 b.Top = (top - a.Top) < 0 ? 0 : (top - a.Top);
                 b.Right = (right + a.Right);
                 b.Bottom = (bottom + a.Bottom);
 
-                ev.PageSettings.Margins.Left = Tools.MarginValue(b.Left);/*左边距*/
-                ev.PageSettings.Margins.Top = Tools.MarginValue(b.Top);/*上边距*/
-                ev.PageSettings.Margins.Right = Tools.MarginValue(b.Right);/*右边距*/
-                ev.PageSettings.Margins.Bottom = Tools.MarginValue(b.Bottom);/*下边距*/
+                ev.PageSettings.Margins.Left = Tools.MarginValue(Element.Getin(b.Left));/*左边距*/
+                ev.PageSettings.Margins.Top = Tools.MarginValue(Element.Getin(b.Top));/*上边距*/
+                ev.PageSettings.Margins.Right = Tools.MarginValue(Element.Getin(b.Right));/*右边距*/
+                ev.PageSettings.Margins.Bottom = Tools.MarginValue(Element.Getin(b.Bottom));/*下边距*/
             }
             if (AdapterMargins == null) {
                 AdapterMargins = Element.GetPageMargins(ev);
@@ -542,7 +542,7 @@ namespace EvlaLix {
                     txt = txt.ToLower().Trim();
                     if (txt == "false") bShowPageNo = false;
                 }
-                report.Style.Add(string.Format("padding-left:{0};padding-top:{1};", (int)AdapterMargins.Left, (int)AdapterMargins.Top));
+                report.Style.Add(string.Format("padding-left:{0};padding-top:{1};", Tools.MarginValue(AdapterMargins.Left), Tools.MarginValue(AdapterMargins.Top)));
 
                 foreach (XmlNode node in rpt.ChildNodes) {
                     element = Parser.CreateElement(node, report);
