@@ -276,19 +276,23 @@ namespace EvlaLix
                         request.CookieContainer = cook;
                         request.UserAgent = "Suwangsoft";
                         request.Timeout = 20000;
-                        HttpWebResponse response = (HttpWebResponse)(request.GetResponse());
-                        if (response.StatusCode == HttpStatusCode.OK)
+                        using (HttpWebResponse response = (HttpWebResponse)(request.GetResponse()))
                         {
-                            StreamReader responseReader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.GetEncoding(encoding));
-                            string str = responseReader.ReadToEnd();
-                            responseReader.Close();
-                            response.Close();
-                            return str;
-                        }
-                        else
-                        {
-                            MessageBox.Show(response.StatusDescription);
-                            return null;
+                            if (response.StatusCode == HttpStatusCode.OK)
+                            {
+                                using (StreamReader responseReader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.GetEncoding(encoding)))
+                                {
+                                    string str = responseReader.ReadToEnd();
+                                    responseReader.Close();
+                                    response.Close();
+                                    return str;
+                                }
+                            }
+                            else
+                            {
+                                MessageBox.Show(response.StatusDescription);
+                                return null;
+                            }
                         }
                     }
                     else

@@ -303,12 +303,13 @@ namespace EvlaLix {
                 hwr.CookieContainer = cookies;
                 hwr.UserAgent = "Seldavel";
                 hwr.Timeout = 5000;
-                HttpWebResponse hwrp = (HttpWebResponse)hwr.GetResponse();
-                System.IO.StreamReader sr = new System.IO.StreamReader(hwrp.GetResponseStream(), encoding);
-                string xml = sr.ReadToEnd();
-                sr.Close();
-                hwrp.Close();
-                return xml;
+                using (HttpWebResponse hwrp = (HttpWebResponse)hwr.GetResponse())
+                using (System.IO.StreamReader sr = new System.IO.StreamReader(hwrp.GetResponseStream(), encoding)) {
+                    string xml = sr.ReadToEnd();
+                    sr.Close();
+                    hwrp.Close();
+                    return xml;
+                }
             } else
                 return null;
         }
@@ -511,24 +512,24 @@ namespace EvlaLix {
             }
             if (lineShow) {
                 if (printDocument1.OriginAtMargins) {
-                    g.DrawRectangle(new Pen(Color.Red, 0), 0, 0, SettingMargins.Width, SettingMargins.Height);/*参考线-设置边距 -上边距0是去掉边距线的*/
+                    using (Pen p = new Pen(Color.Red, 0)) g.DrawRectangle(p, 0, 0, SettingMargins.Width, SettingMargins.Height);/*参考线-设置边距 -上边距0是去掉边距线的*/
                 } else {
-                    g.DrawRectangle(new Pen(Color.Red, 0), SettingMargins.Left, SettingMargins.Top, SettingMargins.Width, SettingMargins.Height);/*参考线-设置边距 -上边距0是去掉边距线的*/
-                    g.DrawString("设置的边距", new Font("宋体", 9), new SolidBrush(Color.Red), SettingMargins.Left, SettingMargins.Top);
+                    using (Pen p = new Pen(Color.Red, 0)) g.DrawRectangle(p, SettingMargins.Left, SettingMargins.Top, SettingMargins.Width, SettingMargins.Height);/*参考线-设置边距 -上边距0是去掉边距线的*/
+                    using (Font f = new Font("宋体", 9)) using (Brush b = new SolidBrush(Color.Red)) g.DrawString("设置的边距", f, b, SettingMargins.Left, SettingMargins.Top);
                 }
 
                 if (!printDocument1.OriginAtMargins) {
                     if (lineShow) {
-                        g.DrawRectangle(new Pen(Color.Blue, 0), PhysicalMargins.Left, PhysicalMargins.Top, PhysicalMargins.Width, PhysicalMargins.Height);/*参考线-物理边距 上边距0是去掉边距线的*/
-                        g.DrawString("物理边距", new Font("宋体", 9), new SolidBrush(Color.Blue), PhysicalMargins.Left, PhysicalMargins.Top);
+                        using (Pen p = new Pen(Color.Blue, 0)) g.DrawRectangle(p, PhysicalMargins.Left, PhysicalMargins.Top, PhysicalMargins.Width, PhysicalMargins.Height);/*参考线-物理边距 上边距0是去掉边距线的*/
+                        using (Font f = new Font("宋体", 9)) using (Brush b = new SolidBrush(Color.Blue)) g.DrawString("物理边距", f, b, PhysicalMargins.Left, PhysicalMargins.Top);
                     }
                 }
 
                 if (printDocument1.OriginAtMargins) {
-                    g.DrawRectangle(new Pen(Color.DarkGreen, 0), 0, 0, AdapterMargins.Width, AdapterMargins.Height);/*参考线-修正后的边距上边距0是去掉边距线的*/
+                    using (Pen p = new Pen(Color.DarkGreen, 0)) g.DrawRectangle(p, 0, 0, AdapterMargins.Width, AdapterMargins.Height);/*参考线-修正后的边距上边距0是去掉边距线的*/
                 } else {
-                    g.DrawRectangle(new Pen(Color.DarkGreen, 0), AdapterMargins.Left, AdapterMargins.Top, AdapterMargins.Width, AdapterMargins.Height);/*参考线-修正后的边距上边距0是去掉边距线的*/
-                    g.DrawString("修正后的边距", new Font("宋体", 9), new SolidBrush(Color.DarkGreen), AdapterMargins.Left, AdapterMargins.Top);
+                    using (Pen p = new Pen(Color.DarkGreen, 0)) g.DrawRectangle(p, AdapterMargins.Left, AdapterMargins.Top, AdapterMargins.Width, AdapterMargins.Height);/*参考线-修正后的边距上边距0是去掉边距线的*/
+                    using (Font f = new Font("宋体", 9)) using (Brush b = new SolidBrush(Color.DarkGreen)) g.DrawString("修正后的边距", f, b, AdapterMargins.Left, AdapterMargins.Top);
                 }
             }
 

@@ -586,6 +586,7 @@ namespace EvlaLix
             prnP.EndCap = LineCap.Square;
             
             SWDraw.Pens pens = new SWDraw.Pens(prnP);
+            prnP.Dispose();
             Element td = new Element(tdNode, tr);
 
             #region 是否显示边框
@@ -645,7 +646,11 @@ namespace EvlaLix
             SetPens(pens, td);
 
             // Background and borders are drawn before the text so the text lies on top.
-            SWDraw.Table.TD(g, pens, td.OriginalRegion, new SolidBrush(td.Style.background_color));
+            using (Brush back = new SolidBrush(td.Style.background_color)) SWDraw.Table.TD(g, pens, td.OriginalRegion, back);
+            pens.TopPen.Dispose();
+            pens.RightPen.Dispose();
+            pens.BottomPen.Dispose();
+            pens.LeftPen.Dispose();
            
             #region set text
             if (tdNode.HasChildNodes)
@@ -734,10 +739,10 @@ namespace EvlaLix
             pens.BottomPen.DashStyle = element.Style.border_bottom_style;
             pens.LeftPen.DashStyle = element.Style.border_left_style;
 
-            pens.TopPen.Brush = new SolidBrush(element.Style.border_top_color);
-            pens.RightPen.Brush = new SolidBrush(element.Style.border_right_color);
-            pens.BottomPen.Brush = new SolidBrush(element.Style.border_bottom_color);
-            pens.LeftPen.Brush = new SolidBrush(element.Style.border_left_color);
+            pens.TopPen.Color = element.Style.border_top_color;
+            pens.RightPen.Color = element.Style.border_right_color;
+            pens.BottomPen.Color = element.Style.border_bottom_color;
+            pens.LeftPen.Color = element.Style.border_left_color;
 
         }
 

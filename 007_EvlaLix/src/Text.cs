@@ -57,17 +57,21 @@ namespace EvlaLix
 
             if (Style.Contains(StyleType.width) && Style.Contains(StyleType.height))
             {
-                Region rg = g.Clip;
-                g.Clip = new Region(region);
-                Brush b = new SolidBrush(Style.background_color);
-                g.FillRectangle(b, region);
-                g.DrawString(text, Font, new SolidBrush(Style.color), region, StringFormat);
-                g.Clip = rg;
+                using (Region rg = g.Clip)
+                using (Region clip = new Region(region))
+                using (Brush b = new SolidBrush(Style.background_color))
+                using (Brush fore = new SolidBrush(Style.color))
+                {
+                    g.Clip = clip;
+                    g.FillRectangle(b, region);
+                    g.DrawString(text, Font, fore, region, StringFormat);
+                    g.Clip = rg;
+                }
 
             }
             else
             {
-                g.DrawString(text, Font, new SolidBrush(Style.color), region.X, region.Y);
+                using (Brush fore = new SolidBrush(Style.color)) g.DrawString(text, Font, fore, region.X, region.Y);
             }
             if (!_partOf)
             {

@@ -79,6 +79,7 @@ namespace EvlaLix {
 			_pen.StartCap = System.Drawing.Drawing2D.LineCap.Square;
 			_pen.EndCap = System.Drawing.Drawing2D.LineCap.Square;
 			SWDraw.Pens pens = new SWDraw.Pens(_pen);
+			_pen.Dispose();
 
 			Element td = new Element(tdNode, tr);
 			td.CurrentX = x;
@@ -139,7 +140,11 @@ namespace EvlaLix {
 			// The pens have to be configured from the item's final style before the cell frame and
 			// background are drawn.
 			SetPens(pens, td);
-			SWDraw.Table.TD(g, pens, td.OriginalRegion, new SolidBrush(td.Style.background_color));
+			using (Brush back = new SolidBrush(td.Style.background_color)) SWDraw.Table.TD(g, pens, td.OriginalRegion, back);
+			pens.TopPen.Dispose();
+			pens.RightPen.Dispose();
+			pens.BottomPen.Dispose();
+			pens.LeftPen.Dispose();
 
 			// An item with no child nodes gets only its frame and background, with no content
 			// drawn.
@@ -227,10 +232,10 @@ namespace EvlaLix {
 			pens.RightPen.DashStyle = element.Style.border_right_style;
 			pens.BottomPen.DashStyle = element.Style.border_bottom_style;
 			pens.LeftPen.DashStyle = element.Style.border_left_style;
-			pens.TopPen.Brush = new SolidBrush(element.Style.border_top_color);
-			pens.RightPen.Brush = new SolidBrush(element.Style.border_right_color);
-			pens.BottomPen.Brush = new SolidBrush(element.Style.border_bottom_color);
-			pens.LeftPen.Brush = new SolidBrush(element.Style.border_left_color);
+			pens.TopPen.Color = element.Style.border_top_color;
+			pens.RightPen.Color = element.Style.border_right_color;
+			pens.BottomPen.Color = element.Style.border_bottom_color;
+			pens.LeftPen.Color = element.Style.border_left_color;
 		}
 
 		/// <summary>
