@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -108,11 +109,11 @@ namespace EvlaLix
                     string encoding = GetParm(urlparms, "encoding", "utf-8");
                     string lowestversion = GetParm(urlparms, "lowestversion", "0");
                     int printmode = int.Parse(GetParm(urlparms, "printmode", "0"));
-                    if (decimal.Parse(lowestversion) > 0)
+                    if (decimal.Parse(lowestversion, CultureInfo.InvariantCulture) > 0)
                     {
-                        if (decimal.Parse(lowestversion) > printw.GetVersion)
+                        if (decimal.Parse(lowestversion, CultureInfo.InvariantCulture) > printw.GetVersion)
                         {
-                            MessageBox.Show(string.Format("客户端控件版本过低，请下载 {0}及以上版本。", decimal.Parse(lowestversion)));
+                            MessageBox.Show(string.Format("客户端控件版本过低，请下载 {0}及以上版本。", decimal.Parse(lowestversion, CultureInfo.InvariantCulture)));
                         }
                     }
                     baseaddress = HttpUtility.UrlDecode(baseaddress);

@@ -41,11 +41,10 @@ namespace EvlaLix
                     switch (item.Name)
                     {
                         case "x":
-                            // The cast drops the fraction, so "2.55cm" (25.5 mm) is stored as 25.
-                            this.X = (int)Getmm(item.Value);
+                            this.X = Getmm(item.Value);
                             break;
                         case "y":
-                            this.Y = (int)Getmm(item.Value);
+                            this.Y = Getmm(item.Value);
                             break;
                     }
                 }
@@ -408,12 +407,13 @@ namespace EvlaLix
                 // next to other text are kept.
                 value = Regex.Replace(value, "([\u4E00-\u9fa5]) +([\u4E00-\u9fa5])", "$1$2");
                 // Runs of two or more spaces are removed entirely, not shortened to one. &nbsp; is
-                // decoded afterwards, so spaces written that way are kept.
+                // decoded afterwards, so spaces written that way are kept. &amp; is decoded after
+                // &lt; and &gt;, so "&amp;lt;" shows as "&lt;".
                 value = Regex.Replace(value, "  +", "");
-                value = value.Replace("&amp;", "&");
-                value = value.Replace("&nbsp;", " ");
                 value = value.Replace("&lt;", "<");
                 value = value.Replace("&gt;", ">");
+                value = value.Replace("&amp;", "&");
+                value = value.Replace("&nbsp;", " ");
                 value = value.Replace("<br/>", "\r\n");
                 value = value.Replace("<br />", "\r\n");
             }

@@ -68,7 +68,7 @@ namespace EvlaLix {
         public decimal GetVersion {
             get {
                 string[] vlist = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString().Split('.');
-                return Convert.ToDecimal(vlist[0] + "." + vlist[1] + vlist[2] + vlist[3]);
+                return Convert.ToDecimal(vlist[0] + "." + vlist[1] + vlist[2] + vlist[3], System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -219,7 +219,10 @@ namespace EvlaLix {
         /// <param name="ps"></param>
         private void SettingPrinter(XmlNode ps) {
             if (ps != null) {
-                this.printDocument1.DefaultPageSettings.Landscape = bool.Parse(XmlHelper.GetChildNodeText(ps, "landscape"));
+                string landscape = XmlHelper.GetChildNodeText(ps, "landscape");
+                if (!string.IsNullOrEmpty(landscape)) {
+                    this.printDocument1.DefaultPageSettings.Landscape = bool.Parse(landscape);
+                }
 
                 string PaperKind = XmlHelper.GetChildNodeText(ps, "paperkind");
                 string PaperName = XmlHelper.GetChildNodeText(ps, "papername");
@@ -373,6 +376,7 @@ namespace EvlaLix {
                     } else {
                         MessageBox.Show(string.Format("打印机“{0}”无效。", js.PrinterName));
                         Application.Exit();
+                        return;
                     }
                 } else {
                     if (js.PrintModeID != 0) {
