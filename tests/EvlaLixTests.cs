@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -119,6 +120,67 @@ namespace QuameTia.Tests
             Assert.Equal(200, player.ClientSize.Width);
             plugin.SetSite(null);
             Assert.True(browser.Navigate("cytania://type=2"));
+        }
+
+        [Fact]
+        public void ExecPrintStopsAtTheMessageWhenNoDocumentLoads()
+        {
+            foreach (string xml in new string[] { "", "<html><body>" })
+            {
+                Print print = new Print();
+                print.LoadXml = xml;
+                using (OpenWindows windows = new OpenWindows())
+                {
+                    print.ExecPrint(1);
+
+                    Assert.StartsWith(xml == "" ? "请指定报表数据源。" : "载入文档时出错", Assert.Single(windows.Texts));
+                }
+                // Nothing after the load ran: the document type is still unread.
+                Assert.Equal(0, print.DocType);
+                // The failed load called Application.Exit, whose quit message would end the next modal loop.
+                Application.DoEvents();
+            }
+        }
+
+        [Fact]
+        public void PageMarginsComeInMillimetresLikeThePage()
+        {
+            PageSettings settings = new PageSettings();
+            settings.Margins = new System.Drawing.Printing.Margins(100, 50, 100, 50);
+            using (Bitmap bmp = new Bitmap(10, 10))
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                EvlaLix.Margins m = Element.GetPageMargins(new PrintPageEventArgs(g, new Rectangle(100, 100, 677, 1019), new Rectangle(0, 0, 827, 1169), settings));
+
+                Assert.Equal(25.4, m.Left, 3);
+                Assert.Equal(12.7, m.Right, 3);
+                Assert.Equal(827 * 0.254 - 38.1, m.Width, 3);
+            }
+        }
+
+        public class Node : BaseObject
+        {
+            public string Name;
+            public List<Node> Children = new List<Node>();
+            public Dictionary<string, Node> Named = new Dictionary<string, Node>();
+        }
+
+        [Fact]
+        public void CloneGivesTheCopyItsOwnListAndDictionaryOfClonedItems()
+        {
+            Node child = new Node { Name = "a" };
+            Node source = new Node();
+            source.Children.Add(child);
+            source.Named.Add("a", child);
+
+            Node copy = (Node)source.Clone();
+
+            Assert.Same(child, Assert.Single(source.Children));
+            Assert.Same(child, source.Named["a"]);
+            Assert.NotSame(child, Assert.Single(copy.Children));
+            Assert.Equal("a", copy.Children[0].Name);
+            Assert.NotSame(child, copy.Named["a"]);
+            Assert.Equal("a", copy.Named["a"].Name);
         }
 
         private static XmlNode Body(string body)

@@ -41,11 +41,10 @@ namespace EvlaLix
                     switch (item.Name)
                     {
                         case "x":
-                            // The cast drops the fraction, so "2.55cm" (25.5 mm) is stored as 25.
-                            this.X = (int)Getmm(item.Value);
+                            this.X = Getmm(item.Value);
                             break;
                         case "y":
-                            this.Y = (int)Getmm(item.Value);
+                            this.Y = Getmm(item.Value);
                             break;
                     }
                 }
@@ -408,12 +407,13 @@ namespace EvlaLix
                 // next to other text are kept.
                 value = Regex.Replace(value, "([\u4E00-\u9fa5]) +([\u4E00-\u9fa5])", "$1$2");
                 // Runs of two or more spaces are removed entirely, not shortened to one. &nbsp; is
-                // decoded afterwards, so spaces written that way are kept.
+                // decoded afterwards, so spaces written that way are kept. &amp; is decoded after
+                // &lt; and &gt;, so "&amp;lt;" shows as "&lt;".
                 value = Regex.Replace(value, "  +", "");
-                value = value.Replace("&amp;", "&");
-                value = value.Replace("&nbsp;", " ");
                 value = value.Replace("&lt;", "<");
                 value = value.Replace("&gt;", ">");
+                value = value.Replace("&amp;", "&");
+                value = value.Replace("&nbsp;", " ");
                 value = value.Replace("<br/>", "\r\n");
                 value = value.Replace("<br />", "\r\n");
             }
@@ -475,8 +475,8 @@ namespace EvlaLix
                 _physicalRegion.Height = marginsWidth;
                 _physicalRegion.Left = marginsTop;
                 _physicalRegion.Top = marginsLeft;
-                _physicalRegion.Right = pageHeight - marginsWidth - marginsTop;
-                _physicalRegion.Bottom = pageWidth - marginsHeight - marginsLeft;
+                _physicalRegion.Right = pageWidth - marginsHeight - marginsTop;
+                _physicalRegion.Bottom = pageHeight - marginsWidth - marginsLeft;
             }
             else
             {
@@ -508,10 +508,11 @@ namespace EvlaLix
         {
             float pageWidth = ev.PageBounds.Width * 0.254f;
             float pageHeight = ev.PageBounds.Height * 0.254f;
-            float marginsLeft = ev.PageSettings.Margins.Left;
-            float marginsTop = ev.PageSettings.Margins.Top;
-            float marginsRight = ev.PageSettings.Margins.Right;
-            float marginsBottom = ev.PageSettings.Margins.Bottom;
+            // Margins too are in hundredths of an inch.
+            float marginsLeft = ev.PageSettings.Margins.Left * 0.254f;
+            float marginsTop = ev.PageSettings.Margins.Top * 0.254f;
+            float marginsRight = ev.PageSettings.Margins.Right * 0.254f;
+            float marginsBottom = ev.PageSettings.Margins.Bottom * 0.254f;
             Margins m = new Margins();
             m.Width = pageWidth - marginsLeft - marginsRight;
             m.Height = pageHeight - marginsTop - marginsBottom;

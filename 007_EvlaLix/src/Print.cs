@@ -68,7 +68,7 @@ namespace EvlaLix {
         public decimal GetVersion {
             get {
                 string[] vlist = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString().Split('.');
-                return Convert.ToDecimal(vlist[0] + "." + vlist[1] + vlist[2] + vlist[3]);
+                return Convert.ToDecimal(vlist[0] + "." + vlist[1] + vlist[2] + vlist[3], System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -219,7 +219,10 @@ namespace EvlaLix {
         /// <param name="ps"></param>
         private void SettingPrinter(XmlNode ps) {
             if (ps != null) {
-                this.printDocument1.DefaultPageSettings.Landscape = bool.Parse(XmlHelper.GetChildNodeText(ps, "landscape"));
+                string landscape = XmlHelper.GetChildNodeText(ps, "landscape");
+                if (!string.IsNullOrEmpty(landscape)) {
+                    this.printDocument1.DefaultPageSettings.Landscape = bool.Parse(landscape);
+                }
 
                 string PaperKind = XmlHelper.GetChildNodeText(ps, "paperkind");
                 string PaperName = XmlHelper.GetChildNodeText(ps, "papername");
@@ -261,10 +264,10 @@ namespace EvlaLix {
                 float st = (int)Element.Getmm(XmlHelper.GetChildNodeText(ps, "pagetop"));
                 float sb = (int)Element.Getmm(XmlHelper.GetChildNodeText(ps, "pagebottom"));
 
-                this.printDocument1.DefaultPageSettings.Margins.Top = (int)st;/*上边距*/
-                this.printDocument1.DefaultPageSettings.Margins.Bottom = (int)sb;/*下边距*/
-                this.printDocument1.DefaultPageSettings.Margins.Left = (int)sl;/*左边距*/
-                this.printDocument1.DefaultPageSettings.Margins.Right = (int)sr;/*右边距*/
+                this.printDocument1.DefaultPageSettings.Margins.Top = Tools.MarginValue(Element.Getin(st));/*上边距*/
+                this.printDocument1.DefaultPageSettings.Margins.Bottom = Tools.MarginValue(Element.Getin(sb));/*下边距*/
+                this.printDocument1.DefaultPageSettings.Margins.Left = Tools.MarginValue(Element.Getin(sl));/*左边距*/
+                this.printDocument1.DefaultPageSettings.Margins.Right = Tools.MarginValue(Element.Getin(sr));/*右边距*/
 
                 PaperSize ps1;
                 if (!string.IsNullOrEmpty(PaperKind)) {
@@ -303,12 +306,13 @@ namespace EvlaLix {
                 hwr.CookieContainer = cookies;
                 hwr.UserAgent = "Seldavel";
                 hwr.Timeout = 5000;
-                HttpWebResponse hwrp = (HttpWebResponse)hwr.GetResponse();
-                System.IO.StreamReader sr = new System.IO.StreamReader(hwrp.GetResponseStream(), encoding);
-                string xml = sr.ReadToEnd();
-                sr.Close();
-                hwrp.Close();
-                return xml;
+                using (HttpWebResponse hwrp = (HttpWebResponse)hwr.GetResponse())
+                using (System.IO.StreamReader sr = new System.IO.StreamReader(hwrp.GetResponseStream(), encoding)) {
+                    string xml = sr.ReadToEnd();
+                    sr.Close();
+                    hwrp.Close();
+                    return xml;
+                }
             } else
                 return null;
         }
@@ -317,6 +321,8 @@ namespace EvlaLix {
         /// 加载打印文档
         /// </summary>
         public void LoadDoc() {
+            // doc stays null when no document loads, so ExecPrint stops.
+            doc = null;
             try {
                 if (string.IsNullOrEmpty(this.loadXml)) {
                     if (string.IsNullOrEmpty(this.loadXmlUrl)) {
@@ -341,6 +347,7 @@ namespace EvlaLix {
             } catch (Exception ex) {
                 MessageBox.Show("载入文档时出错：" + ex.ToString());
                 System.Windows.Forms.Application.Exit();
+                doc = null;
             }
         }
 
@@ -350,6 +357,9 @@ namespace EvlaLix {
         public void ExecPrint(int PrintMode) {
 
             LoadDoc();
+            if (doc == null) {
+                return;
+            }
             /*在客户端文档里读取单据类型 用于获得客户端打印到默认打印机*/
             if (this.docType == 0) {
                 this.docType = GetDocType(doc.SelectSingleNode(".//html/head/pagesetting"));
@@ -366,6 +376,7 @@ namespace EvlaLix {
                     } else {
                         MessageBox.Show(string.Format("打印机“{0}”无效。", js.PrinterName));
                         Application.Exit();
+                        return;
                     }
                 } else {
                     if (js.PrintModeID != 0) {
@@ -485,44 +496,44 @@ namespace EvlaLix {
                 a = PhysicalMargins;
                 Margins b = new Margins();
 
-                float left = ev.PageSettings.Margins.Left;
-                float top = ev.PageSettings.Margins.Top;
-                float right = ev.PageSettings.Margins.Right;
-                float bottom = ev.PageSettings.Margins.Bottom;
+                float left = ev.PageSettings.Margins.Left * 0.254f;
+                float top = ev.PageSettings.Margins.Top * 0.254f;
+                float right = ev.PageSettings.Margins.Right * 0.254f;
+                float bottom = ev.PageSettings.Margins.Bottom * 0.254f;
 
                 b.Left = (left - a.Left) < 0 ? 0 : (left - a.Left);
                 b.Top = (top - a.Top) < 0 ? 0 : (top - a.Top);
                 b.Right = (right + a.Right);
                 b.Bottom = (bottom + a.Bottom);
 
-                ev.PageSettings.Margins.Left = Tools.MarginValue(b.Left);/*左边距*/
-                ev.PageSettings.Margins.Top = Tools.MarginValue(b.Top);/*上边距*/
-                ev.PageSettings.Margins.Right = Tools.MarginValue(b.Right);/*右边距*/
-                ev.PageSettings.Margins.Bottom = Tools.MarginValue(b.Bottom);/*下边距*/
+                ev.PageSettings.Margins.Left = Tools.MarginValue(Element.Getin(b.Left));/*左边距*/
+                ev.PageSettings.Margins.Top = Tools.MarginValue(Element.Getin(b.Top));/*上边距*/
+                ev.PageSettings.Margins.Right = Tools.MarginValue(Element.Getin(b.Right));/*右边距*/
+                ev.PageSettings.Margins.Bottom = Tools.MarginValue(Element.Getin(b.Bottom));/*下边距*/
             }
             if (AdapterMargins == null) {
                 AdapterMargins = Element.GetPageMargins(ev);
             }
             if (lineShow) {
                 if (printDocument1.OriginAtMargins) {
-                    g.DrawRectangle(new Pen(Color.Red, 0), 0, 0, SettingMargins.Width, SettingMargins.Height);/*参考线-设置边距 -上边距0是去掉边距线的*/
+                    using (Pen p = new Pen(Color.Red, 0)) g.DrawRectangle(p, 0, 0, SettingMargins.Width, SettingMargins.Height);/*参考线-设置边距 -上边距0是去掉边距线的*/
                 } else {
-                    g.DrawRectangle(new Pen(Color.Red, 0), SettingMargins.Left, SettingMargins.Top, SettingMargins.Width, SettingMargins.Height);/*参考线-设置边距 -上边距0是去掉边距线的*/
-                    g.DrawString("设置的边距", new Font("宋体", 9), new SolidBrush(Color.Red), SettingMargins.Left, SettingMargins.Top);
+                    using (Pen p = new Pen(Color.Red, 0)) g.DrawRectangle(p, SettingMargins.Left, SettingMargins.Top, SettingMargins.Width, SettingMargins.Height);/*参考线-设置边距 -上边距0是去掉边距线的*/
+                    using (Font f = new Font("宋体", 9)) using (Brush b = new SolidBrush(Color.Red)) g.DrawString("设置的边距", f, b, SettingMargins.Left, SettingMargins.Top);
                 }
 
                 if (!printDocument1.OriginAtMargins) {
                     if (lineShow) {
-                        g.DrawRectangle(new Pen(Color.Blue, 0), PhysicalMargins.Left, PhysicalMargins.Top, PhysicalMargins.Width, PhysicalMargins.Height);/*参考线-物理边距 上边距0是去掉边距线的*/
-                        g.DrawString("物理边距", new Font("宋体", 9), new SolidBrush(Color.Blue), PhysicalMargins.Left, PhysicalMargins.Top);
+                        using (Pen p = new Pen(Color.Blue, 0)) g.DrawRectangle(p, PhysicalMargins.Left, PhysicalMargins.Top, PhysicalMargins.Width, PhysicalMargins.Height);/*参考线-物理边距 上边距0是去掉边距线的*/
+                        using (Font f = new Font("宋体", 9)) using (Brush b = new SolidBrush(Color.Blue)) g.DrawString("物理边距", f, b, PhysicalMargins.Left, PhysicalMargins.Top);
                     }
                 }
 
                 if (printDocument1.OriginAtMargins) {
-                    g.DrawRectangle(new Pen(Color.DarkGreen, 0), 0, 0, AdapterMargins.Width, AdapterMargins.Height);/*参考线-修正后的边距上边距0是去掉边距线的*/
+                    using (Pen p = new Pen(Color.DarkGreen, 0)) g.DrawRectangle(p, 0, 0, AdapterMargins.Width, AdapterMargins.Height);/*参考线-修正后的边距上边距0是去掉边距线的*/
                 } else {
-                    g.DrawRectangle(new Pen(Color.DarkGreen, 0), AdapterMargins.Left, AdapterMargins.Top, AdapterMargins.Width, AdapterMargins.Height);/*参考线-修正后的边距上边距0是去掉边距线的*/
-                    g.DrawString("修正后的边距", new Font("宋体", 9), new SolidBrush(Color.DarkGreen), AdapterMargins.Left, AdapterMargins.Top);
+                    using (Pen p = new Pen(Color.DarkGreen, 0)) g.DrawRectangle(p, AdapterMargins.Left, AdapterMargins.Top, AdapterMargins.Width, AdapterMargins.Height);/*参考线-修正后的边距上边距0是去掉边距线的*/
+                    using (Font f = new Font("宋体", 9)) using (Brush b = new SolidBrush(Color.DarkGreen)) g.DrawString("修正后的边距", f, b, AdapterMargins.Left, AdapterMargins.Top);
                 }
             }
 
@@ -536,7 +547,7 @@ namespace EvlaLix {
                     txt = txt.ToLower().Trim();
                     if (txt == "false") bShowPageNo = false;
                 }
-                report.Style.Add(string.Format("padding-left:{0};padding-top:{1};", (int)AdapterMargins.Left, (int)AdapterMargins.Top));
+                report.Style.Add(string.Format("padding-left:{0};padding-top:{1};", Tools.MarginValue(AdapterMargins.Left), Tools.MarginValue(AdapterMargins.Top)));
 
                 foreach (XmlNode node in rpt.ChildNodes) {
                     element = Parser.CreateElement(node, report);
