@@ -57,10 +57,14 @@ namespace QuameTia.Tests
             return form;
         }
 
-        /// <summary>The page the scan leaves once its thread is done.</summary>
+        /// <summary>The page the scan leaves once its thread is done (it writes the page on the window's thread, kept running meanwhile).</summary>
         private static string Page(Default form)
         {
-            Helpers.Get<Thread>(form, "t").Join();
+            Thread scan = Helpers.Get<Thread>(form, "t");
+            while (!scan.Join(50))
+            {
+                Application.DoEvents();
+            }
             return Helpers.Get<WebBrowser>(form, "webBrowser1").Document.Body.InnerHtml;
         }
 

@@ -46,12 +46,11 @@ namespace NetworkHelper
         {
             private Dictionary<string, int> softports = new Dictionary<string, int>();
             public HtmlDocument webBrowser;
+            public Control form;
 
             public void Down()
             {
                 //检查局域网端口是否开放
-                HtmlDocument bower = webBrowser;
-
                 DataTable sw = RegistryInfo.GetSoftInfo("QuadaNex;SWTraining");
 
                 foreach (DataRow row in sw.Rows)
@@ -82,7 +81,7 @@ namespace NetworkHelper
 
                 sb.AppendLine("<br />");
 
-                bower.Body.InnerHtml = sb.ToString();
+                ShowPage(sb.ToString());
 
                 string[] softstate = null;
                 foreach (string item in softports.Keys) 
@@ -156,7 +155,7 @@ namespace NetworkHelper
 
                 sb.AppendLine("</span>");
 
-                bower.Body.InnerHtml = sb.ToString();
+                ShowPage(sb.ToString());
 
             }
 
@@ -174,7 +173,7 @@ namespace NetworkHelper
 
                         res[0] = isconnected ? "1" : "0";
                         sb.AppendLine(string.Format("{0}本机访问地址：<a href=\"http://{1}{2}\" target=\"_blank\">http://{1}{2}</a> {3}<br />", swname, "127.0.0.1", port == 80 ? "" : ":" + port, GetState(isconnected)));
-                        webBrowser.Body.InnerHtml = sb.ToString();
+                        ShowPage(sb.ToString());
 
                         if (nw.DHCPEnabled)
                         {
@@ -190,7 +189,7 @@ namespace NetworkHelper
                         res[4] = port.ToString();
                         string localip = isconnected ? "<span style='color:green'>正常</span>" : "<span style='color:red'>异常</span>";
                         sb.AppendLine(string.Format("{0}局域网访问地址：<a href=\"http://{1}{2}\" target=\"_blank\">http://{1}{2}</a> {3}<br />", swname, IP, port == 80 ? "" : ":" + port, GetState(isconnected)));
-                        webBrowser.Body.InnerHtml = sb.ToString();
+                        ShowPage(sb.ToString());
 
                         //创建例外
                         try
@@ -206,7 +205,7 @@ namespace NetworkHelper
                         string wanipmsg = string.Format("{0}广域网访问地址：<a href=\"http://{1}{2}\" target=\"_blank\">http://{1}{2}</a> ", swname, WebUtility.HtmlEncode(ip), port == 80 ? "" : ":" + port);
                         sb.AppendLine(string.Format("{0}{1}<br />", wanipmsg, GetState(isconnected)));
 
-                        webBrowser.Body.InnerHtml = sb.ToString();
+                        ShowPage(sb.ToString());
                     }
 
                 }
@@ -240,6 +239,17 @@ namespace NetworkHelper
                     if (fs != null)
                         fs.Close();
                 }
+            }
+
+            //页面只在窗口的线程上改写
+            private void ShowPage(string html)
+            {
+                if (form.InvokeRequired)
+                {
+                    form.Invoke(new Action<string>(ShowPage), html);
+                    return;
+                }
+                webBrowser.Body.InnerHtml = html;
             }
 
             public string GetState(bool state)
@@ -349,6 +359,7 @@ namespace NetworkHelper
 
             TestPortClass test = new TestPortClass();
             test.webBrowser = webBrowser1.Document;
+            test.form = this;
             t = new Thread(new ThreadStart(test.Down));
             t.IsBackground = true;
             t.Start();
@@ -392,6 +403,7 @@ namespace NetworkHelper
 
             TestPortClass test = new TestPortClass();
             test.webBrowser = webBrowser1.Document;
+            test.form = this;
             t = new Thread(new ThreadStart(test.Down));//实例化线程函数
             t.IsBackground = true;
             t.Start();
