@@ -68,11 +68,10 @@ namespace QuameTia.Tests
             return Helpers.Get<WebBrowser>(form, "webBrowser1").Document.Body.InnerHtml;
         }
 
-        /// <summary>Starts NetHelper with the site installed on the port; the start's scan and 重新扫描's give their pages.</summary>
-        private static string[] Scan(int port)
+        /// <summary>Starts NetHelper with the sites installed; the start's scan and 重新扫描's give their pages.</summary>
+        private static string[] Scan(params string[] names)
         {
             Server server = ServeStandIn("1.000");
-            string name = Install(port);
             try
             {
                 using (Default form = Open())
@@ -85,7 +84,7 @@ namespace QuameTia.Tests
             finally
             {
                 server.Stop();
-                Registry.CurrentUser.DeleteSubKeyTree(@"Software\" + name);
+                foreach (string name in names) Registry.CurrentUser.DeleteSubKeyTree(@"Software\" + name);
             }
         }
 
@@ -121,7 +120,7 @@ namespace QuameTia.Tests
             TcpListener site = new TcpListener(IPAddress.Any, 0);
             site.Start();
             int port = ((IPEndPoint)site.LocalEndpoint).Port;
-            string[] pages = Scan(port);
+            string[] pages = Scan(Install(port));
             site.Stop();
 
             Assert.Equal(pages[0], pages[1]);
@@ -138,15 +137,21 @@ namespace QuameTia.Tests
         }
 
         [Fact]
-        public void ASiteOnlyThisMachineReachesIsDiagnosedAsALanFault()
+        public void ASiteOnlyThisMachineReachesIsDiagnosedAsALanFaultThoughASoundSiteFollows()
         {
-            TcpListener site = new TcpListener(IPAddress.Loopback, 0);
-            site.Start();
-            int port = ((IPEndPoint)site.LocalEndpoint).Port;
-            string html = Scan(port)[0];
-            site.Stop();
+            TcpListener[] sites = { new TcpListener(IPAddress.Any, 0), new TcpListener(IPAddress.Any, 0) };
+            Array.ForEach(sites, s => s.Start());
+            string[] names = sites.Select(s => Install(((IPEndPoint)s.LocalEndpoint).Port)).ToArray();
+            // The scan takes the sites in the registry's order: the first one it takes listens on this machine only.
+            int port = (int)RegistryInfo.GetSoftInfo(string.Join(";", names)).Rows[0]["Port"];
+            sites.Single(s => ((IPEndPoint)s.LocalEndpoint).Port == port).Stop();
+            TcpListener local = new TcpListener(IPAddress.Loopback, port);
+            local.Start();
+            string html = Scan(names)[0];
+            Array.ForEach(sites, s => s.Stop());
+            local.Stop();
 
-            string ip = Networks.GetNetworks().SelectMany(n => n.Ip).Last();
+            string ip = Networks.GetNetworks().SelectMany(n => n.Ip).First();
             Assert.Contains("http://" + ip + ":" + port + "</a> <span style='color:red'>异常</span>", html);
             Assert.Contains("将第一行黄色背景的IP地址设置为：" + ip.Substring(0, ip.LastIndexOf('.')) + ".8，确定即可。", html);
         }

@@ -86,7 +86,12 @@ namespace NetworkHelper
                 string[] softstate = null;
                 foreach (string item in softports.Keys) 
                 {
-                    softstate = ShowSoft(networks, sb, item, myip);
+                    string[] state = ShowSoft(networks, sb, item, myip);
+                    //保留最先出错的软件：本机、局域网、互联网依次（"0"在"1"前）
+                    if (softstate == null || string.CompareOrdinal(state[0] + state[1] + state[2], softstate[0] + softstate[1] + softstate[2]) < 0)
+                    {
+                        softstate = state;
+                    }
                     sb.AppendLine("<br />");
                 }
                 sb.AppendLine("<br />");
@@ -171,7 +176,8 @@ namespace NetworkHelper
 
                         bool isconnected = TestPort("127.0.0.1", port);
 
-                        res[0] = isconnected ? "1" : "0";
+                        //保留先发现的故障
+                        res[0] = isconnected && res[0] != "0" ? "1" : "0";
                         sb.AppendLine(string.Format("{0}本机访问地址：<a href=\"http://{1}{2}\" target=\"_blank\">http://{1}{2}</a> {3}<br />", swname, "127.0.0.1", port == 80 ? "" : ":" + port, GetState(isconnected)));
                         ShowPage(sb.ToString());
 
@@ -184,8 +190,11 @@ namespace NetworkHelper
                             isconnected = TestPort(IP, port);
                         }
 
-                        res[1] = isconnected ? "1" : "0";
-                        res[3] = IP;
+                        if (res[1] != "0")
+                        {
+                            res[3] = IP;
+                        }
+                        res[1] = isconnected && res[1] != "0" ? "1" : "0";
                         res[4] = port.ToString();
                         string localip = isconnected ? "<span style='color:green'>正常</span>" : "<span style='color:red'>异常</span>";
                         sb.AppendLine(string.Format("{0}局域网访问地址：<a href=\"http://{1}{2}\" target=\"_blank\">http://{1}{2}</a> {3}<br />", swname, IP, port == 80 ? "" : ":" + port, GetState(isconnected)));
@@ -200,7 +209,7 @@ namespace NetworkHelper
 
                         isconnected = TestPort(ip, port);
 
-                        res[2] = isconnected ? "1" : "0";
+                        res[2] = isconnected && res[2] != "0" ? "1" : "0";
 
                         string wanipmsg = string.Format("{0}广域网访问地址：<a href=\"http://{1}{2}\" target=\"_blank\">http://{1}{2}</a> ", swname, WebUtility.HtmlEncode(ip), port == 80 ? "" : ":" + port);
                         sb.AppendLine(string.Format("{0}{1}<br />", wanipmsg, GetState(isconnected)));
