@@ -279,19 +279,20 @@ namespace NetworkHelper
 
                         request.UserAgent = "quametia";
                         request.Timeout = 10000;
-                        HttpWebResponse response = (HttpWebResponse)request.GetResponse();//读取内容
-
-                        if (response.StatusCode == HttpStatusCode.OK)
+                        using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())//读取内容
                         {
-                            StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.GetEncoding(encoding));
-                            string htmlContent = sr.ReadToEnd();
-                            sr.Close();
-                            response.Close();
+                            if (response.StatusCode == HttpStatusCode.OK)
+                            {
+                                StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.GetEncoding(encoding));
+                                string htmlContent = sr.ReadToEnd();
+                                sr.Close();
+                                response.Close();
 
-                            return htmlContent;
+                                return htmlContent;
+                            }
+
+                            return null;
                         }
-
-                        return null;
                     }
 
                     return null;
@@ -315,14 +316,15 @@ namespace NetworkHelper
 
                         request.UserAgent = "quametia";
                         request.Timeout = 3000;
-                        HttpWebResponse response = (HttpWebResponse)request.GetResponse();//读取内容
-
-                        if (response.StatusCode == HttpStatusCode.OK)
+                        using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())//读取内容
                         {
-                            return true;
-                        }
+                            if (response.StatusCode == HttpStatusCode.OK)
+                            {
+                                return true;
+                            }
 
-                        return false;
+                            return false;
+                        }
                     }
 
                     return false;

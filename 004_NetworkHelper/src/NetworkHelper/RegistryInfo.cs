@@ -53,6 +53,7 @@ namespace NetworkHelper
                         RegistryKey key = softwareKey.OpenSubKey(keyName);
                         object krPath = key.GetValue("UnXmlPath");
                         object version = key.GetValue("Version");
+                        key.Close();
 
                         DataRow dr = dt.NewRow();
                         dr["Name"] = keyName;

@@ -77,11 +77,13 @@ namespace NetworkHelper
                 request.UserAgent = "update ";
                 request.Timeout = 5000;
                 request.CookieContainer = cookieContainer;
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-                content = sr.ReadToEnd();
-                sr.Close();
-                response.Close();
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                {
+                    StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
+                    content = sr.ReadToEnd();
+                    sr.Close();
+                    response.Close();
+                }
             }
             catch
             {
@@ -102,11 +104,14 @@ namespace NetworkHelper
             request.UserAgent = "update ";
             request.Timeout = 5000;
             request.CookieContainer = cookieContainer;
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-            StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
-            string content = sr.ReadToEnd();
-            sr.Close();
-            response.Close();
+            string content;
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            {
+                StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
+                content = sr.ReadToEnd();
+                sr.Close();
+                response.Close();
+            }
 
             Stream stream = new MemoryStream(Encoding.UTF8.GetBytes(content));
             DataTable dt = new DataTable();
