@@ -52,6 +52,9 @@ namespace QuameTia.Tests
         private static Default Open()
         {
             Environment.SetEnvironmentVariable("MONO_BROWSER_ENGINE", "webkit");
+            // The wait window's user32 calls take the stand-in beside NetHelper.exe, also where the test host loads it from (a shadow copy).
+            string user32 = Path.Combine(Path.GetDirectoryName(typeof(Default).Assembly.Location), "libuser32.so");
+            if (!File.Exists(user32)) File.Copy(Path.Combine(AppContext.BaseDirectory, "libuser32.so"), user32);
             Default form = new Default();
             form.Show();
             return form;

@@ -428,13 +428,17 @@ namespace NetworkHelper
 
         private void _ShowMsg()
         {
-            msg.ShowDialog();
             msg.WindowState = FormWindowState.Normal;
-
-            ShowWindowAsync(msg.Handle, WS_SHOWNORMAL);//显示
-            SetForegroundWindow(msg.Handle);//当到最前端
+            msg.Shown += new EventHandler(msg_Shown);
+            msg.ShowDialog();
 
             this.Activate();
+        }
+
+        private void msg_Shown(object sender, EventArgs e)
+        {
+            ShowWindowAsync(msg.Handle, WS_SHOWNORMAL);//显示
+            SetForegroundWindow(msg.Handle);//当到最前端
         }
 
         private void CloseMsg()
@@ -442,7 +446,15 @@ namespace NetworkHelper
             if (msg != null)
             {
                 msg.IsClose = true;
-                msg.Close();
+                //在提示窗口自己的线程上关闭
+                if (msg.IsHandleCreated)
+                {
+                    msg.Invoke(new MethodInvoker(msg.Close));
+                }
+                else
+                {
+                    msg.Close();
+                }
             }
         }
 
