@@ -52,23 +52,29 @@ namespace QuameTia.Tests
         private static Default Open()
         {
             Environment.SetEnvironmentVariable("MONO_BROWSER_ENGINE", "webkit");
+            // The wait window's user32 calls take the stand-in beside NetHelper.exe, also where the test host loads it from (a shadow copy).
+            string user32 = Path.Combine(Path.GetDirectoryName(typeof(Default).Assembly.Location), "libuser32.so");
+            if (!File.Exists(user32)) File.Copy(Path.Combine(AppContext.BaseDirectory, "libuser32.so"), user32);
             Default form = new Default();
             form.Show();
             return form;
         }
 
-        /// <summary>The page the scan leaves once its thread is done.</summary>
+        /// <summary>The page the scan leaves once its thread is done (it writes the page on the window's thread, kept running meanwhile).</summary>
         private static string Page(Default form)
         {
-            Helpers.Get<Thread>(form, "t").Join();
+            Thread scan = Helpers.Get<Thread>(form, "t");
+            while (!scan.Join(50))
+            {
+                Application.DoEvents();
+            }
             return Helpers.Get<WebBrowser>(form, "webBrowser1").Document.Body.InnerHtml;
         }
 
-        /// <summary>Starts NetHelper with the site installed on the port; the start's scan and 重新扫描's give their pages.</summary>
-        private static string[] Scan(int port)
+        /// <summary>Starts NetHelper with the sites installed; the start's scan and 重新扫描's give their pages.</summary>
+        private static string[] Scan(params string[] names)
         {
             Server server = ServeStandIn("1.000");
-            string name = Install(port);
             try
             {
                 using (Default form = Open())
@@ -81,7 +87,7 @@ namespace QuameTia.Tests
             finally
             {
                 server.Stop();
-                Registry.CurrentUser.DeleteSubKeyTree(@"Software\" + name);
+                foreach (string name in names) Registry.CurrentUser.DeleteSubKeyTree(@"Software\" + name);
             }
         }
 
@@ -117,7 +123,7 @@ namespace QuameTia.Tests
             TcpListener site = new TcpListener(IPAddress.Any, 0);
             site.Start();
             int port = ((IPEndPoint)site.LocalEndpoint).Port;
-            string[] pages = Scan(port);
+            string[] pages = Scan(Install(port));
             site.Stop();
 
             Assert.Equal(pages[0], pages[1]);
@@ -134,15 +140,21 @@ namespace QuameTia.Tests
         }
 
         [Fact]
-        public void ASiteOnlyThisMachineReachesIsDiagnosedAsALanFault()
+        public void ASiteOnlyThisMachineReachesIsDiagnosedAsALanFaultThoughASoundSiteFollows()
         {
-            TcpListener site = new TcpListener(IPAddress.Loopback, 0);
-            site.Start();
-            int port = ((IPEndPoint)site.LocalEndpoint).Port;
-            string html = Scan(port)[0];
-            site.Stop();
+            TcpListener[] sites = { new TcpListener(IPAddress.Any, 0), new TcpListener(IPAddress.Any, 0) };
+            Array.ForEach(sites, s => s.Start());
+            string[] names = sites.Select(s => Install(((IPEndPoint)s.LocalEndpoint).Port)).ToArray();
+            // The scan takes the sites in the registry's order: the first one it takes listens on this machine only.
+            int port = (int)RegistryInfo.GetSoftInfo(string.Join(";", names)).Rows[0]["Port"];
+            sites.Single(s => ((IPEndPoint)s.LocalEndpoint).Port == port).Stop();
+            TcpListener local = new TcpListener(IPAddress.Loopback, port);
+            local.Start();
+            string html = Scan(names)[0];
+            Array.ForEach(sites, s => s.Stop());
+            local.Stop();
 
-            string ip = Networks.GetNetworks().SelectMany(n => n.Ip).Last();
+            string ip = Networks.GetNetworks().SelectMany(n => n.Ip).First();
             Assert.Contains("http://" + ip + ":" + port + "</a> <span style='color:red'>异常</span>", html);
             Assert.Contains("将第一行黄色背景的IP地址设置为：" + ip.Substring(0, ip.LastIndexOf('.')) + ".8，确定即可。", html);
         }

@@ -46,12 +46,11 @@ namespace NetworkHelper
         {
             private Dictionary<string, int> softports = new Dictionary<string, int>();
             public HtmlDocument webBrowser;
+            public Control form;
 
             public void Down()
             {
                 //检查局域网端口是否开放
-                HtmlDocument bower = webBrowser;
-
                 DataTable sw = RegistryInfo.GetSoftInfo("QuadaNex;SWTraining");
 
                 foreach (DataRow row in sw.Rows)
@@ -82,12 +81,17 @@ namespace NetworkHelper
 
                 sb.AppendLine("<br />");
 
-                bower.Body.InnerHtml = sb.ToString();
+                ShowPage(sb.ToString());
 
                 string[] softstate = null;
                 foreach (string item in softports.Keys) 
                 {
-                    softstate = ShowSoft(networks, sb, item, myip);
+                    string[] state = ShowSoft(networks, sb, item, myip);
+                    //保留最先出错的软件：本机、局域网、互联网依次（"0"在"1"前）
+                    if (softstate == null || string.CompareOrdinal(state[0] + state[1] + state[2], softstate[0] + softstate[1] + softstate[2]) < 0)
+                    {
+                        softstate = state;
+                    }
                     sb.AppendLine("<br />");
                 }
                 sb.AppendLine("<br />");
@@ -156,7 +160,7 @@ namespace NetworkHelper
 
                 sb.AppendLine("</span>");
 
-                bower.Body.InnerHtml = sb.ToString();
+                ShowPage(sb.ToString());
 
             }
 
@@ -172,9 +176,10 @@ namespace NetworkHelper
 
                         bool isconnected = TestPort("127.0.0.1", port);
 
-                        res[0] = isconnected ? "1" : "0";
+                        //保留先发现的故障
+                        res[0] = isconnected && res[0] != "0" ? "1" : "0";
                         sb.AppendLine(string.Format("{0}本机访问地址：<a href=\"http://{1}{2}\" target=\"_blank\">http://{1}{2}</a> {3}<br />", swname, "127.0.0.1", port == 80 ? "" : ":" + port, GetState(isconnected)));
-                        webBrowser.Body.InnerHtml = sb.ToString();
+                        ShowPage(sb.ToString());
 
                         if (nw.DHCPEnabled)
                         {
@@ -185,12 +190,15 @@ namespace NetworkHelper
                             isconnected = TestPort(IP, port);
                         }
 
-                        res[1] = isconnected ? "1" : "0";
-                        res[3] = IP;
+                        if (res[1] != "0")
+                        {
+                            res[3] = IP;
+                        }
+                        res[1] = isconnected && res[1] != "0" ? "1" : "0";
                         res[4] = port.ToString();
                         string localip = isconnected ? "<span style='color:green'>正常</span>" : "<span style='color:red'>异常</span>";
                         sb.AppendLine(string.Format("{0}局域网访问地址：<a href=\"http://{1}{2}\" target=\"_blank\">http://{1}{2}</a> {3}<br />", swname, IP, port == 80 ? "" : ":" + port, GetState(isconnected)));
-                        webBrowser.Body.InnerHtml = sb.ToString();
+                        ShowPage(sb.ToString());
 
                         //创建例外
                         try
@@ -201,12 +209,12 @@ namespace NetworkHelper
 
                         isconnected = TestPort(ip, port);
 
-                        res[2] = isconnected ? "1" : "0";
+                        res[2] = isconnected && res[2] != "0" ? "1" : "0";
 
                         string wanipmsg = string.Format("{0}广域网访问地址：<a href=\"http://{1}{2}\" target=\"_blank\">http://{1}{2}</a> ", swname, WebUtility.HtmlEncode(ip), port == 80 ? "" : ":" + port);
                         sb.AppendLine(string.Format("{0}{1}<br />", wanipmsg, GetState(isconnected)));
 
-                        webBrowser.Body.InnerHtml = sb.ToString();
+                        ShowPage(sb.ToString());
                     }
 
                 }
@@ -242,6 +250,17 @@ namespace NetworkHelper
                 }
             }
 
+            //页面只在窗口的线程上改写
+            private void ShowPage(string html)
+            {
+                if (form.InvokeRequired)
+                {
+                    form.Invoke(new Action<string>(ShowPage), html);
+                    return;
+                }
+                webBrowser.Body.InnerHtml = html;
+            }
+
             public string GetState(bool state)
             {
                 return state ? "<span style='color:green'>正常</span>" : "<span style='color:red'>异常</span>";
@@ -260,19 +279,20 @@ namespace NetworkHelper
 
                         request.UserAgent = "quametia";
                         request.Timeout = 10000;
-                        HttpWebResponse response = (HttpWebResponse)request.GetResponse();//读取内容
-
-                        if (response.StatusCode == HttpStatusCode.OK)
+                        using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())//读取内容
                         {
-                            StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.GetEncoding(encoding));
-                            string htmlContent = sr.ReadToEnd();
-                            sr.Close();
-                            response.Close();
+                            if (response.StatusCode == HttpStatusCode.OK)
+                            {
+                                StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.GetEncoding(encoding));
+                                string htmlContent = sr.ReadToEnd();
+                                sr.Close();
+                                response.Close();
 
-                            return htmlContent;
+                                return htmlContent;
+                            }
+
+                            return null;
                         }
-
-                        return null;
                     }
 
                     return null;
@@ -296,14 +316,15 @@ namespace NetworkHelper
 
                         request.UserAgent = "quametia";
                         request.Timeout = 3000;
-                        HttpWebResponse response = (HttpWebResponse)request.GetResponse();//读取内容
-
-                        if (response.StatusCode == HttpStatusCode.OK)
+                        using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())//读取内容
                         {
-                            return true;
-                        }
+                            if (response.StatusCode == HttpStatusCode.OK)
+                            {
+                                return true;
+                            }
 
-                        return false;
+                            return false;
+                        }
                     }
 
                     return false;
@@ -349,6 +370,7 @@ namespace NetworkHelper
 
             TestPortClass test = new TestPortClass();
             test.webBrowser = webBrowser1.Document;
+            test.form = this;
             t = new Thread(new ThreadStart(test.Down));
             t.IsBackground = true;
             t.Start();
@@ -392,6 +414,7 @@ namespace NetworkHelper
 
             TestPortClass test = new TestPortClass();
             test.webBrowser = webBrowser1.Document;
+            test.form = this;
             t = new Thread(new ThreadStart(test.Down));//实例化线程函数
             t.IsBackground = true;
             t.Start();
@@ -405,13 +428,17 @@ namespace NetworkHelper
 
         private void _ShowMsg()
         {
-            msg.ShowDialog();
             msg.WindowState = FormWindowState.Normal;
-
-            ShowWindowAsync(msg.Handle, WS_SHOWNORMAL);//显示
-            SetForegroundWindow(msg.Handle);//当到最前端
+            msg.Shown += new EventHandler(msg_Shown);
+            msg.ShowDialog();
 
             this.Activate();
+        }
+
+        private void msg_Shown(object sender, EventArgs e)
+        {
+            ShowWindowAsync(msg.Handle, WS_SHOWNORMAL);//显示
+            SetForegroundWindow(msg.Handle);//当到最前端
         }
 
         private void CloseMsg()
@@ -419,7 +446,15 @@ namespace NetworkHelper
             if (msg != null)
             {
                 msg.IsClose = true;
-                msg.Close();
+                //在提示窗口自己的线程上关闭
+                if (msg.IsHandleCreated)
+                {
+                    msg.Invoke(new MethodInvoker(msg.Close));
+                }
+                else
+                {
+                    msg.Close();
+                }
             }
         }
 
