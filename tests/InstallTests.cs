@@ -76,9 +76,10 @@ namespace QuameTia.Tests
         }
 
         [Fact]
-        public void InstallCopiesSourceFilesMakesTheShortcutsAndWritesTheRegistry()
+        public void InstallCopiesOnceStopsWithoutRegAsmAndItsShortcutsAreRemovedAgain()
         {
             Registry.CurrentUser.DeleteSubKeyTree(EarlierVersion, false);
+            Registry.CurrentUser.DeleteSubKeyTree("Software\\QuameTia_IEBHO5.0", false);
             // SourceFiles beside the running program: under the test host, Application.StartupPath is the host's folder.
             string source = Path.Combine(Application.StartupPath, "SourceFiles");
             string target = null;
@@ -96,8 +97,10 @@ namespace QuameTia.Tests
                 {
                     form.Show();
                     Application.DoEvents();
-                    // 一键安装: the install runs on its own thread; the window closes after 安装成功。
-                    Call(form, "btnSetup_Click", null, EventArgs.Empty);
+                    // 一键安装, clicked again while the install runs on its own thread: one install only.
+                    Button setup = Get<Button>(form, "btnSetup");
+                    setup.PerformClick();
+                    setup.PerformClick();
                     Assert.True(WaitFor(() => form.IsDisposed, 60));
                     texts = boxes.Texts;
                 }
@@ -108,10 +111,18 @@ namespace QuameTia.Tests
                 Assert.Equal("ico", File.ReadAllText(target + "InstallTest\\Images\\a.ico"));
                 Assert.Contains(target + "InstallTest\\Images", Run.InstallDirs);
 
-                // RegAsm is missing here: each registration reports its error, then the install goes on.
-                Assert.Equal(IntPtr.Size == 8 ? 3 : 2, texts.Count);
-                Assert.Equal("安装成功。", texts.Last());
+                Assert.Equal(2, Run.InstallFiles.Count);
 
+                // RegAsm is missing here: the first registration reports its error, and the install stops
+                // unregistered, with no shortcut, no registry entry and no 安装成功。
+                Assert.Equal(1, texts.Count);
+                Assert.DoesNotContain("安装成功。", texts);
+                Assert.Empty(Run.ProgramsShortcuts);
+                Assert.Null(Registry.CurrentUser.OpenSubKey("Software\\QuameTia_IEBHO5.0"));
+
+                // The steps that follow a registration where RegAsm runs.
+                Shortcuts.CreateProgramsShortcut();
+                InstallerTools.WriteRegistryKey();
                 Assert.Equal(links, Run.ProgramsShortcuts);
                 string[] targets = { "Master.exe", "NetHelper.exe", "UnInstall.exe" };
                 for (int i = 0; i < links.Length; i++)
@@ -128,6 +139,11 @@ namespace QuameTia.Tests
                 foreach (string path in PostPlatform)
                     using (RegistryKey key = Registry.LocalMachine.OpenSubKey(path))
                         Assert.Contains("LANTEBEX 5.0", key.GetValueNames());
+
+                // Uninstalling removes every shortcut made, 网络诊断 included, then the emptied folder.
+                Shortcuts.DeleteProgramsShortcut();
+                Assert.All(links, link => Assert.False(File.Exists(link)));
+                Assert.False(Directory.Exists(Run.ProgramsPath));
             }
             finally
             {

@@ -72,14 +72,22 @@ namespace Install
 
             // IntPtr.Size is 8 only in a 64-bit process. In that case the component is registered
             // with both the 32-bit and the 64-bit RegAsm.
+            bool registered;
             if (IntPtr.Size == 8)
             {
-                RegAsm(32);
-                RegAsm(64);
+                registered = RegAsm(32) && RegAsm(64);
             }
             else
             {
-                RegAsm(32);
+                registered = RegAsm(32);
+            }
+
+            // A RegAsm that cannot be started leaves the component unregistered: the install stops
+            // and the window closes, which ends the program.
+            if (!registered)
+            {
+                this.Invoke(new MethodInvoker(this.Close));
+                return;
             }
 
             Shortcut.CreateProgramsShortcut();
@@ -99,8 +107,9 @@ namespace Install
         /// <summary>
         /// A target of 64 selects the Framework64 folder, and any other value selects Framework.
         /// The base is the parent of the system directory, so C:\Windows\System32 gives C:\Windows.
+        /// Returns false when RegAsm cannot be started, after showing why.
         /// </summary>
-        private void RegAsm(int target)
+        private bool RegAsm(int target)
         {
             try
             {
@@ -134,10 +143,12 @@ namespace Install
                 pr.WaitForExit();
 
                 pr.Close();
+                return true;
             }
             catch (Exception oe)
             {
                 MessageBox.Show(oe.Message);
+                return false;
             }
         }
         /// <summary>
@@ -295,7 +306,9 @@ namespace Install
 
         private void btnSetup_Click(object sender, EventArgs e)
         {
-            // Start runs on its own thread so the form keeps responding during the copy.
+            // Start runs on its own thread so the form keeps responding during the copy. The button
+            // stays disabled, so that a second click cannot start a second install alongside it.
+            this.btnSetup.Enabled = false;
             Thread t = new Thread(new ThreadStart(this.Start));
             t.Start();
         }

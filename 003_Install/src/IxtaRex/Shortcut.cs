@@ -184,7 +184,17 @@ namespace IxtaRex
             {
                 File.Delete(FilePath);
             }
+            FilePath = Shortcut.GetPath(ShortcutType.ProgramsManger);
+            if (File.Exists(FilePath))
+            {
+                File.Delete(FilePath);
+            }
             FilePath = Shortcut.GetPath(ShortcutType.ProgramsUpdate);
+            if (File.Exists(FilePath))
+            {
+                File.Delete(FilePath);
+            }
+            FilePath = Shortcut.GetPath(ShortcutType.ProgramsNetwork);
             if (File.Exists(FilePath))
             {
                 File.Delete(FilePath);
