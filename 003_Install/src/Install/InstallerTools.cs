@@ -219,9 +219,11 @@ namespace Install
                 // rights, and without them CreateSubKey throws.
                 Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\User Agent\\Post Platform");
                 Key.SetValue("LANTEBEX 5.0", "");
+                Key.Close();
                 Key = Registry.LocalMachine;
                 Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\5.0\\User Agent\\Post Platform");
                 Key.SetValue("LANTEBEX 5.0", "");
+                Key.Close();
             }
 
             {
