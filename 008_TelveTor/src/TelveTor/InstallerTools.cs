@@ -80,8 +80,8 @@ namespace TelveTor
                     if (p.MainModule.FileName.ToLower() == path.ToLower())
                     {
                         p.Kill();
-                        p.Close();
                         p.WaitForExit();
+                        p.Close();
                         Thread.Sleep(2000);
                         // Only the first matching process is stopped, and a two-second pause
                         // follows it.
