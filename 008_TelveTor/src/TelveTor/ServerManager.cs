@@ -64,9 +64,11 @@ namespace TelveTor
                 // Only the first binding is read, so the port and protocol of any other bindings
                 // are ignored.
                 Binding binding = bincollec[0];
-                // BindingInformation has the form "ip:port:host". GetInt keeps every digit, so
-                // "*:8080:" gives 8080.
-                _Port = GetInt(binding.BindingInformation);
+                // BindingInformation has the form "ip:port:host". The port sits between the last two
+                // colons (an IPv6 address has colons of its own), so "*:8080:" and
+                // "192.168.0.5:8080:www.example" both give 8080.
+                string[] parts = binding.BindingInformation.Split(':');
+                _Port = GetInt(parts[parts.Length - 2]);
                 _Protocol = binding.Protocol;
                 _SiteID = SiteID;
             }
@@ -83,11 +85,14 @@ namespace TelveTor
                             {
                                 PropertyCollection propertyCol = items.Properties;
                                 _SiteName = propertyCol["ServerComment"][0].ToString();
+                                items.Close();
                                 break;
                             }
                         }
                     }
+                    items.Close();
                 }
+                root.Close();
 
                 iis = new IISManager("127.0.0.1", SiteID);
                 root = new DirectoryEntry("IIS://localhost/W3SVC/" + SiteID);
@@ -96,6 +101,7 @@ namespace TelveTor
                 // ServerBindings entries have the form "ip:port:host". For ":80:", splitting on
                 // ':' puts "80" at index 1.
                 this._Port = int.Parse(propertyCol2["ServerBindings"][0].ToString().Split(':')[1]);
+                root.Close();
                 // On this path the protocol is always reported as http.
                 _Protocol = "http";
                 _SiteID = SiteID;
@@ -161,7 +167,7 @@ namespace TelveTor
                 vd.DefaultDoc = "Default.aspx";
                 vd.AccessRead = true;
                 vd.AccessScript = true;
-                vd.AccessWrite = true;
+                vd.AccessWrite = false;
                 vd.AnonymousUserName = UserName;
                 vd.AnonymousUserPass = Password;
                 vd.AppFriendlyName = string.Format("{0}{1}{2}",UnXml.ChineseName,UnXml.VersionYear,UnXml.TypeName);
