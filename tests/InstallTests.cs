@@ -115,7 +115,7 @@ namespace QuameTia.Tests
 
                 // RegAsm is missing here: the first registration reports its error, and the install stops
                 // unregistered, with no shortcut, no registry entry and no 安装成功。
-                Assert.Equal(1, texts.Count);
+                Assert.Single(texts);
                 Assert.DoesNotContain("安装成功。", texts);
                 Assert.Empty(Run.ProgramsShortcuts);
                 Assert.Null(Registry.CurrentUser.OpenSubKey("Software\\QuameTia_IEBHO5.0"));
