@@ -17,7 +17,7 @@ namespace WebHost
         private string VirtualPath = "/";
         private string Path = "";
 
-        private Microsoft.VisualStudio.WebHost.Server server;
+        private Server server;
 
         private System.Threading.Timer retry;
 
@@ -59,13 +59,13 @@ namespace WebHost
 
             DataTable dt = new DataTable("WebServer");
 
-            dt.Columns.Add("Port", System.Type.GetType("System.Int32"));
+            dt.Columns.Add("Port", typeof(int));
 
-            dt.Columns.Add("VirtualPath", System.Type.GetType("System.String"));
+            dt.Columns.Add("VirtualPath", typeof(string));
 
-            dt.Columns.Add("Path", System.Type.GetType("System.String"));
+            dt.Columns.Add("Path", typeof(string));
 
-            dt.Columns.Add("ServiceName", System.Type.GetType("System.String"));
+            dt.Columns.Add("ServiceName", typeof(string));
 
 
            
@@ -150,9 +150,7 @@ namespace WebHost
     {
         static void Main(string[] args)
         {
-            ServiceBase[] ServicesToRun;
-            ServicesToRun = new ServiceBase[] { new WebServer(args) };
-            ServiceBase.Run(ServicesToRun);
+            ServiceBase.Run(new WebServer(args));
         }
     }
 }
