@@ -49,16 +49,13 @@ namespace SilverReport
                 switch (ReportName)
                 {
                     case "ColumnReport":
-                        ColumnReport column = new ColumnReport(reportTitle, inputXml, width, height, year, month);
-                        Application.Current.RootVisual = column;
+                        Application.Current.RootVisual = new ColumnReport(reportTitle, inputXml, width, height, year, month);
                         break;
                     case "MonthReport":
-                        MonthReport month0 = new MonthReport(reportTitle, inputXml, width, height, year, month);
-                        Application.Current.RootVisual = month0;
+                        Application.Current.RootVisual = new MonthReport(reportTitle, inputXml, width, height, year, month);
                         break;
                     case "PieReport":
-                        PieReport pie = new PieReport(reportTitle, inputXml, width, height, year, month);
-                        Application.Current.RootVisual = pie;
+                        Application.Current.RootVisual = new PieReport(reportTitle, inputXml, width, height, year, month);
                         break;
                     // Any other ReportName falls back to MainPage, which draws the chart type
                     // given by RenderAs.

@@ -9,15 +9,6 @@ namespace SilverReport
     using System.Windows.Media.Animation;
     using System.Xml.Linq;
     using System.Linq;
-    using System.Collections.Generic;
-    using System;
-    using System.Linq;
-    using System.Collections.Generic;
-    using System.Windows;
-    using System.Windows.Controls;
-    using System.Windows.Documents;
-    using System.Windows.Ink;
-    using System.Windows.Media.Animation;
     using Visifire.Charts;
     using System.Windows.Browser;
     using System.Text;
@@ -97,9 +88,6 @@ namespace SilverReport
                 series.LabelEnabled = true;
 
                 DataPoint point;
-                int nowYear = DateTime.Now.Year;
-                int nowMonth = DateTime.Now.Month;
-                int nowDay = DateTime.Now.Day;
                 decimal total = 0;
                 foreach (CustomerInfo ci in cis)
                 {

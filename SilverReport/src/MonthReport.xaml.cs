@@ -10,16 +10,6 @@ namespace SilverReport
     using System.Windows.Media.Animation;
     using System.Xml.Linq;
     using System.Linq;
-    using System.Collections.Generic;
-    using System;
-    using System.Linq;
-    using System.Collections.Generic;
-    using System.Windows;
-    using System.Windows.Controls;
-    using System.Windows.Documents;
-    using System.Windows.Ink;
-    using System.Windows.Media;
-    using System.Windows.Media.Animation;
     using Visifire.Charts;
 
     public partial class MonthReport : UserControl
