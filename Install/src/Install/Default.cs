@@ -244,9 +244,9 @@ namespace Install
         {
             string path = string.Format("Software\\{0}{1}", "EvlaLix", "5.0");
 
-            RegistryKey hklm = Registry.CurrentUser;
+            RegistryKey hkcu = Registry.CurrentUser;
 
-            RegistryKey root = hklm.OpenSubKey(path);
+            RegistryKey root = hkcu.OpenSubKey(path);
 
             object oSearch_result = false;
 
@@ -254,7 +254,7 @@ namespace Install
             {
                 oSearch_result = true;
                 root.Close();
-                hklm.Close();
+                hkcu.Close();
             }
 
             return oSearch_result;
@@ -268,9 +268,9 @@ namespace Install
         {
             string path = string.Format("Software\\{0}{1}", "QuameTia_IEBHO5.0", "");
 
-            RegistryKey hklm = Registry.CurrentUser;
+            RegistryKey hkcu = Registry.CurrentUser;
 
-            RegistryKey root = hklm.OpenSubKey(path);
+            RegistryKey root = hkcu.OpenSubKey(path);
 
             object oValues = null;
             string sValues = " ";
@@ -278,7 +278,7 @@ namespace Install
             {
                 oValues = root.GetValue("InstallerPath", null);
                 root.Close();
-                hklm.Close();
+                hkcu.Close();
             }
 
             if (oValues != null)
