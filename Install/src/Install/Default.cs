@@ -42,7 +42,7 @@ namespace Install
             // its target directory.
             for (int i = 0; i < dirs.Count; i++)
             {
-                string dir = Run.TargetPath + dirs[i].ToString();
+                string dir = Run.TargetPath + dirs[i];
                 Directory.CreateDirectory(dir);
                 Run.InstallDirs.Add(dir);
             }
@@ -58,7 +58,7 @@ namespace Install
                 Application.DoEvents();
                 this.progressBar1.Value = i + 1;
 
-                string fileSaveName = Run.TargetPath + files[i].ToString();
+                string fileSaveName = Run.TargetPath + files[i];
 
                 // An existing file is deleted first, so that a file held open is caught here with
                 // a retry prompt. Cancel ends the whole process at once.
@@ -66,7 +66,7 @@ namespace Install
                 if (!isDelSucc)
                     Environment.Exit(0);
 
-                File.Copy(Application.StartupPath + "\\SourceFiles\\" + files[i].ToString(), fileSaveName, true);
+                File.Copy(Application.StartupPath + "\\SourceFiles\\" + files[i], fileSaveName, true);
                 Run.InstallFiles.Add(fileSaveName);
             }
 

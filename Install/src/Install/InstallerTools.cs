@@ -25,28 +25,28 @@ namespace Install
             for (int i = 0; i < Run.InstallFiles.Count; i++)
             {
                 row = dt.NewRow();
-                row["Path"] = Run.InstallFiles[i].ToString();
+                row["Path"] = Run.InstallFiles[i];
                 dt.Rows.Add(row);
             }
             dt = ds.Tables["Dirs"];
             for (int i = 0; i < Run.InstallDirs.Count; i++)
             {
                 row = dt.NewRow();
-                row["Path"] = Run.InstallDirs[i].ToString();
+                row["Path"] = Run.InstallDirs[i];
                 dt.Rows.Add(row);
             }
             dt = ds.Tables["DesktopShortcuts"];
             for (int i = 0; i < Run.DesktopShortcuts.Count; i++)
             {
                 row = dt.NewRow();
-                row["Path"] = Run.DesktopShortcuts[i].ToString();
+                row["Path"] = Run.DesktopShortcuts[i];
                 dt.Rows.Add(row);
             }
             dt = ds.Tables["ProgramsShortcuts"];
             for (int i = 0; i < Run.ProgramsShortcuts.Count; i++)
             {
                 row = dt.NewRow();
-                row["Path"] = Run.ProgramsShortcuts[i].ToString();
+                row["Path"] = Run.ProgramsShortcuts[i];
                 dt.Rows.Add(row);
             }
             dt = ds.Tables["RegistryKeys"];

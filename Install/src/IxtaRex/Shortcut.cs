@@ -257,7 +257,7 @@ namespace IxtaRex
                     {
                         ServerManager si = new ServerManager(Run.SiteID);
 
-                        CreateShortcut(SavePath, string.Format("{0}://127.0.0.1{1}/{2}", si.Protocol, Convert.ToInt32(si.Port) == 80 ? "" : ":" + si.Port, Run.VirtualPath), Run.TargetPath + "Images\\ICO.ico", "");
+                        CreateShortcut(SavePath, string.Format("{0}://127.0.0.1{1}/{2}", si.Protocol, si.Port == 80 ? "" : ":" + si.Port, Run.VirtualPath), Run.TargetPath + "Images\\ICO.ico", "");
                     }
                 }
                 else
