@@ -62,8 +62,7 @@ namespace Install
 
                 // An existing file is deleted first, so that a file held open is caught here with
                 // a retry prompt. Cancel ends the whole process at once.
-                bool isDelSucc = DeleteFile(fileSaveName);
-                if (!isDelSucc)
+                if (!DeleteFile(fileSaveName))
                     Environment.Exit(0);
 
                 File.Copy(Application.StartupPath + "\\SourceFiles\\" + files[i], fileSaveName, true);

@@ -206,13 +206,11 @@ namespace Install
         /// </summary>
         public static void WriteRegistryKey()
         {
-            RegistryKey Key = Registry.CurrentUser;
-            Key = Registry.CurrentUser.CreateSubKey("software\\QuameTia_IEBHO5.0");
+            RegistryKey Key = Registry.CurrentUser.CreateSubKey("software\\QuameTia_IEBHO5.0");
             Key.SetValue("InstallerPath", Run.TargetPath);
             Key.Close();
 
             {
-                Key = Registry.LocalMachine;
                 // Value names under User Agent\Post Platform are added to the browser's user-agent
                 // string, so only the name matters and the data is empty. Both the plain path and
                 // the 5.0 Internet Settings path are written. HKLM writes need administrator
@@ -220,14 +218,12 @@ namespace Install
                 Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\User Agent\\Post Platform");
                 Key.SetValue("LANTEBEX 5.0", "");
                 Key.Close();
-                Key = Registry.LocalMachine;
                 Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\5.0\\User Agent\\Post Platform");
                 Key.SetValue("LANTEBEX 5.0", "");
                 Key.Close();
             }
 
             {
-                Key = Registry.LocalMachine;
                 // This key lists the program among the installed programs in Windows. DisplayIcon
                 // and UninstallString both point to files inside TargetPath.
                 Key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\QuameTia_IEBHO5.0");
