@@ -60,10 +60,9 @@ namespace TelveTor
                         break;
                     }
 
-                BindingCollection bincollec = Servermanager.Sites[_SiteName].Bindings;
                 // Only the first binding is read, so the port and protocol of any other bindings
                 // are ignored.
-                Binding binding = bincollec[0];
+                Binding binding = Servermanager.Sites[_SiteName].Bindings[0];
                 // BindingInformation has the form "ip:port:host". The port sits between the last two
                 // colons (an IPv6 address has colons of its own), so "*:8080:" and
                 // "192.168.0.5:8080:www.example" both give 8080.
@@ -145,7 +144,7 @@ namespace TelveTor
                 Microsoft.Web.Administration.ServerManager Servermanager = new Microsoft.Web.Administration.ServerManager();
                 // Adds an application, not a bare virtual directory. Nothing is saved until
                 // CommitChanges.
-                Application app = Servermanager.Sites[_SiteName].Applications.Add("/" + VirtualName, TargetDirPath);
+                Servermanager.Sites[_SiteName].Applications.Add("/" + VirtualName, TargetDirPath);
                 Servermanager.CommitChanges();
             }
             else
