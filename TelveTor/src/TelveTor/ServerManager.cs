@@ -74,22 +74,22 @@ namespace TelveTor
             else
             {
                 DirectoryEntry root = new DirectoryEntry("IIS://localhost/W3SVC");
-                foreach (DirectoryEntry  items  in root.Children)
+                foreach (DirectoryEntry  site  in root.Children)
                 {
-                    if (items.SchemaClassName == "IIsWebServer")
+                    if (site.SchemaClassName == "IIsWebServer")
                     {
-                        if (items.Name != null && items.Name.Trim() != "")
+                        if (site.Name != null && site.Name.Trim() != "")
                         {
-                            if (items.Name.Trim() == SiteID.ToString())
+                            if (site.Name.Trim() == SiteID.ToString())
                             {
-                                PropertyCollection propertyCol = items.Properties;
+                                PropertyCollection propertyCol = site.Properties;
                                 _SiteName = propertyCol["ServerComment"][0].ToString();
-                                items.Close();
+                                site.Close();
                                 break;
                             }
                         }
                     }
-                    items.Close();
+                    site.Close();
                 }
                 root.Close();
 
