@@ -147,7 +147,7 @@ namespace TelveTor
             {
                 // Open sessions on the database are ended first, because DROP DATABASE fails while
                 // the database is in use. The result is not checked.
-                Exepro(ConnString);
+                KillDatabaseProcesses(ConnString);
                 SqlConnection sqlCn = new SqlConnection(ConnString);
                 // The name is escaped twice: quotes are doubled for the N'...' literal and closing
                 // brackets for the [...] identifier. For example, a]b'c becomes 'a]b''c' and
@@ -169,7 +169,7 @@ namespace TelveTor
         // Cannot drop database "TransactionDB_TEST" because it is currently in use.
         // Server: Msg 3013, Level 16, State 1, Line 1
         // DROP DATABASE is terminating abnormally.
-        static bool Exepro(String ConnString)
+        static bool KillDatabaseProcesses(String ConnString)
         {
             using (SqlConnection sqlCn = new SqlConnection(ConnString))
             {
