@@ -42,7 +42,7 @@ namespace Install
             // its target directory.
             for (int i = 0; i < dirs.Count; i++)
             {
-                string dir = Run.TargetPath + dirs[i].ToString();
+                string dir = Run.TargetPath + dirs[i];
                 Directory.CreateDirectory(dir);
                 Run.InstallDirs.Add(dir);
             }
@@ -58,15 +58,14 @@ namespace Install
                 Application.DoEvents();
                 this.progressBar1.Value = i + 1;
 
-                string fileSaveName = Run.TargetPath + files[i].ToString();
+                string fileSaveName = Run.TargetPath + files[i];
 
                 // An existing file is deleted first, so that a file held open is caught here with
                 // a retry prompt. Cancel ends the whole process at once.
-                bool isDelSucc = DeleteFile(fileSaveName);
-                if (!isDelSucc)
+                if (!DeleteFile(fileSaveName))
                     Environment.Exit(0);
 
-                File.Copy(Application.StartupPath + "\\SourceFiles\\" + files[i].ToString(), fileSaveName, true);
+                File.Copy(Application.StartupPath + "\\SourceFiles\\" + files[i], fileSaveName, true);
                 Run.InstallFiles.Add(fileSaveName);
             }
 
@@ -244,9 +243,9 @@ namespace Install
         {
             string path = string.Format("Software\\{0}{1}", "EvlaLix", "5.0");
 
-            RegistryKey hklm = Registry.CurrentUser;
+            RegistryKey hkcu = Registry.CurrentUser;
 
-            RegistryKey root = hklm.OpenSubKey(path);
+            RegistryKey root = hkcu.OpenSubKey(path);
 
             object oSearch_result = false;
 
@@ -254,7 +253,7 @@ namespace Install
             {
                 oSearch_result = true;
                 root.Close();
-                hklm.Close();
+                hkcu.Close();
             }
 
             return oSearch_result;
@@ -268,9 +267,9 @@ namespace Install
         {
             string path = string.Format("Software\\{0}{1}", "QuameTia_IEBHO5.0", "");
 
-            RegistryKey hklm = Registry.CurrentUser;
+            RegistryKey hkcu = Registry.CurrentUser;
 
-            RegistryKey root = hklm.OpenSubKey(path);
+            RegistryKey root = hkcu.OpenSubKey(path);
 
             object oValues = null;
             string sValues = " ";
@@ -278,7 +277,7 @@ namespace Install
             {
                 oValues = root.GetValue("InstallerPath", null);
                 root.Close();
-                hklm.Close();
+                hkcu.Close();
             }
 
             if (oValues != null)

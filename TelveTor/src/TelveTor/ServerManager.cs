@@ -60,10 +60,9 @@ namespace TelveTor
                         break;
                     }
 
-                BindingCollection bincollec = Servermanager.Sites[_SiteName].Bindings;
                 // Only the first binding is read, so the port and protocol of any other bindings
                 // are ignored.
-                Binding binding = bincollec[0];
+                Binding binding = Servermanager.Sites[_SiteName].Bindings[0];
                 // BindingInformation has the form "ip:port:host". The port sits between the last two
                 // colons (an IPv6 address has colons of its own), so "*:8080:" and
                 // "192.168.0.5:8080:www.example" both give 8080.
@@ -75,22 +74,22 @@ namespace TelveTor
             else
             {
                 DirectoryEntry root = new DirectoryEntry("IIS://localhost/W3SVC");
-                foreach (DirectoryEntry  items  in root.Children)
+                foreach (DirectoryEntry  site  in root.Children)
                 {
-                    if (items.SchemaClassName == "IIsWebServer")
+                    if (site.SchemaClassName == "IIsWebServer")
                     {
-                        if (items.Name != null && items.Name.Trim() != "")
+                        if (site.Name != null && site.Name.Trim() != "")
                         {
-                            if (items.Name.Trim() == SiteID.ToString())
+                            if (site.Name.Trim() == SiteID.ToString())
                             {
-                                PropertyCollection propertyCol = items.Properties;
+                                PropertyCollection propertyCol = site.Properties;
                                 _SiteName = propertyCol["ServerComment"][0].ToString();
-                                items.Close();
+                                site.Close();
                                 break;
                             }
                         }
                     }
-                    items.Close();
+                    site.Close();
                 }
                 root.Close();
 
@@ -145,7 +144,7 @@ namespace TelveTor
                 Microsoft.Web.Administration.ServerManager Servermanager = new Microsoft.Web.Administration.ServerManager();
                 // Adds an application, not a bare virtual directory. Nothing is saved until
                 // CommitChanges.
-                Application app = Servermanager.Sites[_SiteName].Applications.Add("/" + VirtualName, TargetDirPath);
+                Servermanager.Sites[_SiteName].Applications.Add("/" + VirtualName, TargetDirPath);
                 Servermanager.CommitChanges();
             }
             else
