@@ -101,7 +101,7 @@ namespace EvlaLix
                 try
                 {
                     
-                    Print printw = new Print();
+                    Print print = new Print();
                     int doctype = int.Parse(GetParm(urlparms, "doctype", "3"));
                     string xmlurl = GetParm(urlparms, "xmlurl", "");
                     string geturl = GetParm(urlparms, "geturl", "");
@@ -111,7 +111,7 @@ namespace EvlaLix
                     int printmode = int.Parse(GetParm(urlparms, "printmode", "0"));
                     if (decimal.Parse(lowestversion, CultureInfo.InvariantCulture) > 0)
                     {
-                        if (decimal.Parse(lowestversion, CultureInfo.InvariantCulture) > printw.GetVersion)
+                        if (decimal.Parse(lowestversion, CultureInfo.InvariantCulture) > print.GetVersion)
                         {
                             MessageBox.Show(string.Format("客户端控件版本过低，请下载 {0}及以上版本。", decimal.Parse(lowestversion, CultureInfo.InvariantCulture)));
                         }
@@ -119,10 +119,10 @@ namespace EvlaLix
                     baseaddress = HttpUtility.UrlDecode(baseaddress);
                     xmlurl = HttpUtility.UrlDecode(xmlurl);
                     xmlurl = (xmlurl.StartsWith("http://") || xmlurl.StartsWith("https://")) ? xmlurl : (baseaddress + xmlurl);
-                    printw.Coding = false;
-                    printw.BaseAddress = baseaddress;
-                    printw.Encoding = encoding;
-                    printw.DocType = doctype;
+                    print.Coding = false;
+                    print.BaseAddress = baseaddress;
+                    print.Encoding = encoding;
+                    print.DocType = doctype;
                     string getxml = GetXML(xmlurl, encoding);
 
                     if (getxml == null)
@@ -148,15 +148,15 @@ namespace EvlaLix
                         MessageBox.Show(getxml);
                         return;
                     }
-                    printw.LoadXml = getxml;
-                    printw.ExecPrint(printmode);
+                    print.LoadXml = getxml;
+                    print.ExecPrint(printmode);
                     if (!string.IsNullOrEmpty(geturl))
                     {
                         geturl = HttpUtility.UrlDecode(geturl);
                         geturl = (geturl.StartsWith("http://") || geturl.StartsWith("https://")) ? geturl : (baseaddress + geturl);
                         mshtml.HTMLDocument doc = (mshtml.HTMLDocument)webBrowser.Document;
-                        bool re = FoundPrintWeb(doc, geturl);
-                        if (!re)
+                        bool found = FoundPrintWeb(doc, geturl);
+                        if (!found)
                         {
                             MessageBox.Show("没找到来路页面。");
                         }
@@ -190,8 +190,8 @@ namespace EvlaLix
             {
                 Cancel = true;
                 // 采集
-                Collection co = new Collection(webBrowser);
-                co.ShowDialog();
+                Collection collection = new Collection(webBrowser);
+                collection.ShowDialog();
             }
         }
 
@@ -202,23 +202,23 @@ namespace EvlaLix
             {
                 if (found)
                     break;
-                object ob = i;
-                mshtml.HTMLWindow2 hdw = (mshtml.HTMLWindow2)doc.frames.item(ref ob);
+                object index = i;
+                mshtml.HTMLWindow2 window = (mshtml.HTMLWindow2)doc.frames.item(ref index);
 
-                if (hdw != null)
+                if (window != null)
                 {
-                    mshtml.HTMLDocument docs = (mshtml.HTMLDocument)hdw.document;
-                    if (docs != null)
+                    mshtml.HTMLDocument frameDoc = (mshtml.HTMLDocument)window.document;
+                    if (frameDoc != null)
                     {
-                        if (docs.getElementById("PrintWeb") != null)
+                        if (frameDoc.getElementById("PrintWeb") != null)
                         {
                             found = true;
-                            docs.getElementById("PrintWeb").setAttribute("src", geturl);
+                            frameDoc.getElementById("PrintWeb").setAttribute("src", geturl);
                             break;
                         }
-                        else if (docs.frames.length > 0)
+                        else if (frameDoc.frames.length > 0)
                         {
-                            found = FoundPrintWeb(docs, geturl);
+                            found = FoundPrintWeb(frameDoc, geturl);
                         }
                     }
                 }
@@ -254,27 +254,27 @@ namespace EvlaLix
                     HTMLDocument doc = (HTMLDocument)webBrowser.Document;
                     if (doc != null)
                     {
-                        CookieContainer cook = new CookieContainer();
+                        CookieContainer cookies = new CookieContainer();
                         {
-                            string docCook = doc.cookie;
-                            if (!string.IsNullOrEmpty(docCook))
+                            string docCookie = doc.cookie;
+                            if (!string.IsNullOrEmpty(docCookie))
                             {
-                                string[] cs = docCook.Split(';');
-                                foreach (string c in cs)
+                                string[] pairs = docCookie.Split(';');
+                                foreach (string c in pairs)
                                 {
-                                    string[] cVal = c.Split('=');
-                                    if (cVal.Length == 2)
+                                    string[] pair = c.Split('=');
+                                    if (pair.Length == 2)
                                     {
-                                        Cookie cookie = new Cookie(cVal[0].Trim().ToString(), cVal[1].Trim().ToString());
+                                        Cookie cookie = new Cookie(pair[0].Trim(), pair[1].Trim());
 
                                         cookie.Domain = doc.location.host;
-                                        cook.Add(cookie);
+                                        cookies.Add(cookie);
                                     }
                                 }
                             }
 
                         }
-                        request.CookieContainer = cook;
+                        request.CookieContainer = cookies;
                         request.UserAgent = "Suwangsoft";
                         request.Timeout = 20000;
                         using (HttpWebResponse response = (HttpWebResponse)(request.GetResponse()))
@@ -314,8 +314,7 @@ namespace EvlaLix
         {
             string filePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string fileUrl = filePath + "\\config.config";
-            DataTable dt = null;
-            dt = GetDataTable();
+            DataTable dt = GetDataTable();
             if (File.Exists(fileUrl))
             {
                 dt.ReadXml(fileUrl);
@@ -331,9 +330,8 @@ namespace EvlaLix
             dt.Columns.Add("Password", System.Type.GetType("System.String"));
             dt.Columns.Add("AreaCode", System.Type.GetType("System.String"));
             dt.Columns.Add("Mode", System.Type.GetType("System.Int32"));
-            DataTable tmp = dt;
-            tmp.PrimaryKey = new DataColumn[] { dt.Columns[0] };
-            return tmp;
+            dt.PrimaryKey = new DataColumn[] { dt.Columns[0] };
+            return dt;
         }
 
         private void webBrowser_DocumentComplete(object pDisp, ref object URL)
