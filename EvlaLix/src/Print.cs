@@ -162,7 +162,7 @@ namespace EvlaLix {
             foreach (XmlNode aNode in Reports) {
                 if (XmlHelper.isChildNode(aNode, "table")) {
                     List<XmlNode> tables = XmlHelper.GetChildNodes(aNode, "table");
-                    bool flag = false;
+                    bool paged = false;
                     foreach (XmlNode table in tables) {
                         if (XmlHelper.isAtt(table, "maxlines") || XmlHelper.isAtt(table, "pagelines")) {
                             int maxLines = XmlHelper.GetInt(table, "maxlines");
@@ -184,10 +184,10 @@ namespace EvlaLix {
                                     }
                                 }
                             }
-                            flag = true;
+                            paged = true;
                         }
                     }
-                    if (!flag) {
+                    if (!paged) {
                         pc++;
                     }
                 } else {
@@ -269,27 +269,27 @@ namespace EvlaLix {
                 this.printDocument1.DefaultPageSettings.Margins.Left = Tools.MarginValue(Element.Getin(sl));/*左边距*/
                 this.printDocument1.DefaultPageSettings.Margins.Right = Tools.MarginValue(Element.Getin(sr));/*右边距*/
 
-                PaperSize ps1;
+                PaperSize customSize;
                 if (!string.IsNullOrEmpty(PaperKind)) {
-                    foreach (PaperSize a in this.printDocument1.PrinterSettings.PaperSizes) {
-                        if (PaperKind.Trim().ToLower() == a.Kind.ToString().ToLower()) {
-                            PaperName = a.Kind.ToString();
-                            this.printDocument1.DefaultPageSettings.PaperSize = a;
+                    foreach (PaperSize size in this.printDocument1.PrinterSettings.PaperSizes) {
+                        if (PaperKind.Trim().ToLower() == size.Kind.ToString().ToLower()) {
+                            PaperName = size.Kind.ToString();
+                            this.printDocument1.DefaultPageSettings.PaperSize = size;
                             break;
                         }
                     }
                 } else {
-                    ps1 = new PaperSize("Custom", (int)Element.Getin(Element.Getmm(width)), (int)Element.Getin(Element.Getmm(height)));
-                    this.printDocument1.DefaultPageSettings.PaperSize = ps1;
+                    customSize = new PaperSize("Custom", (int)Element.Getin(Element.Getmm(width)), (int)Element.Getin(Element.Getmm(height)));
+                    this.printDocument1.DefaultPageSettings.PaperSize = customSize;
                     this.printDocument1.DefaultPageSettings.PaperSize.RawKind = 256;
                 }
 
                 this.printPreviewDialog1.Document = this.printDocument1;
 
                 /*设置默认字体属性*/
-                if (XmlHelper.GetChildNode(ps, "fontname") != null) { XmlHelper.FontName = XmlHelper.GetChildNodeText(ps, "fontname").ToString(); } else { XmlHelper.FontName = "宋体"; }
+                if (XmlHelper.GetChildNode(ps, "fontname") != null) { XmlHelper.FontName = XmlHelper.GetChildNodeText(ps, "fontname"); } else { XmlHelper.FontName = "宋体"; }
                 if (XmlHelper.GetChildNode(ps, "fontsize") != null) { XmlHelper.FontSize = int.Parse(XmlHelper.GetChildNodeText(ps, "fontsize")); } else { XmlHelper.FontSize = 10; }
-                if (XmlHelper.GetChildNode(ps, "fontcolor") != null) { XmlHelper.FontColor = XmlHelper.GetChildNodeText(ps, "fontcolor").ToString(); } else { XmlHelper.FontColor = "Black"; }
+                if (XmlHelper.GetChildNode(ps, "fontcolor") != null) { XmlHelper.FontColor = XmlHelper.GetChildNodeText(ps, "fontcolor"); } else { XmlHelper.FontColor = "Black"; }
             }
         }
 
@@ -336,13 +336,13 @@ namespace EvlaLix {
                 } else {
                     doc = new XmlDocument();
                     doc.XmlResolver = null;
-                    string n = "";
+                    string xml = "";
                     if (this.coding) {
-                        n = EvlaLix.Code64.DecodeBase64(this.encoding, this.loadXml);
+                        xml = EvlaLix.Code64.DecodeBase64(this.encoding, this.loadXml);
                     } else {
-                        n = this.loadXml;
+                        xml = this.loadXml;
                     }
-                    doc.LoadXml(n);
+                    doc.LoadXml(xml);
                 }
             } catch (Exception ex) {
                 MessageBox.Show("载入文档时出错：" + ex.ToString());
@@ -365,22 +365,22 @@ namespace EvlaLix {
                 this.docType = GetDocType(doc.SelectSingleNode(".//html/head/pagesetting"));
             }
 
-            ClientPrintSet js = new ClientPrintSet(this.docType);
+            ClientPrintSet printSet = new ClientPrintSet(this.docType);
 
-            if (js != null) {
-                if (js.PrinterName != "") {
+            if (printSet != null) {
+                if (printSet.PrinterName != "") {
                     this.printDialog1.Document = this.printDocument1;
-                    this.printDialog1.PrinterSettings.PrinterName = js.PrinterName;
+                    this.printDialog1.PrinterSettings.PrinterName = printSet.PrinterName;
                     if (this.printDialog1.PrinterSettings.IsValid) {
-                        if (js.PrintModeID != 0) PrintMode = js.PrintModeID;
+                        if (printSet.PrintModeID != 0) PrintMode = printSet.PrintModeID;
                     } else {
-                        MessageBox.Show(string.Format("打印机“{0}”无效。", js.PrinterName));
+                        MessageBox.Show(string.Format("打印机“{0}”无效。", printSet.PrinterName));
                         Application.Exit();
                         return;
                     }
                 } else {
-                    if (js.PrintModeID != 0) {
-                        PrintMode = js.PrintModeID;
+                    if (printSet.PrintModeID != 0) {
+                        PrintMode = printSet.PrintModeID;
                     }
                 }
             }
@@ -391,7 +391,7 @@ namespace EvlaLix {
                 XmlNode style = this.doc.SelectSingleNode(".//html/head/style");
                 //读取样式文件,存储到style文件
                 if (style != null) {
-                    StyleClass Items = new StyleClass();
+                    StyleClass styles = new StyleClass();
                     string styleTxt = style.InnerText;
                     styleTxt = styleTxt.Replace(" ", "");
                     styleTxt = styleTxt.Replace("\n", "");
@@ -400,9 +400,9 @@ namespace EvlaLix {
                     foreach (Match m in ms) {
                         string key = m.Groups["key"].Value;
                         string value = m.Groups["value"].Value;
-                        Items.Items.Add(key, value);
+                        styles.Items.Add(key, value);
                     }
-                    StyleClass.Styles = Items;
+                    StyleClass.Styles = styles;
                 }
 
                 SettingPrinter(doc.SelectSingleNode(".//html/head/pagesetting"));
@@ -456,12 +456,12 @@ namespace EvlaLix {
         /// <returns></returns>
         private string GetInstallerPath() {
             string appname = "Software\\\\EvlaLix5.0";
-            RegistryKey MyComputer = Registry.CurrentUser;//HKCU
-            RegistryKey key = MyComputer.OpenSubKey(appname);
+            RegistryKey currentUser = Registry.CurrentUser;//HKCU
+            RegistryKey key = currentUser.OpenSubKey(appname);
 
             string installpath = key.GetValue("InstallerPath").ToString();
             key.Close();
-            MyComputer.Close();
+            currentUser.Close();
 
             return installpath;
         }
@@ -474,13 +474,13 @@ namespace EvlaLix {
             }
             Graphics g = ev.Graphics;
             g.PageUnit = GraphicsUnit.Millimeter;
-            XmlNode PrintSet = doc.SelectSingleNode(".//html/head/pagesetting");
+            XmlNode pageSetting = doc.SelectSingleNode(".//html/head/pagesetting");
             g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 
-            bool flag = false;
+            bool hasMorePages = false;
             Element element = null;
 
             Parser.BaseAddress = this.baseAddress;
@@ -492,24 +492,22 @@ namespace EvlaLix {
             if (PhysicalMargins == null) {
                 PhysicalMargins = Element.GetPhysicalMargins(ev);
 
-                Margins a = new Margins();
-                a = PhysicalMargins;
-                Margins b = new Margins();
+                Margins adjusted = new Margins();
 
                 float left = ev.PageSettings.Margins.Left * 0.254f;
                 float top = ev.PageSettings.Margins.Top * 0.254f;
                 float right = ev.PageSettings.Margins.Right * 0.254f;
                 float bottom = ev.PageSettings.Margins.Bottom * 0.254f;
 
-                b.Left = (left - a.Left) < 0 ? 0 : (left - a.Left);
-                b.Top = (top - a.Top) < 0 ? 0 : (top - a.Top);
-                b.Right = (right + a.Right);
-                b.Bottom = (bottom + a.Bottom);
+                adjusted.Left = (left - PhysicalMargins.Left) < 0 ? 0 : (left - PhysicalMargins.Left);
+                adjusted.Top = (top - PhysicalMargins.Top) < 0 ? 0 : (top - PhysicalMargins.Top);
+                adjusted.Right = (right + PhysicalMargins.Right);
+                adjusted.Bottom = (bottom + PhysicalMargins.Bottom);
 
-                ev.PageSettings.Margins.Left = Tools.MarginValue(Element.Getin(b.Left));/*左边距*/
-                ev.PageSettings.Margins.Top = Tools.MarginValue(Element.Getin(b.Top));/*上边距*/
-                ev.PageSettings.Margins.Right = Tools.MarginValue(Element.Getin(b.Right));/*右边距*/
-                ev.PageSettings.Margins.Bottom = Tools.MarginValue(Element.Getin(b.Bottom));/*下边距*/
+                ev.PageSettings.Margins.Left = Tools.MarginValue(Element.Getin(adjusted.Left));/*左边距*/
+                ev.PageSettings.Margins.Top = Tools.MarginValue(Element.Getin(adjusted.Top));/*上边距*/
+                ev.PageSettings.Margins.Right = Tools.MarginValue(Element.Getin(adjusted.Right));/*右边距*/
+                ev.PageSettings.Margins.Bottom = Tools.MarginValue(Element.Getin(adjusted.Bottom));/*下边距*/
             }
             if (AdapterMargins == null) {
                 AdapterMargins = Element.GetPageMargins(ev);
@@ -539,7 +537,7 @@ namespace EvlaLix {
 
             bool bShowPageNo = true;
             if (Reports.Count > 0) {
-                XmlNode rpt = (XmlNode)Reports[0];
+                XmlNode rpt = Reports[0];
                 Element report = new Element(rpt);
 
                 string txt = XmlHelper.GetAttText(rpt, "showpageno");
@@ -553,7 +551,7 @@ namespace EvlaLix {
                     element = Parser.CreateElement(node, report);
                     try {
                         if (element.Draw(g)) {
-                            flag = true;
+                            hasMorePages = true;
                         } else {
                             continue;
                         }
@@ -561,7 +559,7 @@ namespace EvlaLix {
                         throw e;
                     }
                 }
-                if (flag) {
+                if (hasMorePages) {
                     this.isReport = false;
                 } else {
                     this.isReport = true;
@@ -569,7 +567,7 @@ namespace EvlaLix {
                 if (isReport) {
                     Reports.Remove(rpt);
                     if (Reports.Count > 0) {
-                        flag = true;
+                        hasMorePages = true;
                     }
                 }
             }
@@ -578,8 +576,8 @@ namespace EvlaLix {
 
             /*添加页码*/
             if (bShowPageNo) {
-                if (PrintSet != null) {
-                    XmlNode pagenode = XmlHelper.GetChildNode(PrintSet, "pageno");
+                if (pageSetting != null) {
+                    XmlNode pagenode = XmlHelper.GetChildNode(pageSetting, "pageno");
                     if (pagenode != null) {
                         PageNO pageno = new PageNO(pagenode, pageIndex, pages);
                         Margins margins = EvlaLix.Element.GetPageMargins(ev);
@@ -588,7 +586,7 @@ namespace EvlaLix {
                 }
             }
 
-            ev.HasMorePages = flag;
+            ev.HasMorePages = hasMorePages;
         }
 
         private void printDocument1_BeginPrint(object sender, PrintEventArgs e) {
