@@ -58,14 +58,14 @@ namespace EvlaLix
             XmlNode thead = XmlHelper.GetChildNode(tableNode, "thead");
             if (thead != null && thead.HasChildNodes)
             {
-                Element Thead = new Element(thead, this);
-                Thead.accSelf();
+                Element head = new Element(thead, this);
+                head.accSelf();
 
                 int i = 0;
                 foreach (XmlNode trNode in thead.ChildNodes)
                 {
-                    Record sd = this.Record(i, thead.ChildNodes.Count);
-                    y += DrawTR(g, Thead, x, y, trNode,sd);
+                    Record record = this.Record(i, thead.ChildNodes.Count);
+                    y += DrawTR(g, head, x, y, trNode,record);
                     i++;
                 }
             }
@@ -446,13 +446,13 @@ namespace EvlaLix
             XmlNode tfoot = XmlHelper.GetChildNode(tableNode, "tfoot");
             if (tfoot != null && tfoot.HasChildNodes)
             {
-                Element Tfoot = new Element(tfoot, this);
-                Tfoot.accSelf();
+                Element foot = new Element(tfoot, this);
+                foot.accSelf();
                 int i = 0;
                 foreach (XmlNode trNode in tfoot.ChildNodes)
                 {
-                    Record sd = this.Record(i, tfoot.ChildNodes.Count);
-                    y += DrawTR(g, Tfoot, x, y, trNode,sd);
+                    Record record = this.Record(i, tfoot.ChildNodes.Count);
+                    y += DrawTR(g, foot, x, y, trNode,record);
                     i++;
                 }
             }
@@ -581,12 +581,12 @@ namespace EvlaLix
         {
             // The row pen is cloned so square caps and per-side settings do not alter the row's
             // own pen.
-            Pen prnP = (Pen)tr.Pen.Clone();
-            prnP.StartCap = LineCap.Square;
-            prnP.EndCap = LineCap.Square;
+            Pen cellPen = (Pen)tr.Pen.Clone();
+            cellPen.StartCap = LineCap.Square;
+            cellPen.EndCap = LineCap.Square;
             
-            SWDraw.Pens pens = new SWDraw.Pens(prnP);
-            prnP.Dispose();
+            SWDraw.Pens pens = new SWDraw.Pens(cellPen);
+            cellPen.Dispose();
             Element td = new Element(tdNode, tr);
 
             #region 是否显示边框
@@ -674,8 +674,8 @@ namespace EvlaLix
                         case "child":
                             foreach (XmlNode element in tdNode.ChildNodes)
                             {
-                                Element draw1 = Parser.CreateElement(element, td);
-                                draw1.Draw(g);
+                                Element child = Parser.CreateElement(element, td);
+                                child.Draw(g);
                             }
                             break;
                         case "p":
