@@ -41,7 +41,7 @@ namespace EvlaLix {
 
 			Pen pen = this.Pen;
 
-			int iid = 0;
+			int index = 0;
 			// This counts every child node, including text and comment nodes, so whitespace
 			// between items counts toward the First/Last positions and gets drawn as an item of
 			// its own.
@@ -57,15 +57,15 @@ namespace EvlaLix {
 				// Each item starts where the previous item ended on the layout axis. The other
 				// coordinate stays at the list's CurrentX or CurrentY.
 				foreach (XmlNode liNode in uiNode.ChildNodes) {
-					SWDraw.Record record = Record(iid, count);
+					SWDraw.Record record = Record(index, count);
 					_x += DrawLI(g, this, _x, _y, liNode, record, true);
-					iid++;
+					index++;
 				}
 			} else {
 				foreach (XmlNode liNode in uiNode.ChildNodes) {
-					SWDraw.Record record = Record(iid, count);
+					SWDraw.Record record = Record(index, count);
 					_y += DrawLI(g, this, _x, _y, liNode, record, false);
-					iid++;
+					index++;
 				}
 			}
 			// Draw always returns false, whatever the layout.
@@ -75,11 +75,11 @@ namespace EvlaLix {
 		private float DrawLI(Graphics g, Element tr, float x, float y, XmlNode tdNode, SWDraw.Record Rd, bool getWidth) {
 			// The list's pen is cloned so that the square caps and per-side widths set here stay
 			// on the copy and don't change tr.Pen.
-			Pen _pen = (Pen)tr.Pen.Clone();
-			_pen.StartCap = System.Drawing.Drawing2D.LineCap.Square;
-			_pen.EndCap = System.Drawing.Drawing2D.LineCap.Square;
-			SWDraw.Pens pens = new SWDraw.Pens(_pen);
-			_pen.Dispose();
+			Pen itemPen = (Pen)tr.Pen.Clone();
+			itemPen.StartCap = System.Drawing.Drawing2D.LineCap.Square;
+			itemPen.EndCap = System.Drawing.Drawing2D.LineCap.Square;
+			SWDraw.Pens pens = new SWDraw.Pens(itemPen);
+			itemPen.Dispose();
 
 			Element td = new Element(tdNode, tr);
 			td.CurrentX = x;
@@ -134,8 +134,8 @@ namespace EvlaLix {
 			td.accSelf();
 			// The size is read after accSelf has applied the border styles; this value is what the
 			// caller uses to advance to the next item.
-			float dtx = td.Style.width;
-			float dty = td.Style.height;
+			float width = td.Style.width;
+			float height = td.Style.height;
 
 			// The pens have to be configured from the item's final style before the cell frame and
 			// background are drawn.
@@ -220,7 +220,7 @@ namespace EvlaLix {
 			y += td.Y;
 			// Horizontal layout returns the item's width and vertical layout its height, matching
 			// the axis that Draw advances along.
-			if (getWidth) return dtx; else return dty;
+			if (getWidth) return width; else return height;
 		}
 
 		private void SetPens(SWDraw.Pens pens, Element element) {
