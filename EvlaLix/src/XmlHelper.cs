@@ -96,10 +96,10 @@ namespace EvlaLix
         {
             // A missing attribute gives Black; an unknown color name is passed to Color.FromName
             // as is.
-            string Color = GetAttText(xn, name);
-            if (Color == null)
-            { Color = "Black"; }
-            return System.Drawing.Color.FromName(Color);
+            string color = GetAttText(xn, name);
+            if (color == null)
+            { color = "Black"; }
+            return System.Drawing.Color.FromName(color);
         }
         /// <summary>
         /// 获取点阵数
@@ -109,11 +109,11 @@ namespace EvlaLix
         /// <returns></returns>
         public static float GetDot(XmlNode xn, string name)
         {
-            string width = GetAttText(xn, name);
-            if (width == null)
-                width = "0";
+            string value = GetAttText(xn, name);
+            if (value == null)
+                value = "0";
             // A missing attribute is read as "0".
-            return Element.Getmm(width);
+            return Element.Getmm(value);
         }
         /// <summary>
         /// 获取int数
@@ -121,11 +121,11 @@ namespace EvlaLix
         /// <returns></returns>
         public static int GetInt(XmlNode xn, string name)
         {
-            string width = GetAttText(xn, name);
-            if (width == null)
-                width = "0";
+            string value = GetAttText(xn, name);
+            if (value == null)
+                value = "0";
             // A missing attribute gives 0; a value int.Parse cannot read throws FormatException.
-            return int.Parse(width);
+            return int.Parse(value);
         }
         /// <summary>
         /// 获取边线端点类型
