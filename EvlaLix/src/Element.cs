@@ -166,8 +166,7 @@ namespace EvlaLix
         {
             get
             {
-                Font f = new Font(Style.font_family, Style.font_size, Style.font_style);
-                return f;
+                return new Font(Style.font_family, Style.font_size, Style.font_style);
             }
         }
 
@@ -443,8 +442,7 @@ namespace EvlaLix
             // Millimetres go to tenths of a millimetre first. Display units are hundredths of an
             // inch, so 25.4 mm becomes 254 tenths and then 100.
             mm = mm * 10;
-            Single v = (float)PrinterUnitConvert.Convert((double)mm, PrinterUnit.TenthsOfAMillimeter, PrinterUnit.Display);
-            return v;
+            return (float)PrinterUnitConvert.Convert(mm, PrinterUnit.TenthsOfAMillimeter, PrinterUnit.Display);
         }
 
 
