@@ -28,7 +28,7 @@ namespace EvlaLix
     InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IObjectSafety
     {
-        void GetInterfacceSafyOptions(int riid, out int pdwSupportedOptions, out int pdwEnabledOptions);
+        void GetInterfaceSafetyOptions(int riid, out int pdwSupportedOptions, out int pdwEnabledOptions);
 
         void SetInterfaceSafetyOptions(int riid, int dwOptionsSetMask, int dwEnabledOptions);
     }

@@ -49,7 +49,7 @@ namespace EvlaLix {
         }
 
         #region IObjectSafety 成员
-        public void GetInterfacceSafyOptions(int riid, out int pdwSupportedOptions, out int pdwEnabledOptions) {
+        public void GetInterfaceSafetyOptions(int riid, out int pdwSupportedOptions, out int pdwEnabledOptions) {
             pdwSupportedOptions = 1;
             pdwEnabledOptions = 2;
         }
