@@ -7,7 +7,7 @@ namespace UpdateQuadaNex
     using System.IO;
     using System.Net;
     using System.Windows.Forms;
-    using Logic = CyvaTor.UpdateSettings;
+    using CyvaTor;
 
     public class Default : Form
     {
@@ -53,7 +53,7 @@ namespace UpdateQuadaNex
             Control.CheckForIllegalCrossThreadCalls = false;
             this.InitializeComponent();
             // Starting minimized also hides the taskbar button, so the app begins as a tray icon.
-            if (Logic.MinWindow)
+            if (UpdateSettings.MinWindow)
             {
                 base.WindowState = FormWindowState.Minimized;
                 base.ShowInTaskbar = false;
@@ -105,10 +105,10 @@ namespace UpdateQuadaNex
             // The value is written only when it is absent, so an existing entry keeps its command.
             // The name is SoftName + GetMostlyVersion + "Update", which GetRun and DeleteRun use
             // too.
-            if (key2.GetValue(Logic.SoftName + Logic.GetMostlyVersion + "Update") == null)
+            if (key2.GetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update") == null)
             {
                 string command = Application.StartupPath + @"\RunUpdate.exe -h";
-                key2.SetValue(Logic.SoftName + Logic.GetMostlyVersion + "Update", command);
+                key2.SetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update", command);
             }
             key2.Close();
             localMachine.Close();
@@ -123,9 +123,9 @@ namespace UpdateQuadaNex
             {
                 key2 = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             }
-            if (key2.GetValue(Logic.SoftName + Logic.GetMostlyVersion + "Update") != null)
+            if (key2.GetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update") != null)
             {
-                key2.DeleteValue(Logic.SoftName + Logic.GetMostlyVersion + "Update", false);
+                key2.DeleteValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update", false);
             }
             key2.Close();
             localMachine.Close();
@@ -150,22 +150,22 @@ namespace UpdateQuadaNex
             string appSettings = config.GetAppSettings("SoftName");
             if (!string.IsNullOrEmpty(appSettings))
             {
-                Logic.SoftName = appSettings;
+                UpdateSettings.SoftName = appSettings;
             }
-            this.Text = string.Format("{0} 更新程序", Logic.SoftName);
-            this.notifyIcon1.Text = string.Format("{0} 更新程序", Logic.SoftName);
-            this.toolStripMenuItem1.Text = Logic.SoftName;
+            this.Text = string.Format("{0} 更新程序", UpdateSettings.SoftName);
+            this.notifyIcon1.Text = string.Format("{0} 更新程序", UpdateSettings.SoftName);
+            this.toolStripMenuItem1.Text = UpdateSettings.SoftName;
             // A missing assembly in bin is restored from the Update folder copy with the '~'
             // prefix. With neither present, loading stops with an exception.
-            if (!File.Exists(Application.StartupPath + @"\bin\" + Logic.DllName))
+            if (!File.Exists(Application.StartupPath + @"\bin\" + UpdateSettings.DllName))
             {
-                if (File.Exists(Application.StartupPath + @"\Update\~" + Logic.DllName))
+                if (File.Exists(Application.StartupPath + @"\Update\~" + UpdateSettings.DllName))
                 {
-                    File.Copy(Application.StartupPath + @"\Update\~" + Logic.DllName, Application.StartupPath + @"\bin\" + Logic.DllName);
+                    File.Copy(Application.StartupPath + @"\Update\~" + UpdateSettings.DllName, Application.StartupPath + @"\bin\" + UpdateSettings.DllName);
                 }
                 else
                 {
-                    throw new Exception(string.Format("没有找到程序集{0}。", Logic.DllName));
+                    throw new Exception(string.Format("没有找到程序集{0}。", UpdateSettings.DllName));
                 }
             }
             this.SetVersion();
@@ -174,7 +174,7 @@ namespace UpdateQuadaNex
             // timer interval. The next line must run after it, so the first check uses
             // StartInterval.
             this.tbxMin.Text = num.ToString();
-            this.timer1.Interval = Logic.StartInterval;
+            this.timer1.Interval = UpdateSettings.StartInterval;
             this.timer1.Start();
             // Setting Checked raises CheckedChanged only when the value differs from the designer
             // default of true. The explicit RegRun/DeleteRun below makes the registry match in
@@ -236,7 +236,7 @@ namespace UpdateQuadaNex
             {
                 key2 = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             }
-            if (key2.GetValue(Logic.SoftName + Logic.GetMostlyVersion + "Update") == null)
+            if (key2.GetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update") == null)
             {
                 flag = false;
             }
@@ -620,7 +620,7 @@ namespace UpdateQuadaNex
                 RegistryKey key = Registry.CurrentUser;
                 // Per-user settings key, e.g. Software\{SoftName}{GetMostlyVersion}. CreateSubKey
                 // opens the key if it already exists.
-                key = Registry.CurrentUser.CreateSubKey(string.Format("Software\\{0}{1}", Logic.SoftName, Logic.GetMostlyVersion));
+                key = Registry.CurrentUser.CreateSubKey(string.Format("Software\\{0}{1}", UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion));
                 key.SetValue("UpdateMinute", this.GetInt(this.tbxMin.Text));
                 key.Close();
             }
@@ -635,7 +635,7 @@ namespace UpdateQuadaNex
             try
             {
                 decimal newVersion;
-                SelectServer server = new SelectServer(Logic.DefaultUrl, Application.StartupPath + @"\services.ini");
+                SelectServer server = new SelectServer(UpdateSettings.DefaultUrl, Application.StartupPath + @"\services.ini");
                 string fastHostUrl = server.FastHostUrl;
                 // The reachability probe and the service call both wait up to 20 seconds: WebState
                 // takes seconds, and 0x4e20 is 20000 ms.
@@ -644,14 +644,14 @@ namespace UpdateQuadaNex
                     service2009 = new UpdateQuadaNex.Update.UpdateService2009();
                     service2009.Url = fastHostUrl;
                     service2009.Timeout = 0x4e20;
-                    newVersion = service2009.GetNewVersion(Logic.SoftName, Logic.GetMostlyVersion);
-                    if (newVersion > Logic.Version)
+                    newVersion = service2009.GetNewVersion(UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion);
+                    if (newVersion > UpdateSettings.Version)
                     {
                         // The balloon shows only while the form sits in the tray. The version
                         // label updates in either case.
                         if (this.notifyIcon1.Visible && ((base.WindowState == FormWindowState.Minimized) || !this.Visible))
                         {
-                            this.notifyIcon1.BalloonTipTitle = string.Format("{0} 发现新版本。", Logic.SoftName);
+                            this.notifyIcon1.BalloonTipTitle = string.Format("{0} 发现新版本。", UpdateSettings.SoftName);
                             this.notifyIcon1.BalloonTipText = "您现在就想升级吗?(确定请单击)";
                             // 0xea60 ms is 60 seconds.
                             this.notifyIcon1.ShowBalloonTip(0xea60);
@@ -659,7 +659,7 @@ namespace UpdateQuadaNex
                         this.label2.Text = "最新版本：" + newVersion.ToString();
                     }
                 }
-                // The first tick runs after Logic.StartInterval. From then on the interval is the
+                // The first tick runs after UpdateSettings.StartInterval. From then on the interval is the
                 // user's minute value.
                 if (this.IsStart)
                 {
@@ -732,7 +732,7 @@ namespace UpdateQuadaNex
 
         public int SearchUpdateMinute()
         {
-            string name = string.Format("Software\\{0}{1}", Logic.SoftName, Logic.GetMostlyVersion);
+            string name = string.Format("Software\\{0}{1}", UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion);
             RegistryKey currentUser = Registry.CurrentUser;
             RegistryKey key2 = currentUser.OpenSubKey(name);
             // Without the key or the UpdateMinute value, the interval is 120 minutes. Stored
@@ -759,7 +759,7 @@ namespace UpdateQuadaNex
 
         public void SetVersion()
         {
-            this.label1.Text = string.Format("当前版本：{0}", Logic.Version);
+            this.label1.Text = string.Format("当前版本：{0}", UpdateSettings.Version);
         }
 
         public void SetVersion(decimal Version)

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Management;
 using System.Windows.Forms;
-using Logic = CyvaTor.UpdateSettings;
+using CyvaTor;
 
 namespace UpdateQuadaNex
 {
@@ -68,10 +68,10 @@ namespace UpdateQuadaNex
                 _Adapter = adapter;
 
                 //取得软件名称
-                _SoftName = Logic.SoftName;
+                _SoftName = UpdateSettings.SoftName;
 
                 //取得版本号
-                _VersionID = Logic.Version;
+                _VersionID = UpdateSettings.Version;
 
                 //取得CPU信息
                 string[] cpuInfo = CPUInfo.GetCpuInfo().Split('$');
@@ -83,7 +83,7 @@ namespace UpdateQuadaNex
                 #region 验证文件是否存在，以便获得配置信息
                 // Both paths hang off the startup folder, so this program must run from the web
                 // application's root directory.
-                string dllFile = Application.StartupPath + @"\bin\" + Logic.DllName;
+                string dllFile = Application.StartupPath + @"\bin\" + UpdateSettings.DllName;
                 string configFile = Application.StartupPath + @"\web.config";
 
                 // Throwing here is caught below, leaving the school name and licensing type blank.

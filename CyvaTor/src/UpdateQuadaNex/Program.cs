@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using System.Windows.Forms;
-using Logic = CyvaTor.UpdateSettings;
+using CyvaTor;
 
 namespace UpdateQuadaNex
 {
@@ -13,7 +13,7 @@ namespace UpdateQuadaNex
         [STAThread]
         static void Main(string[] args)
         {
-            Logic.MinWindow = args.Length > 0 && args[0].ToLower() == "-h";
+            UpdateSettings.MinWindow = args.Length > 0 && args[0].ToLower() == "-h";
             bool createdNew;
             Mutex mutex = new Mutex(true, "RunUpdate", out createdNew);
             if (!createdNew)

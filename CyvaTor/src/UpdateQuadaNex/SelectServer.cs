@@ -2,13 +2,13 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using Logic = CyvaTor.UpdateSettings;
+using CyvaTor;
 
 namespace UpdateQuadaNex
 {
     /// <summary>
     /// 选择最快的更新服务器。services.ini 每行一个主机（可写作 名称=主机，[节] 与 ; 注释行略过），
-    /// 主机经 Logic.UrlFormat 变成服务地址；默认地址也参加测速。
+    /// 主机经 UpdateSettings.UrlFormat 变成服务地址；默认地址也参加测速。
     /// </summary>
     class SelectServer
     {
@@ -33,7 +33,7 @@ namespace UpdateQuadaNex
                     {
                         host = host.Substring(host.IndexOf('=') + 1).Trim();
                     }
-                    string url = string.Format(Logic.UrlFormat, host);
+                    string url = string.Format(UpdateSettings.UrlFormat, host);
                     if (host != "" && !urls.Contains(url))
                     {
                         urls.Add(url);

@@ -5,7 +5,6 @@ using System.Data;
 using System.Net;
 using System.IO;
 using System.Threading;
-using Logic = CyvaTor.UpdateSettings;
 using SWZ;
 using CyvaTor;
 using UpdateQuadaNex.Update;
@@ -299,21 +298,21 @@ namespace UpdateQuadaNex
         {
             CheckForIllegalCrossThreadCalls = false;   // 跨线程调用显示
             InitializeComponent();
-            Text = string.Format("{0} 更新程序", Logic.SoftName);
+            Text = string.Format("{0} 更新程序", UpdateSettings.SoftName);
             ShowMsg();
             binPath = Application.StartupPath + @"\bin\";
             updatePath = Application.StartupPath + @"\Update\";
             // 以下是服务器操作
             {
-                if (!(File.Exists(binPath + Logic.DllName)))
+                if (!(File.Exists(binPath + UpdateSettings.DllName)))
                 {
-                    if (File.Exists(updatePath + "~" + Logic.DllName))
+                    if (File.Exists(updatePath + "~" + UpdateSettings.DllName))
                     {
-                        File.Copy(updatePath + "~" + Logic.DllName, binPath + Logic.DllName);
+                        File.Copy(updatePath + "~" + UpdateSettings.DllName, binPath + UpdateSettings.DllName);
                     }
                     else
                     {
-                        throw new Exception(string.Format("没有找到程序集{0}。",Logic.DllName));
+                        throw new Exception(string.Format("没有找到程序集{0}。",UpdateSettings.DllName));
                     }
                 }
                 if (!(File.Exists(Application.StartupPath + @"\web.config")))
@@ -323,25 +322,25 @@ namespace UpdateQuadaNex
                 sys = new GetSysInfo();
                 try
                 {
-                    SelectServer svn = new SelectServer(Logic.DefaultUrl, Application.StartupPath + @"\services.ini");                    
+                    SelectServer svn = new SelectServer(UpdateSettings.DefaultUrl, Application.StartupPath + @"\services.ini");                    
                     if (svn.Found)
                     {
                         fastUrl = svn.FastHostUrl;
                     }
                     else
                     {
-                        fastUrl = Logic.DefaultUrl;
+                        fastUrl = UpdateSettings.DefaultUrl;
                     }
                     bool wst = WebState(fastUrl, 30);
                     if (!wst) { throw new Exception("连接官方网站失败，请检查网络连接或稍候再试。"); }
                     ud = new UpdateService2009();
                     ud.Url = fastUrl;
-                    decimal ver = Logic.Version;
+                    decimal ver = UpdateSettings.Version;
                     string mac = sys.Adapter.MacAddress.GetHashCode().ToString();
-                    dsUpdates = ud.GetTrueUserServicePack(Logic.SoftName, Logic.GetMostlyVersion, sys.VersionTypeID, ver, sys.Adapter.MacAddress.GetHashCode());
+                    dsUpdates = ud.GetTrueUserServicePack(UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion, sys.VersionTypeID, ver, sys.Adapter.MacAddress.GetHashCode());
                     if (dsUpdates == null)
                     {
-                        dsUpdates = ud.GetFalseUserServicePack(Logic.SoftName, Logic.GetMostlyVersion, ver);
+                        dsUpdates = ud.GetFalseUserServicePack(UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion, ver);
                         IsRegUser = false;
                     }
                     else IsRegUser = true;
@@ -364,7 +363,7 @@ namespace UpdateQuadaNex
             d = (Default)Owner;
             if (dsUpdates == null) return;
             // 更新当前版本
-            labCurrentVersion.Text = @"当前版本：" + Logic.Version.ToString();
+            labCurrentVersion.Text = @"当前版本：" + UpdateSettings.Version.ToString();
             if (dsUpdates != null)
             {
                 if (dsUpdates.Tables[0].Rows.Count > 0)
@@ -378,8 +377,8 @@ namespace UpdateQuadaNex
                 }
                 else
                 {
-                    labNewVersion.Text = @"最新版本：" + Logic.Version.ToString();
-                    d.SetNewVersion(Logic.Version);
+                    labNewVersion.Text = @"最新版本：" + UpdateSettings.Version.ToString();
+                    d.SetNewVersion(UpdateSettings.Version);
                 }
             }
             if (dsUpdates != null)
@@ -407,7 +406,7 @@ namespace UpdateQuadaNex
                 if (dstUpdates.Rows[i]["Path"] is string)
                 {
                     if (!string.IsNullOrEmpty((string)dstUpdates.Rows[i]["Path"]))
-                        path = Logic.GetDownPath(fastUrl) + System.IO.Path.GetFileName(dstUpdates.Rows[i]["Path"].ToString());
+                        path = UpdateSettings.GetDownPath(fastUrl) + System.IO.Path.GetFileName(dstUpdates.Rows[i]["Path"].ToString());
                 }
                 DownFile(path, dstUpdates.Rows[i]["Version"].ToString(), dstUpdates.Rows[i]["Session"].ToString(), Convert.ToInt16(dstUpdates.Rows[i]["VersionTypeID"]), dstUpdates.Rows[i]["SN"].ToString(), i);
             }
@@ -426,7 +425,7 @@ namespace UpdateQuadaNex
                 }
                 else
                 {
-                    DataSet dsReg = ud.GetCurrentRegInfo(Logic.SoftName, Logic.GetMostlyVersion, Logic.Version, sys.Adapter.MacAddress.GetHashCode());
+                    DataSet dsReg = ud.GetCurrentRegInfo(UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion, UpdateSettings.Version, sys.Adapter.MacAddress.GetHashCode());
                     if (dsReg != null && dsReg.Tables[0] != null && dsReg.Tables[0].Rows.Count > 0)
                     {
                         DataTable dtReg = dsReg.Tables[0];
@@ -560,7 +559,7 @@ namespace UpdateQuadaNex
         {
             btnDownload.Enabled = false;
             Directory.CreateDirectory(updatePath);
-            File.Copy(binPath + Logic.DllName, updatePath + "~" + Logic.DllName, true);     // 回传用户程序集
+            File.Copy(binPath + UpdateSettings.DllName, updatePath + "~" + UpdateSettings.DllName, true);     // 回传用户程序集
             try
             {
                 UpdateService2009 ud = new UpdateService2009();
@@ -572,7 +571,7 @@ namespace UpdateQuadaNex
             catch { }
             if (!sys.Adapter.Physical)
             {
-                MessageBox.Show(string.Format(@"发现不合法的配置，请与{0}官方联系！", Logic.SoftName), @"提示：", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                MessageBox.Show(string.Format(@"发现不合法的配置，请与{0}官方联系！", UpdateSettings.SoftName), @"提示：", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
             else
             {
