@@ -97,20 +97,20 @@ namespace UpdateQuadaNex
             // This Run key is under HKLM, so opening it for writing needs rights to that key, or
             // the call throws. It is opened for writing only when the value is absent and is
             // written, so a start that changes nothing needs no such rights.
-            RegistryKey key2 = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", !this.GetRun());
-            if (key2 == null)
+            RegistryKey runKey = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", !this.GetRun());
+            if (runKey == null)
             {
-                key2 = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+                runKey = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             }
             // The value is written only when it is absent, so an existing entry keeps its command.
             // The name is SoftName + GetMostlyVersion + "Update", which GetRun and DeleteRun use
             // too.
-            if (key2.GetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update") == null)
+            if (runKey.GetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update") == null)
             {
                 string command = Application.StartupPath + @"\RunUpdate.exe -h";
-                key2.SetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update", command);
+                runKey.SetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update", command);
             }
-            key2.Close();
+            runKey.Close();
             localMachine.Close();
         }
 
@@ -118,16 +118,16 @@ namespace UpdateQuadaNex
         {
             RegistryKey localMachine = Registry.LocalMachine;
             // Opened for writing only when there is a value to delete (see RegRun).
-            RegistryKey key2 = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", this.GetRun());
-            if (key2 == null)
+            RegistryKey runKey = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", this.GetRun());
+            if (runKey == null)
             {
-                key2 = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+                runKey = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             }
-            if (key2.GetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update") != null)
+            if (runKey.GetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update") != null)
             {
-                key2.DeleteValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update", false);
+                runKey.DeleteValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update", false);
             }
-            key2.Close();
+            runKey.Close();
             localMachine.Close();
         }
 
@@ -147,10 +147,10 @@ namespace UpdateQuadaNex
                 throw new Exception("没有找到配置文件：" + filename);
             }
             WebConfig config = new WebConfig(filename);
-            string appSettings = config.GetAppSettings("SoftName");
-            if (!string.IsNullOrEmpty(appSettings))
+            string softName = config.GetAppSettings("SoftName");
+            if (!string.IsNullOrEmpty(softName))
             {
-                UpdateSettings.SoftName = appSettings;
+                UpdateSettings.SoftName = softName;
             }
             this.Text = string.Format("{0} 更新程序", UpdateSettings.SoftName);
             this.notifyIcon1.Text = string.Format("{0} 更新程序", UpdateSettings.SoftName);
@@ -169,11 +169,11 @@ namespace UpdateQuadaNex
                 }
             }
             this.SetVersion();
-            int num = this.SearchUpdateMinute();
+            int minutes = this.SearchUpdateMinute();
             // Setting the text fires tbxMin_TextChanged, which stores the minutes and sets the
             // timer interval. The next line must run after it, so the first check uses
             // StartInterval.
-            this.tbxMin.Text = num.ToString();
+            this.tbxMin.Text = minutes.ToString();
             this.timer1.Interval = UpdateSettings.StartInterval;
             this.timer1.Start();
             // Setting Checked raises CheckedChanged only when the value differs from the designer
@@ -229,24 +229,24 @@ namespace UpdateQuadaNex
 
         private bool GetRun()
         {
-            bool flag = false;
+            bool exists = false;
             RegistryKey localMachine = Registry.LocalMachine;
-            RegistryKey key2 = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
-            if (key2 == null)
+            RegistryKey runKey = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+            if (runKey == null)
             {
-                key2 = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+                runKey = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             }
-            if (key2.GetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update") == null)
+            if (runKey.GetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update") == null)
             {
-                flag = false;
+                exists = false;
             }
             else
             {
-                flag = true;
+                exists = true;
             }
-            key2.Close();
+            runKey.Close();
             localMachine.Close();
-            return flag;
+            return exists;
         }
 
         public int GetInt(object ob)
@@ -617,10 +617,9 @@ namespace UpdateQuadaNex
             }
             if (!this.IsNoPath)
             {
-                RegistryKey key = Registry.CurrentUser;
                 // Per-user settings key, e.g. Software\{SoftName}{GetMostlyVersion}. CreateSubKey
                 // opens the key if it already exists.
-                key = Registry.CurrentUser.CreateSubKey(string.Format("Software\\{0}{1}", UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion));
+                RegistryKey key = Registry.CurrentUser.CreateSubKey(string.Format("Software\\{0}{1}", UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion));
                 key.SetValue("UpdateMinute", this.GetInt(this.tbxMin.Text));
                 key.Close();
             }
@@ -734,22 +733,22 @@ namespace UpdateQuadaNex
         {
             string name = string.Format("Software\\{0}{1}", UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion);
             RegistryKey currentUser = Registry.CurrentUser;
-            RegistryKey key2 = currentUser.OpenSubKey(name);
+            RegistryKey key = currentUser.OpenSubKey(name);
             // Without the key or the UpdateMinute value, the interval is 120 minutes. Stored
             // values of zero or less become 1. The upper bound is applied only when the value
             // reaches tbxMin.
-            int num = 120;
-            if (key2 != null)
+            int minutes = 120;
+            if (key != null)
             {
-                num = Convert.ToInt32(key2.GetValue("UpdateMinute", 120));
-                key2.Close();
+                minutes = Convert.ToInt32(key.GetValue("UpdateMinute", 120));
+                key.Close();
                 currentUser.Close();
             }
-            if (num <= 0)
+            if (minutes <= 0)
             {
-                num = 1;
+                minutes = 1;
             }
-            return num;
+            return minutes;
         }
 
         public void SetNewVersion(decimal Version)
@@ -771,7 +770,7 @@ namespace UpdateQuadaNex
         {
             this.timer1.Stop();
             this.UpdateWindow = true;
-            bool flag = false;
+            bool found = false;
             // An UpdateForm already owned by this form is reused, so only one exists at a time.
             foreach (Form form in base.OwnedForms)
             {
@@ -781,17 +780,17 @@ namespace UpdateQuadaNex
                     {
                         form.Show();
                     }
-                    flag = true;
+                    found = true;
                     break;
                 }
             }
-            if (!flag)
+            if (!found)
             {
                 try
                 {
-                    CyvaTor.UpdateForm owner = new CyvaTor.UpdateForm();
-                    base.AddOwnedForm(owner);
-                    owner.Show();
+                    CyvaTor.UpdateForm updateForm = new CyvaTor.UpdateForm();
+                    base.AddOwnedForm(updateForm);
+                    updateForm.Show();
                 }
                 catch (Exception exception)
                 {
