@@ -31,12 +31,12 @@ namespace CyvaTor
         private CyvaTor.softreg.UpdateService2012 ud;
         private DataSet dsUpdates;
         private GetSysInfo sys;
-        private System.Threading.Thread m;
+        private System.Threading.Thread msgThread;
         private System.Threading.Thread down;
         private bool IsRegUser = true;
 
         Msg msg = new Msg();
-        Default d;
+        Default mainForm;
         string binPath = "";
         string updatePath = "";
         /// <summary>
@@ -73,12 +73,12 @@ namespace CyvaTor
 
             dataGridView1.AutoGenerateColumns = false;
 
-            string tp = UpdateSettings.SoftName;
-            if (tp.StartsWith("SWTraining", StringComparison.CurrentCultureIgnoreCase))
-                tp = "QuameTia Training";
+            string product = UpdateSettings.SoftName;
+            if (product.StartsWith("SWTraining", StringComparison.CurrentCultureIgnoreCase))
+                product = "QuameTia Training";
             else
-                tp = "QuameTia School";
-            Text = string.Format("{0} 更新程序", tp);
+                product = "QuameTia School";
+            Text = string.Format("{0} 更新程序", product);
 
             ShowMsg();
 
@@ -387,7 +387,7 @@ namespace CyvaTor
         #endregion
         private void UpdateForm_Load(object sender, EventArgs e)
         {
-            d = (Default)Owner;
+            mainForm = (Default)Owner;
 
             if (dsUpdates == null) return;
             labCurrentVersion.Text = "当前版本：" + UpdateSettings.Version.ToString();
@@ -395,16 +395,16 @@ namespace CyvaTor
             {
                 if (dsUpdates.Tables[0].Rows.Count > 0)
                 {
-                    decimal curversion = decimal.Parse(dsUpdates.Tables[0].Select("Version = max(Version)")[0]["Version"].ToString());
-                    labNewVersion.Text = "最新版本：" + curversion;
-                    if (d != null)
-                        d.SetNewVersion(curversion);
+                    decimal newVersion = decimal.Parse(dsUpdates.Tables[0].Select("Version = max(Version)")[0]["Version"].ToString());
+                    labNewVersion.Text = "最新版本：" + newVersion;
+                    if (mainForm != null)
+                        mainForm.SetNewVersion(newVersion);
                 }
                 else
                 {
                     labNewVersion.Text = "最新版本：" + UpdateSettings.Version.ToString();
 
-                    d.SetNewVersion(UpdateSettings.Version);
+                    mainForm.SetNewVersion(UpdateSettings.Version);
 
                 }
             }
@@ -453,10 +453,10 @@ namespace CyvaTor
                 Application.DoEvents();
                 downfilename.Text = "正在下载：" + System.IO.Path.GetFileName(dt.Rows[i]["Path"].ToString());
 
-                string DonwloadURL = null;
+                string downloadUrl = null;
                 if (dt.Rows[i]["Path"] is string)
-                    DonwloadURL = dt.Rows[i]["Path"].ToString();
-                DownFile(DonwloadURL, dt.Rows[i]["Version"].ToString(), dt.Rows[i]["Session"].ToString(), Convert.ToInt16(dt.Rows[i]["VersionTypeID"]), dt.Rows[i]["SN"].ToString(), i);
+                    downloadUrl = dt.Rows[i]["Path"].ToString();
+                DownFile(downloadUrl, dt.Rows[i]["Version"].ToString(), dt.Rows[i]["Session"].ToString(), Convert.ToInt16(dt.Rows[i]["VersionTypeID"]), dt.Rows[i]["SN"].ToString(), i);
             }
 
             if (dt.Rows.Count > 0)
@@ -490,12 +490,12 @@ namespace CyvaTor
                 SetState(Index, "未提供");
                 return;
             }
-            long tempLong;
+            long fileSize;
             WebRequest myreq = WebRequest.Create(Url);
             using (var webRes = myreq.GetResponse())
             {
-                tempLong = webRes.ContentLength;
-                if (tempLong <= 0)
+                fileSize = webRes.ContentLength;
+                if (fileSize <= 0)
                 {
                     SetState(Index, "文件不可用…");
                     webRes.Close();
@@ -504,7 +504,7 @@ namespace CyvaTor
             }
 
             progressBar1.Minimum = 0;
-            progressBar1.Maximum = (int)tempLong;
+            progressBar1.Maximum = (int)fileSize;
             progressBar1.Step = 1;
 
             int total = 0;
@@ -512,7 +512,7 @@ namespace CyvaTor
 
             Stream _stream = client.OpenRead(Url);
             StreamReader sr = new StreamReader(_stream);
-            byte[] buffer = new byte[tempLong];
+            byte[] buffer = new byte[fileSize];
 
             int toread = buffer.Length;
             int bytesread = 0;
@@ -533,7 +533,7 @@ namespace CyvaTor
                 total += size;
                 if (total <= progressBar1.Maximum)
                     progressBar1.Value = total;
-                FileSize.Text = bytesread / 1024 + "/" + tempLong / 1024 + "Kb";
+                FileSize.Text = bytesread / 1024 + "/" + fileSize / 1024 + "Kb";
             }
 
             if (getData)
@@ -573,7 +573,7 @@ namespace CyvaTor
                 progressBar1.Value = progressBar1.Maximum;
                 SetState(Index, "更新成功");
                 labCurrentVersion.Text = "当前版本：" + ver;
-                d.SetVersion(Decimal.Parse(ver));
+                mainForm.SetVersion(Decimal.Parse(ver));
                 try//写入配置版本
                 {
                     WebConfig wc = new WebConfig(Application.StartupPath + @"\web.config");
@@ -714,9 +714,9 @@ namespace CyvaTor
                 down = new Thread(new ThreadStart(DownFiles));
                 down.Start();
             }
-            catch (Exception k)
+            catch (Exception ex)
             {
-                MessageBox.Show(k.Message, "出错：", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(ex.Message, "出错：", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
 
@@ -736,9 +736,9 @@ namespace CyvaTor
                         down.Abort();
                     }
                     catch { }
-                    d.SetVersion();
-                    d.UpdateWindow = false;
-                    d.timer1.Start();
+                    mainForm.SetVersion();
+                    mainForm.UpdateWindow = false;
+                    mainForm.timer1.Start();
                 }
                 else
                 {
@@ -748,9 +748,9 @@ namespace CyvaTor
             }
             else
             {
-                d.SetVersion();
-                d.UpdateWindow = false;
-                d.timer1.Start();
+                mainForm.SetVersion();
+                mainForm.UpdateWindow = false;
+                mainForm.timer1.Start();
             }
         }
 
@@ -789,8 +789,8 @@ namespace CyvaTor
         }
         private void ShowMsg()
         {
-            m = new Thread(new ThreadStart(_ShowMsg));
-            m.Start();
+            msgThread = new Thread(new ThreadStart(_ShowMsg));
+            msgThread.Start();
         }
 
         private void _ShowMsg()

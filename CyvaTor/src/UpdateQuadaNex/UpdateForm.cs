@@ -268,7 +268,7 @@ namespace UpdateQuadaNex
         private GetSysInfo sys;
         private DataSet dsUpdates = null;
         private System.Windows.Forms.FolderBrowserDialog folderBrowserDialog1;
-        private Thread m = null;
+        private Thread msgThread = null;
         private Thread down = null;
         private Label FileSize;
         private Label labCurrentVersion;
@@ -288,7 +288,7 @@ namespace UpdateQuadaNex
         private DataGridViewTextBoxColumn VersionTypeID;
         private DataGridViewTextBoxColumn SN;
         private DataGridViewTextBoxColumn State;
-        private Default d = null;
+        private Default mainForm = null;
         private string fastUrl = "";
         private string binPath = "";
         private string updatePath = "";
@@ -322,10 +322,10 @@ namespace UpdateQuadaNex
                 sys = new GetSysInfo();
                 try
                 {
-                    SelectServer svn = new SelectServer(UpdateSettings.DefaultUrl, Application.StartupPath + @"\services.ini");                    
-                    if (svn.Found)
+                    SelectServer server = new SelectServer(UpdateSettings.DefaultUrl, Application.StartupPath + @"\services.ini");                    
+                    if (server.Found)
                     {
-                        fastUrl = svn.FastHostUrl;
+                        fastUrl = server.FastHostUrl;
                     }
                     else
                     {
@@ -360,7 +360,7 @@ namespace UpdateQuadaNex
         #endregion
         private void UpdateForm_Load(object sender, EventArgs e)
         {
-            d = (Default)Owner;
+            mainForm = (Default)Owner;
             if (dsUpdates == null) return;
             // 更新当前版本
             labCurrentVersion.Text = @"当前版本：" + UpdateSettings.Version.ToString();
@@ -370,15 +370,15 @@ namespace UpdateQuadaNex
                 {
                     decimal MaxVer = decimal.Parse(dsUpdates.Tables[0].Select("Version = max(Version)")[0]["Version"].ToString());
                     labNewVersion.Text = @"最新版本：" + MaxVer;
-                    if (d != null)
+                    if (mainForm != null)
                     {
-                        d.SetNewVersion(MaxVer);
+                        mainForm.SetNewVersion(MaxVer);
                     }
                 }
                 else
                 {
                     labNewVersion.Text = @"最新版本：" + UpdateSettings.Version.ToString();
-                    d.SetNewVersion(UpdateSettings.Version);
+                    mainForm.SetNewVersion(UpdateSettings.Version);
                 }
             }
             if (dsUpdates != null)
@@ -525,7 +525,7 @@ namespace UpdateQuadaNex
                 progressBar1.Value = progressBar1.Maximum;
                 SetState(Index, "更新成功");
                 labCurrentVersion.Text = @"当前版本：" + ver;
-                d.SetVersion(decimal.Parse(ver));                
+                mainForm.SetVersion(decimal.Parse(ver));                
             }
             else
             {
@@ -605,9 +605,9 @@ namespace UpdateQuadaNex
                         down.Abort();
                     }
                     catch { }
-                    d.SetVersion();
-                    d.UpdateWindow = false;
-                    d.timer1.Start();
+                    mainForm.SetVersion();
+                    mainForm.UpdateWindow = false;
+                    mainForm.timer1.Start();
                 }
                 else
                 {
@@ -617,9 +617,9 @@ namespace UpdateQuadaNex
             }
             else
             {
-                d.SetVersion();
-                d.UpdateWindow = false;
-                d.timer1.Start();
+                mainForm.SetVersion();
+                mainForm.UpdateWindow = false;
+                mainForm.timer1.Start();
             }
         }
 
@@ -668,8 +668,8 @@ namespace UpdateQuadaNex
 
         private void ShowMsg()
         {
-            m = new Thread(new ThreadStart(_ShowMsg));
-            m.Start();
+            msgThread = new Thread(new ThreadStart(_ShowMsg));
+            msgThread.Start();
         }
 
         /// <summary>
