@@ -116,7 +116,6 @@ namespace CyvaTor
 
                 //获取更新列表
                 decimal version = UpdateSettings.Version;
-                string SN = UpdateSettings.GetHashCode(sys.Adapter.MacAddress).ToString();
                 string LastVersionDate = "";
                 try
                 {
@@ -511,7 +510,6 @@ namespace CyvaTor
             SetState(Index, "下载中…");
 
             Stream _stream = client.OpenRead(Url);
-            StreamReader sr = new StreamReader(_stream);
             byte[] buffer = new byte[fileSize];
 
             int toread = buffer.Length;

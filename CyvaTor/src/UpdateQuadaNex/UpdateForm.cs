@@ -331,12 +331,10 @@ namespace UpdateQuadaNex
                     {
                         fastUrl = UpdateSettings.DefaultUrl;
                     }
-                    bool wst = WebState(fastUrl, 30);
-                    if (!wst) { throw new Exception("连接官方网站失败，请检查网络连接或稍候再试。"); }
+                    if (!WebState(fastUrl, 30)) { throw new Exception("连接官方网站失败，请检查网络连接或稍候再试。"); }
                     ud = new UpdateService2009();
                     ud.Url = fastUrl;
                     decimal ver = UpdateSettings.Version;
-                    string mac = sys.Adapter.MacAddress.GetHashCode().ToString();
                     dsUpdates = ud.GetTrueUserServicePack(UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion, sys.VersionTypeID, ver, sys.Adapter.MacAddress.GetHashCode());
                     if (dsUpdates == null)
                     {
@@ -485,7 +483,6 @@ namespace UpdateQuadaNex
             int downSize = 0;
             SetState(Index, "下载中…");
             Stream st = wclient.OpenRead(Url);
-            StreamReader sr = new StreamReader(st);
             byte[] bytes = new byte[fileSize];
             int iBytesSize = bytes.Length;
             int offset = 0;
