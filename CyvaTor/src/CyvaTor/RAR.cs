@@ -8,7 +8,7 @@ namespace CyvaTor
 {
     public class RAR
     {
-        public static void WinRAR(string RaRPath, string ToPath)
+        public static void WinRAR(string RarPath, string ToPath)
         {
             string dir = Application.StartupPath + @"\Update";
             DirectoryInfo di = new DirectoryInfo(dir);
@@ -25,7 +25,7 @@ namespace CyvaTor
             di2.Create();
             Process unrar = new Process();
             unrar.StartInfo.FileName = dir + @"\Rar.exe";
-            unrar.StartInfo.Arguments = string.Format("x -inul -y {0} {1}", "\"" + RaRPath + "\"", "\"" + ToPath + "\"");
+            unrar.StartInfo.Arguments = string.Format("x -inul -y {0} {1}", "\"" + RarPath + "\"", "\"" + ToPath + "\"");
             unrar.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             unrar.Start();
             unrar.WaitForExit();
@@ -35,14 +35,14 @@ namespace CyvaTor
         public static object GetInstallPath()
         {
             string keyRoute = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\WinRAR archiver";
-            RegistryKey localMachcine = Registry.LocalMachine;
-            RegistryKey rgk = localMachcine.OpenSubKey(keyRoute);
+            RegistryKey localMachine = Registry.LocalMachine;
+            RegistryKey key = localMachine.OpenSubKey(keyRoute);
             object value = null;
-            if (rgk != null)
+            if (key != null)
             {
-                value = rgk.GetValue("UninstallString", null);
-                rgk.Close();
-                localMachcine.Close();
+                value = key.GetValue("UninstallString", null);
+                key.Close();
+                localMachine.Close();
             }
             return value;
         }
