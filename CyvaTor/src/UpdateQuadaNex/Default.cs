@@ -7,7 +7,7 @@ namespace UpdateQuadaNex
     using System.IO;
     using System.Net;
     using System.Windows.Forms;
-    using Logic = CyvaTor.UpdateSettings;
+    using CyvaTor;
 
     public class Default : Form
     {
@@ -53,7 +53,7 @@ namespace UpdateQuadaNex
             Control.CheckForIllegalCrossThreadCalls = false;
             this.InitializeComponent();
             // Starting minimized also hides the taskbar button, so the app begins as a tray icon.
-            if (Logic.MinWindow)
+            if (UpdateSettings.MinWindow)
             {
                 base.WindowState = FormWindowState.Minimized;
                 base.ShowInTaskbar = false;
@@ -97,20 +97,20 @@ namespace UpdateQuadaNex
             // This Run key is under HKLM, so opening it for writing needs rights to that key, or
             // the call throws. It is opened for writing only when the value is absent and is
             // written, so a start that changes nothing needs no such rights.
-            RegistryKey key2 = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", !this.GetRun());
-            if (key2 == null)
+            RegistryKey runKey = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", !this.GetRun());
+            if (runKey == null)
             {
-                key2 = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+                runKey = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             }
             // The value is written only when it is absent, so an existing entry keeps its command.
             // The name is SoftName + GetMostlyVersion + "Update", which GetRun and DeleteRun use
             // too.
-            if (key2.GetValue(Logic.SoftName + Logic.GetMostlyVersion + "Update") == null)
+            if (runKey.GetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update") == null)
             {
                 string command = Application.StartupPath + @"\RunUpdate.exe -h";
-                key2.SetValue(Logic.SoftName + Logic.GetMostlyVersion + "Update", command);
+                runKey.SetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update", command);
             }
-            key2.Close();
+            runKey.Close();
             localMachine.Close();
         }
 
@@ -118,16 +118,16 @@ namespace UpdateQuadaNex
         {
             RegistryKey localMachine = Registry.LocalMachine;
             // Opened for writing only when there is a value to delete (see RegRun).
-            RegistryKey key2 = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", this.GetRun());
-            if (key2 == null)
+            RegistryKey runKey = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", this.GetRun());
+            if (runKey == null)
             {
-                key2 = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+                runKey = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             }
-            if (key2.GetValue(Logic.SoftName + Logic.GetMostlyVersion + "Update") != null)
+            if (runKey.GetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update") != null)
             {
-                key2.DeleteValue(Logic.SoftName + Logic.GetMostlyVersion + "Update", false);
+                runKey.DeleteValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update", false);
             }
-            key2.Close();
+            runKey.Close();
             localMachine.Close();
         }
 
@@ -147,34 +147,34 @@ namespace UpdateQuadaNex
                 throw new Exception("没有找到配置文件：" + filename);
             }
             WebConfig config = new WebConfig(filename);
-            string appSettings = config.GetAppSettings("SoftName");
-            if (!string.IsNullOrEmpty(appSettings))
+            string softName = config.GetAppSettings("SoftName");
+            if (!string.IsNullOrEmpty(softName))
             {
-                Logic.SoftName = appSettings;
+                UpdateSettings.SoftName = softName;
             }
-            this.Text = string.Format("{0} 更新程序", Logic.SoftName);
-            this.notifyIcon1.Text = string.Format("{0} 更新程序", Logic.SoftName);
-            this.toolStripMenuItem1.Text = Logic.SoftName;
+            this.Text = string.Format("{0} 更新程序", UpdateSettings.SoftName);
+            this.notifyIcon1.Text = string.Format("{0} 更新程序", UpdateSettings.SoftName);
+            this.toolStripMenuItem1.Text = UpdateSettings.SoftName;
             // A missing assembly in bin is restored from the Update folder copy with the '~'
             // prefix. With neither present, loading stops with an exception.
-            if (!File.Exists(Application.StartupPath + @"\bin\" + Logic.DllName))
+            if (!File.Exists(Application.StartupPath + @"\bin\" + UpdateSettings.DllName))
             {
-                if (File.Exists(Application.StartupPath + @"\Update\~" + Logic.DllName))
+                if (File.Exists(Application.StartupPath + @"\Update\~" + UpdateSettings.DllName))
                 {
-                    File.Copy(Application.StartupPath + @"\Update\~" + Logic.DllName, Application.StartupPath + @"\bin\" + Logic.DllName);
+                    File.Copy(Application.StartupPath + @"\Update\~" + UpdateSettings.DllName, Application.StartupPath + @"\bin\" + UpdateSettings.DllName);
                 }
                 else
                 {
-                    throw new Exception(string.Format("没有找到程序集{0}。", Logic.DllName));
+                    throw new Exception(string.Format("没有找到程序集{0}。", UpdateSettings.DllName));
                 }
             }
             this.SetVersion();
-            int num = this.SearchUpdateMinute();
+            int minutes = this.SearchUpdateMinute();
             // Setting the text fires tbxMin_TextChanged, which stores the minutes and sets the
             // timer interval. The next line must run after it, so the first check uses
             // StartInterval.
-            this.tbxMin.Text = num.ToString();
-            this.timer1.Interval = Logic.StartInterval;
+            this.tbxMin.Text = minutes.ToString();
+            this.timer1.Interval = UpdateSettings.StartInterval;
             this.timer1.Start();
             // Setting Checked raises CheckedChanged only when the value differs from the designer
             // default of true. The explicit RegRun/DeleteRun below makes the registry match in
@@ -229,24 +229,24 @@ namespace UpdateQuadaNex
 
         private bool GetRun()
         {
-            bool flag = false;
+            bool exists = false;
             RegistryKey localMachine = Registry.LocalMachine;
-            RegistryKey key2 = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
-            if (key2 == null)
+            RegistryKey runKey = localMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+            if (runKey == null)
             {
-                key2 = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+                runKey = localMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             }
-            if (key2.GetValue(Logic.SoftName + Logic.GetMostlyVersion + "Update") == null)
+            if (runKey.GetValue(UpdateSettings.SoftName + UpdateSettings.GetMostlyVersion + "Update") == null)
             {
-                flag = false;
+                exists = false;
             }
             else
             {
-                flag = true;
+                exists = true;
             }
-            key2.Close();
+            runKey.Close();
             localMachine.Close();
-            return flag;
+            return exists;
         }
 
         public int GetInt(object ob)
@@ -617,10 +617,9 @@ namespace UpdateQuadaNex
             }
             if (!this.IsNoPath)
             {
-                RegistryKey key = Registry.CurrentUser;
                 // Per-user settings key, e.g. Software\{SoftName}{GetMostlyVersion}. CreateSubKey
                 // opens the key if it already exists.
-                key = Registry.CurrentUser.CreateSubKey(string.Format("Software\\{0}{1}", Logic.SoftName, Logic.GetMostlyVersion));
+                RegistryKey key = Registry.CurrentUser.CreateSubKey(string.Format("Software\\{0}{1}", UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion));
                 key.SetValue("UpdateMinute", this.GetInt(this.tbxMin.Text));
                 key.Close();
             }
@@ -635,7 +634,7 @@ namespace UpdateQuadaNex
             try
             {
                 decimal newVersion;
-                SelectServer server = new SelectServer(Logic.DefaultUrl, Application.StartupPath + @"\services.ini");
+                SelectServer server = new SelectServer(UpdateSettings.DefaultUrl, Application.StartupPath + @"\services.ini");
                 string fastHostUrl = server.FastHostUrl;
                 // The reachability probe and the service call both wait up to 20 seconds: WebState
                 // takes seconds, and 0x4e20 is 20000 ms.
@@ -644,14 +643,14 @@ namespace UpdateQuadaNex
                     service2009 = new UpdateQuadaNex.Update.UpdateService2009();
                     service2009.Url = fastHostUrl;
                     service2009.Timeout = 0x4e20;
-                    newVersion = service2009.GetNewVersion(Logic.SoftName, Logic.GetMostlyVersion);
-                    if (newVersion > Logic.Version)
+                    newVersion = service2009.GetNewVersion(UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion);
+                    if (newVersion > UpdateSettings.Version)
                     {
                         // The balloon shows only while the form sits in the tray. The version
                         // label updates in either case.
                         if (this.notifyIcon1.Visible && ((base.WindowState == FormWindowState.Minimized) || !this.Visible))
                         {
-                            this.notifyIcon1.BalloonTipTitle = string.Format("{0} 发现新版本。", Logic.SoftName);
+                            this.notifyIcon1.BalloonTipTitle = string.Format("{0} 发现新版本。", UpdateSettings.SoftName);
                             this.notifyIcon1.BalloonTipText = "您现在就想升级吗?(确定请单击)";
                             // 0xea60 ms is 60 seconds.
                             this.notifyIcon1.ShowBalloonTip(0xea60);
@@ -659,7 +658,7 @@ namespace UpdateQuadaNex
                         this.label2.Text = "最新版本：" + newVersion.ToString();
                     }
                 }
-                // The first tick runs after Logic.StartInterval. From then on the interval is the
+                // The first tick runs after UpdateSettings.StartInterval. From then on the interval is the
                 // user's minute value.
                 if (this.IsStart)
                 {
@@ -732,24 +731,24 @@ namespace UpdateQuadaNex
 
         public int SearchUpdateMinute()
         {
-            string name = string.Format("Software\\{0}{1}", Logic.SoftName, Logic.GetMostlyVersion);
+            string name = string.Format("Software\\{0}{1}", UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion);
             RegistryKey currentUser = Registry.CurrentUser;
-            RegistryKey key2 = currentUser.OpenSubKey(name);
+            RegistryKey key = currentUser.OpenSubKey(name);
             // Without the key or the UpdateMinute value, the interval is 120 minutes. Stored
             // values of zero or less become 1. The upper bound is applied only when the value
             // reaches tbxMin.
-            int num = 120;
-            if (key2 != null)
+            int minutes = 120;
+            if (key != null)
             {
-                num = Convert.ToInt32(key2.GetValue("UpdateMinute", 120));
-                key2.Close();
+                minutes = Convert.ToInt32(key.GetValue("UpdateMinute", 120));
+                key.Close();
                 currentUser.Close();
             }
-            if (num <= 0)
+            if (minutes <= 0)
             {
-                num = 1;
+                minutes = 1;
             }
-            return num;
+            return minutes;
         }
 
         public void SetNewVersion(decimal Version)
@@ -759,7 +758,7 @@ namespace UpdateQuadaNex
 
         public void SetVersion()
         {
-            this.label1.Text = string.Format("当前版本：{0}", Logic.Version);
+            this.label1.Text = string.Format("当前版本：{0}", UpdateSettings.Version);
         }
 
         public void SetVersion(decimal Version)
@@ -771,7 +770,7 @@ namespace UpdateQuadaNex
         {
             this.timer1.Stop();
             this.UpdateWindow = true;
-            bool flag = false;
+            bool found = false;
             // An UpdateForm already owned by this form is reused, so only one exists at a time.
             foreach (Form form in base.OwnedForms)
             {
@@ -781,17 +780,17 @@ namespace UpdateQuadaNex
                     {
                         form.Show();
                     }
-                    flag = true;
+                    found = true;
                     break;
                 }
             }
-            if (!flag)
+            if (!found)
             {
                 try
                 {
-                    CyvaTor.UpdateForm owner = new CyvaTor.UpdateForm();
-                    base.AddOwnedForm(owner);
-                    owner.Show();
+                    CyvaTor.UpdateForm updateForm = new CyvaTor.UpdateForm();
+                    base.AddOwnedForm(updateForm);
+                    updateForm.Show();
                 }
                 catch (Exception exception)
                 {

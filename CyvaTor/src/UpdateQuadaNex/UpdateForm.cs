@@ -5,7 +5,6 @@ using System.Data;
 using System.Net;
 using System.IO;
 using System.Threading;
-using Logic = CyvaTor.UpdateSettings;
 using SWZ;
 using CyvaTor;
 using UpdateQuadaNex.Update;
@@ -269,7 +268,7 @@ namespace UpdateQuadaNex
         private GetSysInfo sys;
         private DataSet dsUpdates = null;
         private System.Windows.Forms.FolderBrowserDialog folderBrowserDialog1;
-        private Thread m = null;
+        private Thread msgThread = null;
         private Thread down = null;
         private Label FileSize;
         private Label labCurrentVersion;
@@ -289,7 +288,7 @@ namespace UpdateQuadaNex
         private DataGridViewTextBoxColumn VersionTypeID;
         private DataGridViewTextBoxColumn SN;
         private DataGridViewTextBoxColumn State;
-        private Default d = null;
+        private Default mainForm = null;
         private string fastUrl = "";
         private string binPath = "";
         private string updatePath = "";
@@ -299,21 +298,21 @@ namespace UpdateQuadaNex
         {
             CheckForIllegalCrossThreadCalls = false;   // 跨线程调用显示
             InitializeComponent();
-            Text = string.Format("{0} 更新程序", Logic.SoftName);
+            Text = string.Format("{0} 更新程序", UpdateSettings.SoftName);
             ShowMsg();
             binPath = Application.StartupPath + @"\bin\";
             updatePath = Application.StartupPath + @"\Update\";
             // 以下是服务器操作
             {
-                if (!(File.Exists(binPath + Logic.DllName)))
+                if (!(File.Exists(binPath + UpdateSettings.DllName)))
                 {
-                    if (File.Exists(updatePath + "~" + Logic.DllName))
+                    if (File.Exists(updatePath + "~" + UpdateSettings.DllName))
                     {
-                        File.Copy(updatePath + "~" + Logic.DllName, binPath + Logic.DllName);
+                        File.Copy(updatePath + "~" + UpdateSettings.DllName, binPath + UpdateSettings.DllName);
                     }
                     else
                     {
-                        throw new Exception(string.Format("没有找到程序集{0}。",Logic.DllName));
+                        throw new Exception(string.Format("没有找到程序集{0}。",UpdateSettings.DllName));
                     }
                 }
                 if (!(File.Exists(Application.StartupPath + @"\web.config")))
@@ -323,25 +322,23 @@ namespace UpdateQuadaNex
                 sys = new GetSysInfo();
                 try
                 {
-                    SelectServer svn = new SelectServer(Logic.DefaultUrl, Application.StartupPath + @"\services.ini");                    
-                    if (svn.Found)
+                    SelectServer server = new SelectServer(UpdateSettings.DefaultUrl, Application.StartupPath + @"\services.ini");                    
+                    if (server.Found)
                     {
-                        fastUrl = svn.FastHostUrl;
+                        fastUrl = server.FastHostUrl;
                     }
                     else
                     {
-                        fastUrl = Logic.DefaultUrl;
+                        fastUrl = UpdateSettings.DefaultUrl;
                     }
-                    bool wst = WebState(fastUrl, 30);
-                    if (!wst) { throw new Exception("连接官方网站失败，请检查网络连接或稍候再试。"); }
+                    if (!WebState(fastUrl, 30)) { throw new Exception("连接官方网站失败，请检查网络连接或稍候再试。"); }
                     ud = new UpdateService2009();
                     ud.Url = fastUrl;
-                    decimal ver = Logic.Version;
-                    string mac = sys.Adapter.MacAddress.GetHashCode().ToString();
-                    dsUpdates = ud.GetTrueUserServicePack(Logic.SoftName, Logic.GetMostlyVersion, sys.VersionTypeID, ver, sys.Adapter.MacAddress.GetHashCode());
+                    decimal ver = UpdateSettings.Version;
+                    dsUpdates = ud.GetTrueUserServicePack(UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion, sys.VersionTypeID, ver, sys.Adapter.MacAddress.GetHashCode());
                     if (dsUpdates == null)
                     {
-                        dsUpdates = ud.GetFalseUserServicePack(Logic.SoftName, Logic.GetMostlyVersion, ver);
+                        dsUpdates = ud.GetFalseUserServicePack(UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion, ver);
                         IsRegUser = false;
                     }
                     else IsRegUser = true;
@@ -361,25 +358,25 @@ namespace UpdateQuadaNex
         #endregion
         private void UpdateForm_Load(object sender, EventArgs e)
         {
-            d = (Default)Owner;
+            mainForm = (Default)Owner;
             if (dsUpdates == null) return;
             // 更新当前版本
-            labCurrentVersion.Text = @"当前版本：" + Logic.Version.ToString();
+            labCurrentVersion.Text = @"当前版本：" + UpdateSettings.Version.ToString();
             if (dsUpdates != null)
             {
                 if (dsUpdates.Tables[0].Rows.Count > 0)
                 {
                     decimal MaxVer = decimal.Parse(dsUpdates.Tables[0].Select("Version = max(Version)")[0]["Version"].ToString());
                     labNewVersion.Text = @"最新版本：" + MaxVer;
-                    if (d != null)
+                    if (mainForm != null)
                     {
-                        d.SetNewVersion(MaxVer);
+                        mainForm.SetNewVersion(MaxVer);
                     }
                 }
                 else
                 {
-                    labNewVersion.Text = @"最新版本：" + Logic.Version.ToString();
-                    d.SetNewVersion(Logic.Version);
+                    labNewVersion.Text = @"最新版本：" + UpdateSettings.Version.ToString();
+                    mainForm.SetNewVersion(UpdateSettings.Version);
                 }
             }
             if (dsUpdates != null)
@@ -407,7 +404,7 @@ namespace UpdateQuadaNex
                 if (dstUpdates.Rows[i]["Path"] is string)
                 {
                     if (!string.IsNullOrEmpty((string)dstUpdates.Rows[i]["Path"]))
-                        path = Logic.GetDownPath(fastUrl) + System.IO.Path.GetFileName(dstUpdates.Rows[i]["Path"].ToString());
+                        path = UpdateSettings.GetDownPath(fastUrl) + System.IO.Path.GetFileName(dstUpdates.Rows[i]["Path"].ToString());
                 }
                 DownFile(path, dstUpdates.Rows[i]["Version"].ToString(), dstUpdates.Rows[i]["Session"].ToString(), Convert.ToInt16(dstUpdates.Rows[i]["VersionTypeID"]), dstUpdates.Rows[i]["SN"].ToString(), i);
             }
@@ -426,7 +423,7 @@ namespace UpdateQuadaNex
                 }
                 else
                 {
-                    DataSet dsReg = ud.GetCurrentRegInfo(Logic.SoftName, Logic.GetMostlyVersion, Logic.Version, sys.Adapter.MacAddress.GetHashCode());
+                    DataSet dsReg = ud.GetCurrentRegInfo(UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion, UpdateSettings.Version, sys.Adapter.MacAddress.GetHashCode());
                     if (dsReg != null && dsReg.Tables[0] != null && dsReg.Tables[0].Rows.Count > 0)
                     {
                         DataTable dtReg = dsReg.Tables[0];
@@ -486,7 +483,6 @@ namespace UpdateQuadaNex
             int downSize = 0;
             SetState(Index, "下载中…");
             Stream st = wclient.OpenRead(Url);
-            StreamReader sr = new StreamReader(st);
             byte[] bytes = new byte[fileSize];
             int iBytesSize = bytes.Length;
             int offset = 0;
@@ -526,7 +522,7 @@ namespace UpdateQuadaNex
                 progressBar1.Value = progressBar1.Maximum;
                 SetState(Index, "更新成功");
                 labCurrentVersion.Text = @"当前版本：" + ver;
-                d.SetVersion(decimal.Parse(ver));                
+                mainForm.SetVersion(decimal.Parse(ver));                
             }
             else
             {
@@ -560,7 +556,7 @@ namespace UpdateQuadaNex
         {
             btnDownload.Enabled = false;
             Directory.CreateDirectory(updatePath);
-            File.Copy(binPath + Logic.DllName, updatePath + "~" + Logic.DllName, true);     // 回传用户程序集
+            File.Copy(binPath + UpdateSettings.DllName, updatePath + "~" + UpdateSettings.DllName, true);     // 回传用户程序集
             try
             {
                 UpdateService2009 ud = new UpdateService2009();
@@ -572,7 +568,7 @@ namespace UpdateQuadaNex
             catch { }
             if (!sys.Adapter.Physical)
             {
-                MessageBox.Show(string.Format(@"发现不合法的配置，请与{0}官方联系！", Logic.SoftName), @"提示：", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                MessageBox.Show(string.Format(@"发现不合法的配置，请与{0}官方联系！", UpdateSettings.SoftName), @"提示：", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
             else
             {
@@ -606,9 +602,9 @@ namespace UpdateQuadaNex
                         down.Abort();
                     }
                     catch { }
-                    d.SetVersion();
-                    d.UpdateWindow = false;
-                    d.timer1.Start();
+                    mainForm.SetVersion();
+                    mainForm.UpdateWindow = false;
+                    mainForm.timer1.Start();
                 }
                 else
                 {
@@ -618,9 +614,9 @@ namespace UpdateQuadaNex
             }
             else
             {
-                d.SetVersion();
-                d.UpdateWindow = false;
-                d.timer1.Start();
+                mainForm.SetVersion();
+                mainForm.UpdateWindow = false;
+                mainForm.timer1.Start();
             }
         }
 
@@ -669,8 +665,8 @@ namespace UpdateQuadaNex
 
         private void ShowMsg()
         {
-            m = new Thread(new ThreadStart(_ShowMsg));
-            m.Start();
+            msgThread = new Thread(new ThreadStart(_ShowMsg));
+            msgThread.Start();
         }
 
         /// <summary>
