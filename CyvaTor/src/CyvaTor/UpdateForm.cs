@@ -116,6 +116,7 @@ namespace CyvaTor
 
                 //获取更新列表
                 decimal version = UpdateSettings.Version;
+                string SN = UpdateSettings.GetHashCode(sys.Adapter.MacAddress).ToString();
                 string LastVersionDate = "";
                 try
                 {

@@ -335,6 +335,7 @@ namespace UpdateQuadaNex
                     ud = new UpdateService2009();
                     ud.Url = fastUrl;
                     decimal ver = UpdateSettings.Version;
+                    string mac = sys.Adapter.MacAddress.GetHashCode().ToString();
                     dsUpdates = ud.GetTrueUserServicePack(UpdateSettings.SoftName, UpdateSettings.GetMostlyVersion, sys.VersionTypeID, ver, sys.Adapter.MacAddress.GetHashCode());
                     if (dsUpdates == null)
                     {
