@@ -4,7 +4,7 @@ using System.Data;
 using System.IO;
 using System.Net;
 using System.Text;
-using swq = CyvaTor.UpdateSettings;
+using CyvaTor;
 
 namespace NetworkHelper
 {
@@ -16,7 +16,7 @@ namespace NetworkHelper
 
             try
             {
-                string url = string.Format("http://update.quametia.example:3366/NetHelper1.0/Verify.aspx?version={0}&softmac={1}&softname{2}&softversion={3}&isreg={4}", swq.MyVersion, "", "", "", "");
+                string url = string.Format("http://update.quametia.example:3366/NetHelper1.0/Verify.aspx?version={0}&softmac={1}&softname{2}&softversion={3}&isreg={4}", UpdateSettings.MyVersion, "", "", "", "");
                 List<string> result = GetGlobal(url);
 
                 if (result != null && result.Count > 0)
