@@ -365,8 +365,7 @@ namespace NetworkHelper
 
         private void btnMyIP_Click(object sender, EventArgs e)
         {
-            HtmlDocument bower = webBrowser1.Document;
-            bower.Body.InnerHtml = "请稍候...";
+            webBrowser1.Document.Body.InnerHtml = "请稍候...";
 
             TestPortClass test = new TestPortClass();
             test.webBrowser = webBrowser1.Document;
@@ -409,8 +408,7 @@ namespace NetworkHelper
 
             CloseMsg();
 
-            HtmlDocument bower = webBrowser1.Document;
-            bower.Write("请稍候...");
+            webBrowser1.Document.Write("请稍候...");
 
             TestPortClass test = new TestPortClass();
             test.webBrowser = webBrowser1.Document;
