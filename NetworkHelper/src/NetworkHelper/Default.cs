@@ -45,7 +45,7 @@ namespace NetworkHelper
         public class TestPortClass
         {
             private Dictionary<string, int> softports = new Dictionary<string, int>();
-            public HtmlDocument webBrowser;
+            public HtmlDocument document;
             public Control form;
 
             public void Down()
@@ -258,7 +258,7 @@ namespace NetworkHelper
                     form.Invoke(new Action<string>(ShowPage), html);
                     return;
                 }
-                webBrowser.Body.InnerHtml = html;
+                document.Body.InnerHtml = html;
             }
 
             public string GetState(bool state)
@@ -368,7 +368,7 @@ namespace NetworkHelper
             webBrowser1.Document.Body.InnerHtml = "请稍候...";
 
             TestPortClass test = new TestPortClass();
-            test.webBrowser = webBrowser1.Document;
+            test.document = webBrowser1.Document;
             test.form = this;
             t = new Thread(new ThreadStart(test.Down));
             t.IsBackground = true;
@@ -411,7 +411,7 @@ namespace NetworkHelper
             webBrowser1.Document.Write("请稍候...");
 
             TestPortClass test = new TestPortClass();
-            test.webBrowser = webBrowser1.Document;
+            test.document = webBrowser1.Document;
             test.form = this;
             t = new Thread(new ThreadStart(test.Down));//实例化线程函数
             t.IsBackground = true;
