@@ -196,7 +196,6 @@ namespace NetworkHelper
                         }
                         res[1] = isconnected && res[1] != "0" ? "1" : "0";
                         res[4] = port.ToString();
-                        string localip = isconnected ? "<span style='color:green'>正常</span>" : "<span style='color:red'>异常</span>";
                         sb.AppendLine(string.Format("{0}局域网访问地址：<a href=\"http://{1}{2}\" target=\"_blank\">http://{1}{2}</a> {3}<br />", swname, IP, port == 80 ? "" : ":" + port, GetState(isconnected)));
                         ShowPage(sb.ToString());
 
