@@ -48,7 +48,7 @@ namespace NetworkHelper
             public HtmlDocument document;
             public Control form;
 
-            public void Down()
+            public void Scan()
             {
                 //检查局域网端口是否开放
                 DataTable sw = RegistryInfo.GetSoftInfo("QuadaNex;SWTraining");
@@ -369,7 +369,7 @@ namespace NetworkHelper
             TestPortClass test = new TestPortClass();
             test.document = webBrowser1.Document;
             test.form = this;
-            t = new Thread(new ThreadStart(test.Down));
+            t = new Thread(new ThreadStart(test.Scan));
             t.IsBackground = true;
             t.Start();
         }
@@ -412,7 +412,7 @@ namespace NetworkHelper
             TestPortClass test = new TestPortClass();
             test.document = webBrowser1.Document;
             test.form = this;
-            t = new Thread(new ThreadStart(test.Down));//实例化线程函数
+            t = new Thread(new ThreadStart(test.Scan));//实例化线程函数
             t.IsBackground = true;
             t.Start();
         }
