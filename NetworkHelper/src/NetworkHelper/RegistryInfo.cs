@@ -51,7 +51,7 @@ namespace NetworkHelper
                     if (IsFind)
                     {
                         RegistryKey key = softwareKey.OpenSubKey(keyName);
-                        object krPath = key.GetValue("UnXmlPath");
+                        object unXmlPath = key.GetValue("UnXmlPath");
                         object version = key.GetValue("Version");
                         key.Close();
 
@@ -61,7 +61,7 @@ namespace NetworkHelper
                         // becomes Path. For example, "C:\App\Un.xml" gives "C:\App\". When the
                         // value is missing, Path is "" and app.config is looked up relative to the
                         // current directory.
-                        dr["Path"] = krPath == null ? "" : Path.GetDirectoryName(krPath.ToString()) + "\\";
+                        dr["Path"] = unXmlPath == null ? "" : Path.GetDirectoryName(unXmlPath.ToString()) + "\\";
                         // The codes 2 for SWTraining prefixes and 1 for all others match the type
                         // argument of GetServiceName.
                         dr["Type"] = keyName.StartsWith("SWTraining", StringComparison.CurrentCultureIgnoreCase) ? 2 : 1;
