@@ -45,10 +45,10 @@ namespace NetworkHelper
         public class TestPortClass
         {
             private Dictionary<string, int> softports = new Dictionary<string, int>();
-            public HtmlDocument webBrowser;
+            public HtmlDocument document;
             public Control form;
 
-            public void Down()
+            public void Scan()
             {
                 //检查局域网端口是否开放
                 DataTable sw = RegistryInfo.GetSoftInfo("QuadaNex;SWTraining");
@@ -196,7 +196,6 @@ namespace NetworkHelper
                         }
                         res[1] = isconnected && res[1] != "0" ? "1" : "0";
                         res[4] = port.ToString();
-                        string localip = isconnected ? "<span style='color:green'>正常</span>" : "<span style='color:red'>异常</span>";
                         sb.AppendLine(string.Format("{0}局域网访问地址：<a href=\"http://{1}{2}\" target=\"_blank\">http://{1}{2}</a> {3}<br />", swname, IP, port == 80 ? "" : ":" + port, GetState(isconnected)));
                         ShowPage(sb.ToString());
 
@@ -258,7 +257,7 @@ namespace NetworkHelper
                     form.Invoke(new Action<string>(ShowPage), html);
                     return;
                 }
-                webBrowser.Body.InnerHtml = html;
+                document.Body.InnerHtml = html;
             }
 
             public string GetState(bool state)
@@ -365,13 +364,12 @@ namespace NetworkHelper
 
         private void btnMyIP_Click(object sender, EventArgs e)
         {
-            HtmlDocument bower = webBrowser1.Document;
-            bower.Body.InnerHtml = "请稍候...";
+            webBrowser1.Document.Body.InnerHtml = "请稍候...";
 
             TestPortClass test = new TestPortClass();
-            test.webBrowser = webBrowser1.Document;
+            test.document = webBrowser1.Document;
             test.form = this;
-            t = new Thread(new ThreadStart(test.Down));
+            t = new Thread(new ThreadStart(test.Scan));
             t.IsBackground = true;
             t.Start();
         }
@@ -409,13 +407,12 @@ namespace NetworkHelper
 
             CloseMsg();
 
-            HtmlDocument bower = webBrowser1.Document;
-            bower.Write("请稍候...");
+            webBrowser1.Document.Write("请稍候...");
 
             TestPortClass test = new TestPortClass();
-            test.webBrowser = webBrowser1.Document;
+            test.document = webBrowser1.Document;
             test.form = this;
-            t = new Thread(new ThreadStart(test.Down));//实例化线程函数
+            t = new Thread(new ThreadStart(test.Scan));//实例化线程函数
             t.IsBackground = true;
             t.Start();
         }
