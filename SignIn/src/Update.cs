@@ -147,7 +147,7 @@ namespace SignIn
             //启动更新，将要更新文件的名称传入DownFile方法，进行下载
             for (int i = 0; i < files.Count; i++)
             {
-                string upPath = files[i].ToString();
+                string upPath = files[i];
                 string upPath2 = Path.GetDirectoryName(localPath + upPath);
                 if (!Directory.Exists(upPath2))
                 {
@@ -211,7 +211,7 @@ namespace SignIn
             }
             finally
             {
-                if (myrp != null) ((IDisposable)myrp).Dispose(); //myrp is IDisposable
+                if (myrp != null) myrp.Dispose();
             }
 
             //设置文件下载进度条初始值
@@ -222,9 +222,8 @@ namespace SignIn
             //定义一个新文件流对象，客户端要下载的文件写入这个流
             int startPosition = 0;
             Stream sr = Client.OpenRead(Url);
-            StreamReader reader = new StreamReader(sr);
             byte[] buffer = new byte[totalBytes];
-            int allByte = (int)buffer.Length;
+            int allByte = buffer.Length;
             int startByte = 0;
             bool isSuccess = true;
             while (allByte > 0)
