@@ -85,8 +85,8 @@ namespace SignIn
             try
             {
                 string dirPath = Application.StartupPath + "\\";
-                DataTable dt1 = FileMd5();
-                SetFileInfo(dt1, dirPath, null);
+                DataTable dtLocal = FileMd5();
+                SetFileInfo(dtLocal, dirPath, null);
                 string ServerUrl = string.Format("{0}/SignIn2.0/list.aspx", this.serviceUrl);
                 string Xml = GetXML(ServerUrl, "utf-8");
                 Stream stream = new MemoryStream(Encoding.UTF8.GetBytes(Xml));
@@ -99,14 +99,14 @@ namespace SignIn
                     {
                         continue;
                     }
-                    if (dt1.Rows.Find(Filter((String)dr[0])) == null)
+                    if (dtLocal.Rows.Find(Filter((String)dr[0])) == null)
                     {
                         lbxFileList.Items.Add(Filter((String)dr[0]));
                         files.Add((String)dr[0]);
                     }
                     else
                     {
-                        if ((String)(dt1.Rows.Find(Filter((String)dr[0]))[1]) != ((String)dr[1]))
+                        if ((String)(dtLocal.Rows.Find(Filter((String)dr[0]))[1]) != ((String)dr[1]))
                         {
                             lbxFileList.Items.Add(Filter((String)dr[0]));
                             files.Add((String)dr[0]);
@@ -148,10 +148,10 @@ namespace SignIn
             for (int i = 0; i < files.Count; i++)
             {
                 string upPath = files[i];
-                string upPath2 = Path.GetDirectoryName(localPath + upPath);
-                if (!Directory.Exists(upPath2))
+                string upDir = Path.GetDirectoryName(localPath + upPath);
+                if (!Directory.Exists(upDir))
                 {
-                    Directory.CreateDirectory(upPath2);
+                    Directory.CreateDirectory(upDir);
                 }
                 labFileName.Text = "下载文件：" + Filter(upPath);
                 DownFile(string.Format("{0}/SignIn2.0/files/", serviceUrl) + upPath.Replace("\\", "/"), localPath + upPath);
@@ -195,15 +195,15 @@ namespace SignIn
             System.Net.WebClient Client = new System.Net.WebClient();
 
             //初始化文件下载进度条
-            WebRequest myre = WebRequest.Create(Url);
-            WebResponse myrp = myre.GetResponse();
+            WebRequest request = WebRequest.Create(Url);
+            WebResponse response = request.GetResponse();
             long totalBytes;
             try
             {
-                totalBytes = myrp.ContentLength;
+                totalBytes = response.ContentLength;
                 if (totalBytes <= 0)
                 {
-                    myrp.Close();
+                    response.Close();
                     //空文件或未给出长度（分块传输）时整个下载
                     Client.DownloadFile(Url, Filter(savePath));
                     return;
@@ -211,7 +211,7 @@ namespace SignIn
             }
             finally
             {
-                if (myrp != null) myrp.Dispose();
+                if (response != null) response.Dispose();
             }
 
             //设置文件下载进度条初始值
@@ -294,11 +294,11 @@ namespace SignIn
         /// MD5获取到客户端所有文件
         /// </summary>
         /// <param name="dirpath">目录路径</param>
-        /// <param name="dirpath2">另外加一个路径的判断</param>
-        private void SetFileInfo(DataTable dt, string dirpath, string dirpath2)
+        /// <param name="subPath">另外加一个路径的判断</param>
+        private void SetFileInfo(DataTable dt, string dirpath, string subPath)
         {
-            dirpath2 = string.IsNullOrEmpty(dirpath2) ? "" : dirpath2 + "\\";
-            DirectoryInfo md = new DirectoryInfo(dirpath + dirpath2);
+            subPath = string.IsNullOrEmpty(subPath) ? "" : subPath + "\\";
+            DirectoryInfo md = new DirectoryInfo(dirpath + subPath);
             foreach (FileSystemInfo fsi in md.GetFileSystemInfos())
             {
                 if (fsi is FileInfo)
@@ -309,7 +309,7 @@ namespace SignIn
                     {
                         continue;
                     }
-                    string PathStr = dirpath2 + fsi.Name;
+                    string PathStr = subPath + fsi.Name;
                     string HashCode = MD5GenerateHash(dirpath + PathStr);
                     DataRow row = dt.NewRow();
                     row[0] = PathStr;
@@ -324,7 +324,7 @@ namespace SignIn
                     {
                         continue;
                     }
-                    string PathStr = dirpath2 + fsi.Name;
+                    string PathStr = subPath + fsi.Name;
                     SetFileInfo(dt, dirpath, PathStr);
                 }
             }
@@ -355,8 +355,8 @@ namespace SignIn
         public static string MD5GenerateHash(string FileName)
         {
             FileStream File = System.IO.File.OpenRead(FileName);
-            System.Security.Cryptography.MD5 SHA256 = new MD5CryptoServiceProvider();
-            byte[] Result = SHA256.ComputeHash(File);
+            System.Security.Cryptography.MD5 md5 = new MD5CryptoServiceProvider();
+            byte[] Result = md5.ComputeHash(File);
             File.Close();
             return Convert.ToBase64String(Result);
         }
