@@ -197,10 +197,8 @@ namespace SignIn
         /// <returns>返回对象</returns> 
         public object Create(object parent, object configContext, XmlNode section)
         {
-            System.Collections.Specialized.NameValueCollection NameValueCollection;
             System.Configuration.NameValueSectionHandler NameValueSectionHandler = new System.Configuration.NameValueSectionHandler();
-            NameValueCollection = (System.Collections.Specialized.NameValueCollection)NameValueSectionHandler.Create(parent, configContext, section);
-            return NameValueCollection;
+            return NameValueSectionHandler.Create(parent, configContext, section);
         }
 
         #endregion

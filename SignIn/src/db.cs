@@ -30,8 +30,7 @@ namespace SignIn
                         Adapter.SelectCommand = Comm;
                         DataSet ds = new DataSet();
                         Adapter.Fill(ds);
-                        DataTable dt = ds.Tables[0];
-                        return dt;
+                        return ds.Tables[0];
                     }
                     catch (Exception ex)
                     {
