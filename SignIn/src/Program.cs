@@ -10,10 +10,10 @@ namespace SignIn
         [STAThread]
         static void Main(string[] args)
         {
-            ArrayList al = new ArrayList();
+            ArrayList argList = new ArrayList();
             foreach (String s in args)
-                al.Add(s);
-            if (al.Contains("-r"))
+                argList.Add(s);
+            if (argList.Contains("-r"))
             {
                 Config.AutoRun = true;
             }
