@@ -298,8 +298,8 @@ namespace SignIn
         private void SetFileInfo(DataTable dt, string dirpath, string subPath)
         {
             subPath = string.IsNullOrEmpty(subPath) ? "" : subPath + "\\";
-            DirectoryInfo md = new DirectoryInfo(dirpath + subPath);
-            foreach (FileSystemInfo fsi in md.GetFileSystemInfos())
+            DirectoryInfo dirInfo = new DirectoryInfo(dirpath + subPath);
+            foreach (FileSystemInfo fsi in dirInfo.GetFileSystemInfos())
             {
                 if (fsi is FileInfo)
                 {
