@@ -489,7 +489,7 @@ namespace NetworkHelper
             StreamReader sr = p.StandardOutput;
 
             string proList = "";
-            string proid = "";
+            string localAddresses = "";
 
             string readline = sr.ReadLine();
 
@@ -514,7 +514,7 @@ namespace NetworkHelper
                     //分割一条记录到数组
                     string[] arrayStr = reg.Split(readline);
 
-                    proid = proid + arrayStr[1] + "|\r\n";
+                    localAddresses = localAddresses + arrayStr[1] + "|\r\n";
 
 
                 }

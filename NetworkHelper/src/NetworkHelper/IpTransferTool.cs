@@ -35,10 +35,10 @@ namespace NetworkHelper
                 else if (network.Submask.Length > 0)
                     submask = network.Submask[0];
 
-                if (network.Getway == null)
+                if (network.Gateway == null)
                     gateway = "";
-                else if (network.Getway.Length > 0)
-                    gateway = network.Getway[0];
+                else if (network.Gateway.Length > 0)
+                    gateway = network.Gateway[0];
 
                 if (network.Dns == null)
                     dns = "";

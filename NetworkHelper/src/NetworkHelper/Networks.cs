@@ -12,7 +12,7 @@ namespace NetworkHelper
         public string Name;
         public string[] Ip;
         public string[] Submask;
-        public string[] Getway;
+        public string[] Gateway;
         public string[] Dns;
         public bool DHCPEnabled;
     }
@@ -62,7 +62,7 @@ namespace NetworkHelper
                 network.Name = ni.Name;
                 network.Ip = ip.ToArray();
                 network.Submask = submask.ToArray();
-                network.Getway = gateway.ToArray();
+                network.Gateway = gateway.ToArray();
                 network.Dns = dns.ToArray();
                 network.DHCPEnabled = ni.Supports(NetworkInterfaceComponent.IPv4) && properties.GetIPv4Properties().IsDhcpEnabled;
                 networks.Add(network);

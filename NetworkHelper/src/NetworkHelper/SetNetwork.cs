@@ -25,7 +25,7 @@ namespace NetworkHelper
                 {
                     txtIp.Text = network.Ip.Length > 0 ? network.Ip[0] : "";
                     txtSubmask.Text = network.Submask.Length > 0 ? network.Submask[0] : "";
-                    txtGateway.Text = network.Getway.Length > 0 ? network.Getway[0] : "";
+                    txtGateway.Text = network.Gateway.Length > 0 ? network.Gateway[0] : "";
                     txtDns.Text = network.Dns.Length > 0 ? network.Dns[0] : "";
                 }
             }
